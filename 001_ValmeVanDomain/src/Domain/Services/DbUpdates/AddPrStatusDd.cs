@@ -1,0 +1,40 @@
+using System;
+using System.Linq;
+using MySql.Data.MySqlClient;
+using System.Reflection;
+
+namespace ValmeVan.Domain.Services.DbUpdates
+{
+    class AddPrStatusDd : IDbUpdate
+    {
+        public string Execute(
+            string errors,
+            MySqlConnection cn,
+            string database,
+            EventHandler<DbUpdatesService.UpdateInformation> updating, MySqlTransaction tranz)
+        {
+            try
+            {
+                var checkCommand = new MySqlCommand(@"
+                        select count(*) from information_schema.columns where  table_schema=@database and 
+                        table_name = 'mgo_dd' 
+                        and column_name =  'PrStatus'", cn, tranz);
+                checkCommand.Parameters.AddWithValue("@database", database);
+                var checkColumn = int.Parse(checkCommand.ExecuteScalar().ToString()) > 0;
+
+                if (!checkColumn)
+                {
+                    if (updating != null) updating(null, new DbUpdatesService.UpdateInformation(MethodBase.GetCurrentMethod().DeclaringType.Name));
+
+                    new MySqlCommand(@"ALTER TABLE `mgo_dd` ADD COLUMN `PrStatus` SMALLINT NOT NULL DEFAULT 0;", cn, tranz).ExecuteNonQuery();
+                }
+            }
+            catch (Exception ex)
+            {
+                errors += "Ошибка обновления: " + ex.ToString() + Environment.NewLine;
+            }
+
+            return errors;
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using MySql.Data.MySqlClient;
+using System.Reflection;
+
+namespace ValmeVan.Domain.Services.DbUpdates
+{
+    class ChangeNotificationTypeField : IDbUpdate
+    {
+        public string Execute(
+            string errors,
+            MySqlConnection cn,
+            string database,
+            EventHandler<DbUpdatesService.UpdateInformation> updating, MySqlTransaction tranz)
+        {
+            try
+            {
+                
+                if (updating != null) updating(null, new DbUpdatesService.UpdateInformation(MethodBase.GetCurrentMethod().DeclaringType.Name));
+
+                new MySqlCommand(@"ALTER TABLE `mgo_notifications` 
+                    CHANGE COLUMN `NotificationTypeName` `NotificationTypeName` VARCHAR(350) NOT NULL ,
+                    CHANGE COLUMN `NotificationText` `NotificationText` VARCHAR(555) NOT NULL ;
+                    "
+                      , cn, tranz).ExecuteNonQuery();
+                
+            }
+            catch (Exception ex)
+            {
+                errors += "Ошибка обновления: " + ex.ToString() + Environment.NewLine;
+            }
+
+            return errors;
+        }
+    }
+}

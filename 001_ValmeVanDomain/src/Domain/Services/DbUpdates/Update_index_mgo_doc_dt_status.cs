@@ -1,0 +1,37 @@
+using System;
+using MySql.Data.MySqlClient;
+
+namespace ValmeVan.Domain.Services.DbUpdates
+{
+    class Update_index_mgo_doc_dt_status : IDbUpdate
+    {
+        public string Execute(string errors, MySqlConnection cn, string database, EventHandler<DbUpdatesService.UpdateInformation> updating, MySqlTransaction tranz)
+        {
+            try
+            {
+                var selectCommand = new MySqlCommand(@"
+                     SHOW INDEX FROM mgo_doc FROM `" + database.Replace("`", "``") + @"` WHERE 
+                     key_name='Index_dt_status'", cn, tranz);
+                var readerIndex = selectCommand.ExecuteReader();
+                int cnt = 0;
+                while (readerIndex.Read())
+                {
+                    cnt++;
+                }
+                readerIndex.Close();
+
+                if (cnt <= 0)
+                {
+                    if (updating != null) updating(null, new DbUpdatesService.UpdateInformation(System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType.Name));
+                    var addComand = new MySqlCommand("ALTER TABLE `mgo_doc` ADD INDEX `Index_dt_status`(`dt_status`);", cn, tranz);
+                    addComand.ExecuteNonQuery();
+                }
+            }
+            catch (Exception e)
+            {
+                errors += "Ошибка обновления: " + e.ToString() + Environment.NewLine;
+            }
+            return errors;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ValmeVan.Domain.Services.Notifications
+{
+    public interface IMyTask
+    {
+        void ExecuteTask();
+    }
+}

@@ -1,0 +1,7 @@
+namespace ValmeVan.Domain.Services
+{
+    public interface IResultWithFileName
+    {
+        string FileName { get; set; }
+    }
+}

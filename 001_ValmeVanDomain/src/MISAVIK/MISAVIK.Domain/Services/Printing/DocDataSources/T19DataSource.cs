@@ -1,0 +1,65 @@
+using System.Linq;
+using ValmeVan.Domain.Entities;
+using ValmeVan.Domain.Models.General;
+
+namespace ValmeVan.Domain.Services.Printing.DocDataSources
+{
+    public class T19DataSource : ITemplateDataSource
+    {
+        private readonly BellatorContext _context;
+
+        public T19DataSource(BellatorContext context)
+        {
+            _context = context;
+        }
+
+        public PrintDataWithTables GetTempladeData(System.Guid uidoc)
+        {
+            var result = new PrintDataWithTables();
+
+            var doc = _context.mgo_doc.AsNoTracking().FirstOrDefault(k => k.uidoc == uidoc);
+            if (doc == null)
+                return result;
+
+            var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
+            var nach = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var ulAdres = _context.mgo_address.AsNoTracking().OrderByDescending(s=>s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
+            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var uvdAdres = _context.mgo_address.AsNoTracking().OrderByDescending(d=>d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+            var rukov = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            var list_dk = _context.mgo_dk.AsNoTracking().Where(w => w.uidoc == doc.uidoc).ToList();
+
+            
+            result.CommonData["uvdname"] = uvd?.name_uvd;
+            result.CommonData["uvdadres"] = uvdAdres?.addr_full;
+            result.CommonData["ulname"] = ul?.namekrat;
+            result.CommonData["ulruk"] = nach?.GetFamIO();
+            result.CommonData["uladres"] = ulAdres?.addr_full;
+            result.CommonData["lrrdolg"] = rukov?.dolg + " " + uvd?.name_bellator;
+            result.CommonData["lrrfio"] = rukov?.GetIOFam();
+
+
+            var table1c1 = new PrintDataTable();
+            result.Tables["T1c1"] = table1c1;
+            int i = 1;
+            foreach (var dx in list_dk)
+            {
+                var kli = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == dx.UidKli);
+                if (kli == null) continue;
+                var row1 = new PrintDataRow();
+                row1["T1c1"] = i++;
+                row1["c2"] = kli.GetFIO();
+                var lk = _context.mgo_slov.AsNoTracking().FirstOrDefault(d => d.nomsl == 7040 && (int?) d.valsl == dx.kodkat);
+                row1["c3"] = lk != null ? lk.rdescf : "";
+                var vipp = _context.mgo_slov.AsNoTracking().FirstOrDefault(d => d.nomsl == 7013 && (int?) d.valsl == dx.vidpp);
+                row1["c4"] = vipp != null ? vipp.rdescf : "";
+                var koddoc = _context.mgo_slov.AsNoTracking().FirstOrDefault(d => d.nomsl == 7034 && (int?)d.valsl == dx.kodkat);
+                if (koddoc != null)
+                    row1["c5"] = koddoc.rdescf;
+                row1["c6"] = dx.datepp.HasValue ? dx.datepp.Value.ToShortDateString():"";
+                table1c1.Rows.Add(row1);
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+using System.Data.Entity;
+using System.Data.Common;
+using Ninject;
+using MySql.Data.MySqlClient;
+
+namespace ValmeVan.Domain.Services.DbUpdates
+{
+    class AddFioLoginToOhrObj : IDbUpdate
+    {
+        public string Execute( string errors, MySqlConnection cn, string database, EventHandler<DbUpdatesService.UpdateInformation> updating, MySqlTransaction tranz)
+        {
+            try
+            {
+                MySqlCommand countCommand = new MySqlCommand(@"
+                        select count(*) from information_schema.columns where  table_schema=@database and 
+                        table_name = 'mgo_ohrobj' 
+                        and column_name =  'FioAddEdit'", cn, tranz);
+                countCommand.Parameters.AddWithValue("@database", database);
+                object obj = countCommand.ExecuteScalar();
+                if (int.Parse(obj.ToString()) == 0)
+                {
+                    if (updating != null)
+                        updating(null, new DbUpdatesService.UpdateInformation(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name));
+
+                    new MySqlCommand(@"ALTER TABLE `mgo_ohrobj`
+											ADD COLUMN `FioAddEdit` VARCHAR(50) NULL DEFAULT NULL,
+                                            ADD COLUMN `FioStatus` VARCHAR(50) NULL DEFAULT NULL;", cn, tranz).ExecuteNonQuery();
+
+                    new MySqlCommand(@"ALTER TABLE `mgo_ohrobj_other`
+											ADD COLUMN `FioAddEdit` VARCHAR(50) NULL DEFAULT NULL,
+                                            ADD COLUMN `FioStatus` VARCHAR(50) NULL DEFAULT NULL;", cn, tranz).ExecuteNonQuery();
+
+                    new MySqlCommand(@"
+update mgo_ohrobj 
+SET FioAddEdit=(select CONCAT(f, "" "", SUBSTR(i,1,1), ""."", SUBSTR(o,1,1), ""."") FROM mgo_workers WHERE login=inspector LIMIT 1) 
+where inspector IS NOT NULL;
+", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(@"
+update mgo_ohrobj 
+SET FioStatus=(select CONCAT(f, "" "", SUBSTR(i,1,1), ""."", SUBSTR(o,1,1), ""."") FROM mgo_workers WHERE login=LoginStatus LIMIT 1) 
+where LoginStatus IS NOT NULL;
+", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(@"
+update mgo_ohrobj_other 
+SET FioAddEdit=(select CONCAT(f, "" "", SUBSTR(i,1,1), ""."", SUBSTR(o,1,1), ""."") FROM mgo_workers WHERE login=inspector LIMIT 1) 
+where inspector IS NOT NULL;
+", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(@"
+update mgo_ohrobj_other 
+SET FioStatus=(select CONCAT(f, "" "", SUBSTR(i,1,1), ""."", SUBSTR(o,1,1), ""."") FROM mgo_workers WHERE login=LoginStatus LIMIT 1) 
+where LoginStatus IS NOT NULL;
+", cn, tranz).ExecuteNonQuery(); 
+                };
+            }
+            catch (Exception ex)
+            {
+                errors += "Ошибка обновления: " + ex.ToString() + Environment.NewLine;
+            }
+            return errors;
+        }
+    }
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Linq;
+using System.Data.Entity;
+using System.Data.Common;
+using Ninject;
+using MySql.Data.MySqlClient;
+
+namespace ValmeVan.Domain.Services.DbUpdates
+{
+    class AddToKxoUidUvd : IDbUpdate
+    {
+        public string Execute( string errors, MySqlConnection cn, string database, EventHandler<DbUpdatesService.UpdateInformation> updating, MySqlTransaction tranz)
+        {
+            try
+            {
+                MySqlCommand countCommand = new MySqlCommand(@"
+                        select count(*) from information_schema.columns where  table_schema=@database and 
+                        table_name = 'mgo_kxo' 
+                        and column_name =  'UidUvd'", cn, tranz);
+                countCommand.Parameters.AddWithValue("@database", database);
+                object obj = countCommand.ExecuteScalar();
+                if (int.Parse(obj.ToString()) == 0)
+                {
+                    if (updating != null)
+                        updating(null, new DbUpdatesService.UpdateInformation(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name));
+
+                    new MySqlCommand(@"ALTER TABLE `mgo_kxo`
+											ADD COLUMN `UidUvd` CHAR(36) NULL DEFAULT NULL,
+                                            ADD INDEX `Index_UidUvd` (`UidUvd`);", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(@"update mgo_kxo, mgo_ul set mgo_kxo.UidUvd=mgo_ul.UidUvd where mgo_kxo.UidUl = mgo_ul.UidUl;", cn, tranz).ExecuteNonQuery();
+                };
+            }
+            catch (Exception ex)
+            {
+                errors += "Ошибка обновления: " + ex.ToString() + Environment.NewLine;
+            }
+            return errors;
+        }
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using System.Linq;
+using ValmeVan.Domain.Entities;
+using ValmeVan.Domain.Models.General;
+using ValmeVan.Domain.Services.General;
+
+namespace ValmeVan.Domain.Services.Printing.DocDataSources
+{
+    public class T88DataSource : ITemplateDataSource
+    {
+        private readonly BellatorContext _context;
+        public T88DataSource(BellatorContext context)
+        {
+            _context = context;
+        }
+
+
+        /// <summary>
+        /// Получение данных для печати
+        /// </summary>
+        /// <param name="uidoc">Id документа</param>
+        /// <returns>База данных для печати</returns>
+        public PrintDataWithTables GetTempladeData(Guid uidoc)
+        {
+            PrintDataWithTables returnedPrintData = new PrintDataWithTables();
+
+            var doc = _context.mgo_doc.AsNoTracking().FirstOrDefault(k => k.uidoc == uidoc);
+            if (doc == null) return returnedPrintData;
+            var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
+
+            returnedPrintData.CommonData["ulnamekrat"] = ul != null ? ul.namekrat : "ПРЕДПРИЯТИЕ";
+            returnedPrintData.CommonData["ulnamefull"] = ul != null ? ul.namefull : "ПРЕДПРИЯТИЕ";
+            returnedPrintData.CommonData["zaklnum"] = doc.anul_nomdocstr;
+            returnedPrintData.CommonData["ispfamio"] = ProgramContext.CurrentUser.GetFamIO();
+            returnedPrintData.CommonData["isptelefon"] = ProgramContext.CurrentUser.telefon;
+
+            var isTrue = true;
+
+
+            var orname = "";
+
+            var i = 0;
+            foreach (var o in _context.mgo_kxo_or.AsNoTracking().Where(o => o.uidoc == doc.uidoc && o.code_gun > 23).ToList())
+            {
+
+                var codeGun = _context.mgo_gun_code.AsNoTracking().FirstOrDefault(s => s.code_gun == o.code_gun);
+                var slovGun = _context.mgo_slov.AsNoTracking().FirstOrDefault(s => s.nomsl == 7030 && (int)(s.valsl) == codeGun.kindgun_code);
+
+                if (i == 0)
+                {
+                    orname += $"{(slovGun != null ? $"{slovGun.rdesc.ToLower()} {o.orname}" : "")}";
+                }
+                else
+                {
+                    orname += $", {(slovGun != null ? $"{slovGun.rdesc.ToLower()} {o.orname}" : "")}";
+                }
+
+                i++;
+                orname = orname + " в количестве " + o.kolp.GetValueOrDefault();
+                orname = orname + " (" + RusNumbers.RusSpelledOut(o.kolp.GetValueOrDefault(), isTrue) + ") единиц";
+
+            }
+
+            foreach (var o in _context.mgo_kxo_or.AsNoTracking().Where(o => o.uidoc == doc.uidoc && o.code_gun == 1)
+                .ToList())
+            {
+
+                if (i == 0)
+                {
+                    orname += $"{o.orname}";
+                }
+                else
+                {
+                    orname += $", {o.orname}";
+                }
+
+                i++;
+                orname = orname + " в количестве " + o.kolp.GetValueOrDefault();
+                orname = orname + " (" + RusNumbers.RusSpelledOut(o.kolp.GetValueOrDefault(), isTrue) + ") единиц";
+
+            }
+
+            returnedPrintData.CommonData["orname"] = orname;
+
+            return returnedPrintData;
+        }
+
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using System.Linq;
+using ValmeVan.Domain.Data.EF.Context;
+using MySql.Data.MySqlClient;
+
+namespace ValmeVan.Domain.Services.DbUpdates
+{
+    class Update_Mkrn_in_mgo_address : IDbUpdate
+    {
+        public string Execute(string errors, MySqlConnection cn, string database, EventHandler<DbUpdatesService.UpdateInformation> updating, MySqlTransaction tranz)
+        {
+            try
+            {
+
+
+                var query = new MySqlCommand(@"
+                        select count(*) from information_schema.columns where  table_schema=@database and 
+                        table_name = 'mgo_address' 
+                        and column_name =  'mkrn' 
+                        and character_maximum_length=20", cn, tranz);
+                query.Parameters.AddWithValue("@database", database);
+                bool need_update = int.Parse(query.ExecuteScalar().ToString()) > 0;
+
+                if (need_update)
+                {
+                    if (updating != null)
+                    {
+                        updating(null, new DbUpdatesService.UpdateInformation(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name));
+                    }
+                    MySqlCommand command = new MySqlCommand(@"ALTER TABLE `mgo_address` MODIFY COLUMN `mkrn` CHAR(50) DEFAULT NULL;", cn, tranz);
+                    command.ExecuteNonQuery();
+                }
+
+
+            }
+            catch (Exception exc)
+            {
+                errors += "Ошибка обновления: " + exc + Environment.NewLine;
+            }
+            return errors;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using ValmeVan.Domain.Entities;
+
+namespace ValmeVan.Domain.Repository.Concrete
+{
+    public class DumpsRepository : CrudRepository<mgo_dumps>, IDumpsRepository
+    {
+
+    }
+}

@@ -1,0 +1,50 @@
+using System;
+using System.Linq;
+using MySql.Data.MySqlClient;
+
+using System.Reflection;
+using System.Xml.Serialization;
+
+namespace ValmeVan.Domain.Services.DbUpdates
+{
+    class AddPassportToKli : IDbUpdate
+    {
+        public string Execute(string errors, MySqlConnection cn, string database, EventHandler<DbUpdatesService.UpdateInformation> updating, MySqlTransaction tranz)
+        {
+            try {
+                const string sCreateLogInTable = @"
+                        select count(*) from information_schema.columns where  table_schema=@database and 
+                        table_name = 'mgo_kli' 
+                        and column_name =  'PaspNumber'";
+                MySqlCommand cerr = new MySqlCommand(sCreateLogInTable, cn, tranz);
+                cerr.Parameters.AddWithValue("@database", database);
+                int nCount = int.Parse(cerr.ExecuteScalar().ToString());
+
+                if (nCount <= 0)
+                {
+                    if (updating != null)
+                    {
+                        updating(null, new DbUpdatesService.UpdateInformation(MethodBase.GetCurrentMethod().DeclaringType.Name));
+                    }
+
+                    var cmddd = new MySqlCommand(@"ALTER TABLE `mgo_kli` 
+                                ADD COLUMN `PaspSeria` VARCHAR(15),
+                                ADD COLUMN `PaspNumber` VARCHAR(30),
+                                ADD COLUMN `PaspDate` DATE NULL DEFAULT NULL,
+                                ADD COLUMN `PaspCode` VARCHAR(10),
+                                ADD COLUMN `UdloNumber` VARCHAR(30),
+                                ADD COLUMN `UdloDate` DATE NULL DEFAULT NULL,
+                                ADD COLUMN `UdloDateFirst` DATE NULL DEFAULT NULL;
+                                ", cn, tranz);
+                    cmddd.ExecuteNonQuery();
+                }
+            }
+            catch (Exception ex)
+            {
+                errors += "Ошибка обновления: " + ex.ToString() + System.Environment.NewLine;
+            }
+            return errors;
+        }
+
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+
+using MySql.Data.MySqlClient;
+using System.Reflection;
+
+namespace ValmeVan.Domain.Services.DbUpdates
+{
+    internal class KliPrPersonalDataSetTrue : IDbUpdate
+    {
+        public string Execute(string errors, MySqlConnection cn, string database, EventHandler<DbUpdatesService.UpdateInformation> updating, MySqlTransaction tranz)
+        {
+            try
+            {
+                if (updating != null)
+                {
+                    updating(null, new DbUpdatesService.UpdateInformation(MethodInfo.GetCurrentMethod().DeclaringType.Name));
+                }
+
+                new MySqlCommand(@"UPDATE `mgo_kli`
+											SET `PrPersonalData` = 1;"
+                , cn, tranz).ExecuteNonQuery();
+            }
+            catch (Exception ex)
+            {
+                errors = errors + "Ошибка обновления: " + ex + Environment.NewLine;
+            }
+            return errors;
+        }
+    }
+}

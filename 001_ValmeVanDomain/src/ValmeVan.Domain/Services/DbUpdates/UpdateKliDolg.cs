@@ -1,0 +1,30 @@
+using System;
+using MySql.Data.MySqlClient;
+
+using System.Reflection;
+using System.Xml.Serialization;
+
+namespace ValmeVan.Domain.Services.DbUpdates
+{
+    class UpdateKliDolg : IDbUpdate
+    {
+        public string Execute(string errors, MySqlConnection cn, string database, EventHandler<DbUpdatesService.UpdateInformation> updating, MySqlTransaction tranz)
+        {
+            try {
+                if (updating != null)
+                {
+                    updating(null, new DbUpdatesService.UpdateInformation(MethodBase.GetCurrentMethod().DeclaringType.Name));
+                }
+
+                var cmddd = new MySqlCommand(@"update mgo_kli set dolg=3 where dolg=7 or dolg=8 or dolg=9;", cn, tranz);
+                cmddd.ExecuteNonQuery();
+            }
+            catch (Exception ex)
+            {
+                errors += "Ошибка обновления: " + ex.ToString() + System.Environment.NewLine;
+            }
+            return errors;
+        }
+
+    }
+}

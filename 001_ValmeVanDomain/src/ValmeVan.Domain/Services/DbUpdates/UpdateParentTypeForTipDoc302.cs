@@ -1,0 +1,31 @@
+using System;
+using MySql.Data.MySqlClient;
+
+using System.Reflection;
+using System.Xml.Serialization;
+
+namespace ValmeVan.Domain.Services.DbUpdates
+{
+    class UpdateParentTypeForTipDoc302 : IDbUpdate
+    {
+        public string Execute(string errors, MySqlConnection cn, string database, EventHandler<DbUpdatesService.UpdateInformation> updating, MySqlTransaction tranz)
+        {
+            try {
+                if (updating != null)
+                {
+                    updating(null, new DbUpdatesService.UpdateInformation(MethodBase.GetCurrentMethod().DeclaringType.Name));
+                }
+
+                var cmddd = new MySqlCommand(@"update mgo_doc set ParentType=2 where tipdoc=302 and ParentType=4;", cn, tranz);
+                cmddd.ExecuteNonQuery();
+
+            }
+            catch (Exception ex)
+            {
+                errors += "Ошибка обновления: " + ex.ToString() + System.Environment.NewLine;
+            }
+            return errors;
+        }
+
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Linq;
+using ValmeVan.Domain.Entities;
+using ValmeVan.Domain.Models.General;
+
+namespace ValmeVan.Domain.Services.Printing.DocDataSources
+{
+    public class T56DataSource : ITemplateDataSource
+    {
+        private readonly BellatorContext _context;
+
+        public T56DataSource(BellatorContext context)
+        {
+            _context = context;
+        }
+
+        public PrintDataWithTables GetTempladeData(Guid uidoc, mgo_shablons shablons)
+        {
+            var result = new PrintDataWithTables();
+
+            var doc = _context.mgo_doc
+                .AsNoTracking()
+                .FirstOrDefault(k => k.uidoc == uidoc);
+
+            if (doc == null)
+            {
+                return result;
+            }
+
+            var kli = _context.mgo_kli
+                .AsNoTracking()
+                .FirstOrDefault(s => s.UidKli == doc.ParentUid);
+
+            var ul = _context.mgo_ul
+                .AsNoTracking()
+                .FirstOrDefault(s => s.UidUl == kli.UidUl);
+
+            var uvd = _context.mgo_uvd
+                .AsNoTracking()
+                .FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+
+            var worker = _context.mgo_workers
+                .AsNoTracking()
+                .Where(s => s.UidUvd == uvd.UidUvd)
+                .ToList()
+                .FirstOrDefault(s => s.tip == (int) TipDolzhn.Chlenkomissii && s.arc != true);
+
+
+            switch (shablons.tipshablon)
+            {
+                case (int) TipShablon.SRAktopr:
+                    result.CommonData["lrrfio1"]  = worker?.GetIOFam();
+                    result.CommonData["nouname1"] = doc.vidana;
+                    result.CommonData["diplom1"]  = doc.GetDocSND();
+
+                    result.CommonData["lrrfio2"]  = "";
+                    result.CommonData["nouname2"] = "";
+                    result.CommonData["diplom2"]  = "";
+
+                    break;
+                case (int) TipShablon.SRAktsPR:
+                    result.CommonData["lrrfio1"]  = "";
+                    result.CommonData["nouname1"] = "";
+                    result.CommonData["diplom1"]  = "";
+
+                    result.CommonData["lrrfio2"]  = worker?.GetIOFam();
+                    result.CommonData["nouname2"] = doc.vidana;
+                    result.CommonData["diplom2"]  = doc.GetDocSND();
+                    break;
+            }
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using AutoUpdaterDotNET;
+using MySql.Data.MySqlClient;
+using ValmeVan.Domain.Services.DatabaseService;
+using ValmeVan.Domain.Utility;
+using System;
+
+using System.Linq;
+using System.Reflection;
+
+namespace ValmeVan.Domain.Services.DbUpdates
+{
+    class Update_Priznak_to_mgo_ul : IDbUpdate
+    {
+        public string Execute(string errors, MySqlConnection cn, string database, EventHandler<DbUpdatesService.UpdateInformation> updating, MySqlTransaction tranz)
+        {
+            try
+            {
+                //Проверка, есть ли колонка pr_lic
+                string sql = @"
+                        select count(*) from information_schema.columns where  table_schema=@database and 
+                        table_name = 'mgo_ul' 
+                        and column_name =  'pr_lic'";
+
+
+                var command = new MySqlCommand(sql, cn, tranz);
+                command.Parameters.AddWithValue("@database", database);
+                var count = int.Parse(command.ExecuteScalar().ToString());
+                if (count < 1)
+                {
+                    if (updating != null)
+                    {
+                        updating(null, new DbUpdatesService.UpdateInformation(MethodBase.GetCurrentMethod().DeclaringType.Name));
+                    }
+                    new MySqlCommand(@"ALTER TABLE `mgo_ul` ADD COLUMN `pr_lic` BIT(1),ADD COLUMN `pr_rxi` BIT(1)", cn, tranz).ExecuteNonQuery();
+                }
+
+
+            }
+            catch (Exception e)
+            {
+                errors = errors + "Ошибка обновления: " + e.ToString() + Environment.NewLine;
+            }
+            return errors;
+        }
+    }
+
+
+
+
+
+
+}

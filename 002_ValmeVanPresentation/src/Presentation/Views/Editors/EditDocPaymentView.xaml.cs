@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using GalaSoft.MvvmLight.Messaging;
+
+namespace ValmeVan.Presentation.Views.Editors
+{
+    public partial class EditDocPaymentView : Window
+    {
+        public EditDocPaymentView()
+        {
+            InitializeComponent();
+            Messenger.Default.Register<NotificationMessage>(this, nm => {
+                                                                            if (nm.Sender == DataContext) if (nm.Notification == "CloseWindowBoundToMe") Close();
+                                                                        }
+                );
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Wpf.Controls
+{
+    public enum SplitButtonMode
+    {
+        Split,
+
+        Dropdown,
+
+        Button
+    }
+}

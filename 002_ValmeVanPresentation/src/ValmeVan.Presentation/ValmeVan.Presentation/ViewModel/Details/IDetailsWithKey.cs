@@ -1,0 +1,7 @@
+namespace ValmeVan.Presentation.ViewModel.Details
+{
+    public interface IDetailsWithKey
+    {
+        System.Guid CurrentKey { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ValmeVan.Presentation.ViewModel.Details
+{
+    public interface IDocuments : IParentView
+    {
+        /// <summary>
+        /// Выбранный не сотрудниками документ
+        /// </summary>
+        short SelectedNewTipDoc { get; set; }
+    }
+} 

@@ -1,0 +1,18 @@
+using System.Windows;
+using GalaSoft.MvvmLight.Messaging;
+
+namespace ValmeVan.Presentation.Views
+{
+	public partial class DeleteHistoryDialogWindow
+	{
+		public DeleteHistoryDialogWindow()
+		{
+			InitializeComponent();
+			Messenger.Default.Register<NotificationMessage>(this, nm =>
+			{
+				if (nm.Sender == DataContext && nm.Notification == "CloseWindowBoundToMe")
+					Close();
+			});
+		}
+	}
+}
