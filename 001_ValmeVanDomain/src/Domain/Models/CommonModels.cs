@@ -4,7 +4,9 @@ namespace ValmeVan.Domain.Models
     {
         Donwloaded,
         Error,
-        CancelledByUser
+        CancelledByUser,
+        Success = Donwloaded,
+        Canceled = CancelledByUser
     }
 }
 
@@ -21,6 +23,35 @@ namespace ValmeVan.Domain.Models.Enums
         /// <summary>
         /// при обновлении приложения "Управление-Участковый" запускаем это
         /// </summary>
-        PoliceDepartment = 3
+        PoliceDepartment = 3,
+
+        // имена, под которыми клиент проверяет те же типы программ
+        AppChop2 = Chop,
+        Inspector = Chop,
+        RedBook = Chop,
+        Registers = Chop,
+        Fss = Chop,
+        Aldaza = Chop,
+        Export = Chop,
+        AppEuvd = Bellator,
+        Fl = Bellator,
+        Bars = Bellator,
+        BellatorProgram = Bellator,
+        MvdProgram = Bellator,
+        Undefined = Bellator,
+        Chod = Bellator,
+        DPP = Bellator,
+        Unknown = Bellator,
+        Server = Bellator,
+        CallCenter = Bellator,
+        Lic = Licenses,
+        License = Licenses,
+        Fasad = Licenses,
+        Arm = Licenses,
+        ReferantClient = Licenses,
+        Import = Licenses,
+        Uvd = PoliceDepartment,
+        OrganizationOfInternalAffairs = PoliceDepartment,
+        Other = PoliceDepartment
     }
 }

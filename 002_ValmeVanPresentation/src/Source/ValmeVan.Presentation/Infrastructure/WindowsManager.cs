@@ -14,6 +14,7 @@ using ValmeVan.Domain.Enums;
 using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Models;
 using ValmeVan.Domain.Models.Enums;
+using ValmeVan.Domain.Models.HistoryDataForInspector;
 using ValmeVan.Domain.Repository;
 using ValmeVan.Domain.Services;
 using ValmeVan.Domain.Services.Notifications;

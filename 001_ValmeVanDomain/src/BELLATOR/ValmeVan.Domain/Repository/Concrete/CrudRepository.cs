@@ -5,6 +5,7 @@ using System.Linq;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Repository.Abstract;
+using ValmeVan.Domain.Services;
 using EntityState = System.Data.Entity.EntityState;
 
 namespace ValmeVan.Domain.Repository.Concrete
@@ -220,7 +221,14 @@ namespace ValmeVan.Domain.Repository.Concrete
         /// <returns>Результат удаления</returns>
         public string DeleteEntityByKeyWitUidUl(Guid? uidUl, T entity, Predicate<string> canDeleteChildItems = null)
         {
-            return "Удаление запрещено";
+            var result = InjectionKernelHelper.Get<Facade.DeleteFacade>().CheckDeleteAvailability(entity, uidUl, canDeleteChildItems);
+            if (string.IsNullOrEmpty(result))
+            {
+                var dh = BeforeEntityDeleted(entity, uidUl);
+                DeleteForever(entity);
+                EntityDeleted(dh);
+            }
+            return result;
         }
 
 
@@ -232,7 +240,8 @@ namespace ValmeVan.Domain.Repository.Concrete
         /// <returns>Результат удаления</returns>
         public string DeleteEntityByKey(T entity, Predicate<string> canDeleteChildItems = null)
         {
-            return "Удаление запрещено";
+            Guid? uidUl = EntityKeyHelper.GetOrganizationLinkKey(entity);
+            return DeleteEntityByKeyWitUidUl(uidUl == Guid.Empty ? null : uidUl, entity, canDeleteChildItems);
         }
 
 

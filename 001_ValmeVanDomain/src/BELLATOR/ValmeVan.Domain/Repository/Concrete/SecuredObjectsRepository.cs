@@ -1,4 +1,5 @@
 using System;
+using System.Data.Entity;
 using System.Linq;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Models;

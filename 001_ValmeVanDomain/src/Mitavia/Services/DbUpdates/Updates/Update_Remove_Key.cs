@@ -1,7 +1,7 @@
 using MySql.Data.MySqlClient;
 using ValmeVan.Domain.Helpers;
 using System;
-using static ValmeVan.Domain.Services.DbUpdatesService;
+using static ValmeVan.Domain.Services.DbUpdates.DbUpdatesService;
 
 namespace ValmeVan.Domain.Services.DbUpdates.Updates
 {

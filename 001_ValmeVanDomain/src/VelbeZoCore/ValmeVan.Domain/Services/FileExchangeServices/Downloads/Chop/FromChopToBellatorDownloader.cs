@@ -66,7 +66,7 @@ namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads.Chop
                 ha.ApplyHistoryChanges(tmpDbName, tablesForSql, anuAfterOrg, "valmevan", false, anuAfterFrom);
 
                 //заполняем варианты для вопросов инспектора
-                var hd = new HistoryDataForInspector();
+                var hd = new Models.HistoryDataForInspector.HistoryDataForInspector();
                 hd.UidUl = orgForDownload.UidUl;
                 hd.OrgName = orgForDownload.namekrat;
                 hd.TmpDbName = tmpDbName;
@@ -111,7 +111,7 @@ namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads.Chop
             _unitOfWork.Commit();
         }
 
-        public void ApplyInspectorChanges(List<HistoryDataForInspector.UpdateQuestionData> questionsForInspector)
+        public void ApplyInspectorChanges(List<Models.HistoryDataForInspector.UpdateQuestionData> questionsForInspector)
         {
             var sb = new System.Text.StringBuilder();
 

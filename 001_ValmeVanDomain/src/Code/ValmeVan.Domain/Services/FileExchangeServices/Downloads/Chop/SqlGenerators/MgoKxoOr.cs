@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MySql.Data.MySqlClient;
+using MySqlHelper = MySql.Data.MySqlClient.MySqlHelper;
 using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Models.HistoryData;
 using ValmeVan.Domain.Models.HistoryDataForInspector;

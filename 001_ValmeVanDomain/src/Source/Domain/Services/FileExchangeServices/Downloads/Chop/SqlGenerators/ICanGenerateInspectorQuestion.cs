@@ -15,6 +15,6 @@ namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads.Chop.SqlGenera
         string GetSelectDataForQuestion(string mainSql, string targetDbName, string fromDbName);
 
         //чтение запроса, по которому формируем вопросы для специалиста по го и фз
-        HistoryDataForInspector.UpdateQuestionData GetInspectorQuestion(MySqlDataReader reader, string targetDbName);
+        Models.HistoryDataForInspector.UpdateQuestionData GetInspectorQuestion(MySqlDataReader reader, string targetDbName);
     }
 }

@@ -9,6 +9,8 @@ namespace ValmeVan.Domain.Repository.Concrete
 {
     public class DocumentsRepository : CrudRepository<mgo_doc>, IDocumentsRepository
     {
+        private new BellatorContext Context { get { return (BellatorContext)base.Context; } }
+
         public mgo_uvd GetUvdByDoc(mgo_doc doc)
         {
             mgo_uvd uvd = null;
@@ -81,6 +83,39 @@ namespace ValmeVan.Domain.Repository.Concrete
         public IQueryable<mgo_doc> GetAllDocsForUvd(Guid uidUvd)
         {
             return GetQueryAllDocsForUvd(uidUvd, DbSet, Context);
+        }
+
+        /// <summary>
+        /// Документы отдела: самого отдела, его организаций и их сотрудников, КХО и охраняемых объектов
+        /// </summary>
+        public IQueryable<mgo_doc> GetQueryAllDocsForUvd(Guid uidUvd, IQueryable<mgo_doc> query, System.Data.Entity.DbContext dc)
+        {
+            var uls = dc.Set<mgo_ul>().Where(ul => ul.UidUvd == uidUvd);
+            var forUvd = query.Where(d => d.ParentUid == uidUvd); //документы для отдела
+            var forUl = (from doc in query
+                         join ul in uls
+                           on doc.ParentUid equals ul.UidUl
+                         select doc);
+            var forKli = (from doc in query
+                          join kli in dc.Set<mgo_kli>()
+                            on doc.ParentUid equals kli.UidKli
+                          join ul in uls
+                            on kli.UidUl equals ul.UidUl
+                          select doc);
+            var forKxo = (from doc in query
+                          join kxo in dc.Set<mgo_kxo>()
+                            on doc.ParentUid equals kxo.UidKxo
+                          join ul in uls
+                            on kxo.UidUl equals ul.UidUl
+                          select doc);
+            var forOhrObj = (from doc in query
+                             join oo in dc.Set<mgo_ohrobj>()
+                               on doc.ParentUid equals oo.UidOhrobj
+                             join ul in uls
+                               on oo.UidUl equals ul.UidUl
+                             select doc);
+
+            return forUvd.Union(forUl).Union(forKli).Union(forKxo).Union(forOhrObj).AsNoTracking();
         }
 
         public System.Data.Entity.Infrastructure.DbQuery<mgo_doc> DocsWithChilds

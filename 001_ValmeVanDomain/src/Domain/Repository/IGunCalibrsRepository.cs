@@ -1,0 +1,8 @@
+using ValmeVan.Domain.Entities;
+
+namespace ValmeVan.Domain.Repository
+{
+    public interface IGunCalibrsRepository : ICrudRepository<mgo_gun_calibr>
+    {
+    }
+}

@@ -1,0 +1,37 @@
+using System;
+
+using MySql.Data.MySqlClient;
+using System.Reflection;
+
+namespace ValmeVan.Domain.Services.DbUpdates
+{
+    internal class AddToKliMedDateSrok3 : IDbUpdate
+    {
+        public string Execute(string errors, MySqlConnection cn, string database, EventHandler<DbUpdatesService.UpdateInformation> updating, MySqlTransaction tranz)
+        {
+            try
+            {
+                //check if need
+                if (int.Parse(new MySqlCommand(@"
+                        select count(*) from information_schema.columns where  table_schema=@database and 
+                        table_name = 'mgo_kli' 
+                        and column_name =  'MedDateSrok3'", cn, tranz) { Parameters = { new MySqlParameter("@database", database) } }.ExecuteScalar().ToString()) <= 0)
+                {
+                    if (updating != null)
+                    {
+                        updating(null, new DbUpdatesService.UpdateInformation(MethodInfo.GetCurrentMethod().DeclaringType.Name));
+                    }
+
+                    new MySqlCommand(@"ALTER TABLE `mgo_kli`
+                        ADD COLUMN `pr_med3` BIT(1) NULL DEFAULT b'0',
+                        ADD COLUMN `MedDateSrok3` DATETIME NULL DEFAULT NULL;", cn, tranz).ExecuteNonQuery();
+                }
+            }
+            catch (Exception ex)
+            {
+                errors = errors + "Ошибка обновления: " + ex + Environment.NewLine;
+            }
+            return errors;
+        }
+    }
+}
