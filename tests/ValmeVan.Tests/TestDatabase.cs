@@ -1,5 +1,6 @@
 using System.Configuration;
 using MySql.Data.MySqlClient;
+using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Services.DbUpdates;
 using ValmeVan.Domain.Services.WindowsService;
 using Xunit;
@@ -15,6 +16,14 @@ namespace ValmeVan.Tests
     {
         private static bool _prepared;
 
+        static TestDatabase()
+        {
+            // порт своей MariaDB (scripts/db.sh с VALMEVAN_DB_PORT), иначе порт из App.config
+            uint port;
+            if (uint.TryParse(System.Environment.GetEnvironmentVariable("VALMEVAN_DB_PORT"), out port))
+                DatabaseHelper.DbPort = port;
+        }
+
         public static string ConnectionString(string database = "valmevan")
         {
             var builder = new MySqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["BellatorContext"].ConnectionString)
@@ -22,6 +31,7 @@ namespace ValmeVan.Tests
                 Password = "DB_PASSWORD_PLACEHOLDER",
                 Database = database
             };
+            if (DatabaseHelper.DbPort != 0) builder.Port = DatabaseHelper.DbPort;
             return builder.ToString();
         }
 
