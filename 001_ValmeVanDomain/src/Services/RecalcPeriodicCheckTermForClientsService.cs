@@ -1,5 +1,6 @@
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Models.Enums;
+using DocStatus = ValmeVan.Domain.Models.Enums.DocStatus;
 using ValmeVan.Domain.Repository;
 using System;
 using System.Collections.Generic;

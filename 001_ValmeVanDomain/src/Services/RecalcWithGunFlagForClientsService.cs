@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Models.Static;
+using TipOrg = ValmeVan.Domain.Models.Static.TipOrg;
+using PrStatus = ValmeVan.Domain.Models.Static.PrStatus;
 using ValmeVan.Domain.Repository;
 using ValmeVan.Domain.Models.Enums;
 

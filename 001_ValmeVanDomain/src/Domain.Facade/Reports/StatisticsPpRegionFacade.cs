@@ -4,13 +4,10 @@ using System.Drawing;
 using Ninject;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Repository;
-using Syncfusion.Pdf.Grid;
 using System.Collections.Generic;
 using System.Data.Entity;
-using ValmeVan.Domain.Entities.Reports;
 using System.Linq.Expressions;
 using System.Linq;
-using ValmeVan.Domain.Static;
 using MySql.Data.MySqlClient;
 
 namespace ValmeVan.Domain.Facade.Reports

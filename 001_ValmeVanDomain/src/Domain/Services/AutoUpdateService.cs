@@ -34,6 +34,7 @@ namespace ValmeVan.Domain.Services
                     break;
 
             }
+            UpdateUr = UpdateUr.Replace("https://updates.example:47474", System.Configuration.ConfigurationManager.AppSettings["UpdatesAddress"] ?? "https://updates.example:47474");
             _timer.Elapsed += (a, b) => AutoUpdater.Start(UpdateUr);
 
         }

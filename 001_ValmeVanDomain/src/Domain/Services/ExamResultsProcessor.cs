@@ -39,7 +39,7 @@ namespace ValmeVan.Domain.Services
         {
             string tmpDir = PathHelper.GetAppUploadsDir();
             string fPath = Path.Combine(tmpDir, "Результаты из Облака_" + DateTime.Now.ToString("dd.MM.yyyy HH.mm") + "_" + bookingId + ".exres");
-            BinaryExchangeServices.Uploads.Serialization.SerializeDataToJsonFileWithEncryption<List<ExamResultForChopDTO>>(results, fPath);
+            BinaryExchangeServices.Uploads.Serialization.SerializeDataToJsonFileWithEncryption(results, fPath);
         }
 
         public void LoadResultsFromFile(string fPath)
@@ -114,7 +114,7 @@ namespace ValmeVan.Domain.Services
                     _docRepos.AddOrUpdateEntity(newEntity);
                     var tmplist = new List<mgo_kli>();
                     tmplist.Add(gr);
-                    _emplFacade.RecalcPeriodicCheckTerm(tmplist);
+                    _emplFacade.RecalcPeriodicCheckTerm(tmplist, s => { });
                 }
             }
         }

@@ -10,13 +10,8 @@ using Ninject;
 
 namespace ValmeVan.Domain.Facade.Reports
 {
-    public class PassportChopFacade
+    public partial class PassportChopFacade
     {
-
-        IAddressesRepository _addrRepos;
-        IDocumentsRepository _docRepos;
-        ISecuredObjectsRepository _objRepos;
-        IEmployeesRepository _kliRepos;
 
         public int KolTipStarts(mgo_ul ul, string inStr)
         {

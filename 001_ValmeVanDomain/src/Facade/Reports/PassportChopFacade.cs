@@ -2,24 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Syncfusion.XlsIO;
-using Syncfusion.DocIO.DLS;
-using Syncfusion.DocIO;
 
-using Ionic.Zip;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Repository;
 using ValmeVan.Domain.Helpers;
 
 namespace ValmeVan.Domain.Facade.Reports
 {
-    public class PassportChopFacade
+    public partial class PassportChopFacade
     {
-        IAddressesRepository _addrRepos;
-        IDocumentsRepository _docRepos;
-        IMainDictionary _dicRepos;
-        IEmployeesRepository _kliRepos;
-        IOrganizationsRepository _orgRepos;
-        IUvdRepository _uvdRepos;
 
         public void PrintUlDuobleOgrnExcel(mgo_shablons shablon, Action<string> logAction)
         {

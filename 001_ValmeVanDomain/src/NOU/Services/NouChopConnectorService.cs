@@ -9,11 +9,12 @@ namespace ValmeVan.Domain.Services.NouServices
 {
     public class NouChopConnectorService
     {
-        private string _sshUser = "<ssh-user>";
-        private string _sshPass = "<ssh-password>";
+        private string _sshUser = NouSettings.SshUser ?? "<ssh-user>";
+        private string _sshPass = NouSettings.SshPassword ?? "<ssh-password>";
         //адрес внешнего ПЦ проведения экзаменов
-        private string _host = "203.0.113.10";
-        private string _remoteDirectory = @"/home/tp/nou";
+        private string _host = NouSettings.SshHost ?? "203.0.113.10";
+        private int _sshPort = NouSettings.SshPort;
+        private string _remoteDirectory = NouSettings.RemoteDirectory ?? @"/home/tp/nou";
 
 
 
@@ -27,7 +28,7 @@ namespace ValmeVan.Domain.Services.NouServices
             var nouList = new List<NouObj>();
             try
             {
-                using (var sftp = new SftpClient(_host, _sshUser, _sshPass))
+                using (var sftp = new SftpClient(_host, _sshPort, _sshUser, _sshPass))
                 {
                     sftp.Connect();
                     var files = sftp.ListDirectory(_remoteDirectory);
@@ -53,7 +54,7 @@ namespace ValmeVan.Domain.Services.NouServices
         //метод для прокидывания порта для доступа к удаленном SQL серверу
         public void StartTunnelToServer(uint localPort, uint remotePort, Action someTask)
         {
-            using (var client = new SshClient(_host, _sshUser, _sshPass))
+            using (var client = new SshClient(_host, _sshPort, _sshUser, _sshPass))
             {
                 client.KeepAliveInterval = new TimeSpan(0, 0, 30);
                 client.ConnectionInfo.Timeout = new TimeSpan(0, 0, 20);

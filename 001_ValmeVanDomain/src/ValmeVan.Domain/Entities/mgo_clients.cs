@@ -173,6 +173,12 @@ namespace ValmeVan.Domain.Entities
         private string _svid_serial;
         public string svid_serial { get { return _svid_serial; } set { _svid_serial = value; OnPropertyChanged(nameof(svid_serial)); } }
 
+        private bool? _totalResult;
+        /// <summary>
+        /// Итоговый результат проверки (сдал/не сдал)
+        /// </summary>
+        public bool? totalResult { get { return _totalResult; } set { _totalResult = value; OnPropertyChanged(nameof(totalResult)); } }
+
         public virtual ICollection<mgo_results> mgo_results { get; set; }
 
         private bool? _isChecked;

@@ -16,6 +16,8 @@ namespace ValmeVan.Domain.Entities
 
         public int kindgun_code { get; set; }
 
+        public int type_gun_code { get; set; }
+
         [StringLength(30)]
         public string model_gun_code { get; set; }
 
@@ -24,5 +26,7 @@ namespace ValmeVan.Domain.Entities
 
         [StringLength(30)]
         public string parent { get; set; }
+
+        public int? calibr_code1 { get; set; }
     }
 }

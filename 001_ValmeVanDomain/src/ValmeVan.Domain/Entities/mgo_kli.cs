@@ -166,8 +166,8 @@ namespace ValmeVan.Domain.Entities
         [Column(TypeName = "char")]
         public string SerialNumber { get { return _SerialNumber; } set { _SerialNumber = value; OnPropertyChanged(nameof(SerialNumber)); } }
 
-        private bool? _PrPersonalData;
-        public bool? PrPersonalData { get { return _PrPersonalData; } set { _PrPersonalData = value; OnPropertyChanged(nameof(PrPersonalData)); } }
+        private bool _PrPersonalData;
+        public bool PrPersonalData { get { return _PrPersonalData; } set { _PrPersonalData = value; OnPropertyChanged(nameof(PrPersonalData)); } }
 
         private string _prim;
         [StringLength(200)]

@@ -62,6 +62,9 @@ namespace ValmeVan.Domain.Entities
         [StringLength(20)]
         public string kpp { get { return _kpp; } set { _kpp = value; OnPropertyChanged(nameof(kpp)); } }
 
+        private short? _imns;
+        public short? imns { get { return _imns; } set { _imns = value; OnPropertyChanged(nameof(imns)); } }
+
         private string _inspector;
         [Column(TypeName = "char")]
         [StringLength(20)]

@@ -185,6 +185,14 @@ namespace ValmeVan.Domain.Entities
         }
 
         /// <summary>
+        /// Фамилия Имя Отчество в дательном падеже
+        /// </summary>
+        public string GetFIO_DP()
+        {
+            return String.Join(" ", new[] { f_dp, i_dp, o_dp }.Where(s => !String.IsNullOrWhiteSpace(s)).Select(s => s.Trim()));
+        }
+
+        /// <summary>
         /// Фамилия И.О. в дательном падеже
         /// </summary>
         public string GetFamIO_DP()

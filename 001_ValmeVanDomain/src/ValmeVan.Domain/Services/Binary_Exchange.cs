@@ -4,7 +4,6 @@ using ValmeVan.Domain.Repository;
 using ValmeVan.Domain.Entities;
 using System.IO;
 using System.Xml.Linq;
-using Data;
 using AutoMapper;
 using ValmeVan.Domain.Services.DbUpdates;
 using Ionic.Zip;

@@ -16,6 +16,29 @@ namespace ValmeVan.Domain.Services
             Bind<BellatorContext>().ToMethod(c => DatabaseHelper.GetDc());
             Bind<IUnitOfWork>().To<UnitOfWork>();
 
+            // сервисы пересчета признаков и копирования
+            Bind<IRecalcFlagForKxoService>().To<RecalcFlagForKxoService>();
+            Bind<IRecalcPeriodicCheckTermForClientsService>().To<RecalcPeriodicCheckTermForClientsService>();
+            Bind<IRecalcWithGunFlagForClientsService>().To<RecalcWithGunFlagForClientsService>();
+            Bind<IRecalcWithGunFlagForObjectsService>().To<RecalcWithGunFlagForObjectsService>();
+            Bind<IRecalcWithGunFlagForOrganizationsService>().To<RecalcWithGunFlagForOrganizationsService>();
+            Bind<ISecuredObjectsCopyService>().To<SecuredObjectsCopyService>();
+            Bind<IClientCopyService>().To<ClientCopyService>();
+
+            // печать документов по шаблонам
+            Bind<Printing.IDocPrintService>().To<Printing.DocPrintService>();
+            Bind<Printing.IEmployeesPrintService>().To<Printing.EmployeesPrintService>();
+            Bind<Printing.IOrganizationPrintService>().To<Printing.OrganizationPrintService>();
+            Bind<Printing.IOhrObjPrintService>().To<Printing.OhrObjPrintService>();
+            Bind<Printing.IBellatorPrintService>().To<Printing.BellatorPrintService>();
+            Bind<Printing.IKxoPrintService>().To<Printing.KxoPrintService>();
+            Bind<Printing.IUchPrintService>().To<Printing.UchPrintService>();
+            Bind<Printing.IAdresPrintService>().To<Printing.AdresPrintService>();
+            Bind<Printing.IScanDocTransformService>().To<Printing.ScanDocTransformService>();
+
+            // обмен файлами ЧОП - ЛРР
+            Bind<FileExchangeServices.Uploads.Chop.IUploadChopAnywhere>().To<FileExchangeServices.Uploads.Chop.UploadChopAnywhere>();
+
             // репозитории
             Bind<IAddHistoryRepository>().To<AddHistoryRepository>();
             Bind<IAddressesRepository>().To<AddressesRepository>();

@@ -32,7 +32,7 @@ namespace ValmeVan.Domain.Services
         /// </summary>
         public static int ExchangeProtocolVersion
         {
-            get { return 7 + DbUpdatesService.GetUpdatesCount(); }
+            get { return BinaryExchange.ChopExchangeVersion; }
         }
 
         public static string ProgramTypeName

@@ -112,11 +112,12 @@ namespace ValmeVan.Domain.Services
                 }
 
                 _licenseServiceHost = new ServiceHost(typeof(WcfLicenseService));
-                _licenseServiceHost.Open();
                 _fileServiceHost = new ServiceHost(typeof(FileService));
-                _fileServiceHost.Open();
+                // под Mono порт слушает одна ServiceHost с одним экземпляром привязки: ExchangeService отвечает и на адресах WcfLicenseService и FileService
                 _exchangeServiceHost = new ServiceHost(typeof(ExchangeService));
+                foreach (var endpoint in _exchangeServiceHost.Description.Endpoints) endpoint.Binding = _exchangeServiceHost.Description.Endpoints[0].Binding;
                 _exchangeServiceHost.Open();
+                System.Transactions.Transaction.Current = null; // под Mono Open оставляет на потоке свою транзакцию, и соединения с БД входили бы в неё
                 Logger.WriteLog("!Сетевые службы запущены!", "Info");
 
                 //запускаем службу резервного копирования

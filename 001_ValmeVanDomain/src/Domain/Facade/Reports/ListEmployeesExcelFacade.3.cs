@@ -4,13 +4,9 @@ using Syncfusion.XlsIO;
 using ValmeVan.Domain.Entities;
 using System.Collections.Generic;
 using ValmeVan.Domain.Helpers;
-using ValmeVan.Domain.Facade.Snil;
-using ValmeVan.Domain.Enums;
 using System.Data;
 using System.Diagnostics;
 using ValmeVan.Domain.Extensions;
-using ValmeVan.Domain.Entities.References;
-using ValmeVan.Domain.Entities.Documents.Zags;
 
 namespace ValmeVan.Domain.Facade.Reports
 {

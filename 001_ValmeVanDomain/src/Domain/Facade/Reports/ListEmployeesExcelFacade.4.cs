@@ -9,16 +9,8 @@ using ValmeVan.Domain.Repository;
 
 namespace ValmeVan.Domain.Facade.Reports
 {
-    public class ListEmployeesExcelFacade
+    public partial class ListEmployeesExcelFacade
     {
-
-        IWorkbook workbook;
-        IWorksheet workSheet;
-
-        private IOrganizationsRepository _orgRepos;
-        private IAddressesRepository _addrRepos;
-        private IMainDictionary _dicRepos;
-        private IEmployeesRepository _kliRepos;
 
         public void PrintPensioners(List<mgo_uvd> uvds, Action<string> logAction, mgo_shablons shablon)
         {
@@ -79,7 +71,7 @@ namespace ValmeVan.Domain.Facade.Reports
                     workSheet.Range["D" + j].Text = addr.addr_full;
                 }
                 workSheet.Range["E" + j].Text = u.namekrat;
-                var st = sl.FirstOrDefault(dd => dd.rkey == k.dolg);
+                var st = sl.FirstOrDefault(dd => dd.valsl == k.dolg);
                 if (st != null)
                 {
                     workSheet.Range["F" + j].Text = st.rdesc;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
-using ValmeVan.Domain.Interfaces.NouServices;
 
 namespace ValmeVan.Domain.Services.NouServices
 {

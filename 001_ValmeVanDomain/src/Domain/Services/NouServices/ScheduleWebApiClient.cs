@@ -24,7 +24,7 @@ namespace ValmeVan.Domain.Services.NouServices
         private HttpClient GetHttpClient()
         {
 
-            var httpClient = new HttpClient { BaseAddress = new Uri(ApiUrl) };
+            var httpClient = new HttpClient { BaseAddress = new Uri(NouSettings.ScheduleApiUrl ?? ApiUrl) };
             httpClient.DefaultRequestHeaders.Accept.Clear();
             httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             // используем токен 

@@ -35,6 +35,14 @@ namespace ValmeVan.Domain.Services.Printing
             return buffer;
         }
 
+        /// <summary>
+        /// Сохранить документ в байтовый массив в формате Docx
+        /// </summary>
+        public static byte[] SaveToBytes(this WordDocument document)
+        {
+            return document.SaveToBytes(FormatType.Docx);
+        }
+
         public static void FillTables(this WordDocument document, Dictionary<string, PrintDataTable> tables)
         {
             foreach (var table in tables)
@@ -96,7 +104,7 @@ namespace ValmeVan.Domain.Services.Printing
             }
         }
 
-        public static void ReplaceByDictionary(this WordDocument document, Dictionary<string, object> dictionary)
+        public static WordDocument ReplaceByDictionary(this WordDocument document, Dictionary<string, object> dictionary)
         {
             foreach (var data in dictionary)
             {
@@ -119,6 +127,7 @@ namespace ValmeVan.Domain.Services.Printing
                         break;
                 }
             }
+            return document;
         }
 
         public static void InsertImage(this WordDocument document, string regexSearchTerm, Bitmap image)

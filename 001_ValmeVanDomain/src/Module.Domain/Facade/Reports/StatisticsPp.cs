@@ -1,6 +1,5 @@
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Repository;
-using ValmeVan.Domain.Transliter;
 using Syncfusion.XlsIO;
 using System;
 using System.Collections.Generic;

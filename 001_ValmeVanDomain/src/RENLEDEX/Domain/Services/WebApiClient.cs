@@ -55,7 +55,7 @@ namespace ValmeVan.Domain.Services
         public HttpClient GetHttpClient()
         {
             var Client = new HttpClient();
-            Client.BaseAddress = new Uri(BaseAddress);
+            Client.BaseAddress = new Uri(PortalSettings.Address);
             Client.DefaultRequestHeaders.Accept.Clear();
             Client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             foreach (var item in new AuthService().GetAuthTokens(_progKind, _clientId))

@@ -9,6 +9,7 @@ using System.Data.Entity.Migrations;
 using ValmeVan.Domain.Services;
 using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.DataSets;
+using DocStatus = ValmeVan.Domain.DataSets.DocStatus;
 using System.Linq.Expressions;
 
 namespace ValmeVan.Domain.Facade
@@ -65,7 +66,7 @@ namespace ValmeVan.Domain.Facade
             return result;
         }
 
-        public void RecalcPeriodicCheckTerm<T>(List<T> items, Action<string> logAction)
+        public void RecalcPeriodicCheckTerm<T>(List<T> items, Action<string> logAction = null)
         {
             List<short?> listTipOrgForPp = new List<short?>();
             foreach (var value in _context.mgo_tiporg.Where(w => w.tiporg != 2).Select(s => s.tiporg).Distinct())
@@ -148,7 +149,7 @@ namespace ValmeVan.Domain.Facade
             InjectionKernelHelper.Get<ValmeVan.Domain.Services.IRecalcPeriodicCheckTermForClientsService>().RecalcPeriodicCheckTermForClients(ul, clients, logAction);
         }
 
-        public void RecalcWithGunFlag<T>(List<T> items, Action<string> logAction)
+        public void RecalcWithGunFlag<T>(List<T> items, Action<string> logAction = null)
         {
             mgo_ul org = null;
             if (typeof(T) == typeof(mgo_kli))
@@ -292,13 +293,13 @@ namespace ValmeVan.Domain.Facade
             foreach (var kli in clients)
             {
                 _docRepos.Context = _dkRepos.Context;
-                var dk = (from d in _docRepos.Entities join dk in _dkRepos.Entities on d.uidoc equals dk.uidoc
+                var dkDoc = (from d in _docRepos.Entities join dk in _dkRepos.Entities on d.uidoc equals dk.uidoc
                           where (d.tipdoc == 1 || d.tipdoc == 7) // Приглашение на периодическую проверку
                               && dk.UidKli == kli.UidKli
                               && (dk.datepp == kli.datepp || (dk.datepp == null && kli.datepp == null))
                           select dk
                          ).FirstOrDefault();
-                kli.pr_prigl = dk != null ? true : false;
+                kli.pr_prigl = dkDoc != null ? true : false;
                 _kliRepos.AddOrUpdateEntity(kli);
             }
         }
@@ -312,14 +313,14 @@ namespace ValmeVan.Domain.Facade
             foreach (var kli in clients)
             {
                 _docRepos.Context = _dkRepos.Context;
-                var dk = (from d in _docRepos.Entities
+                var dkDoc = (from d in _docRepos.Entities
                           join dk in _dkRepos.Entities on d.uidoc equals dk.uidoc
                           where (d.tipdoc == 5 || d.tipdoc == 6) // Предписание
                               && dk.UidKli == kli.UidKli
                               && (dk.datepp == kli.datepp || (dk.datepp == null && kli.datepp == null))
                           select dk
                          ).FirstOrDefault();
-                kli.pr_predpisanie = dk != null ? true : false;
+                kli.pr_predpisanie = dkDoc != null ? true : false;
                 _kliRepos.AddOrUpdateEntity(kli);
             }
         }
@@ -357,7 +358,7 @@ namespace ValmeVan.Domain.Facade
                         ProgType = (short)ProgramContext.ProgramType,
                         inspector = ProgramContext.CurrentUser.login,
                         ParentUid = kli.UidKli,
-                        ParentType = (short)ParentTypes.Person,
+                        ParentType = (byte)ParentTypes.Person,
                         tipdoc = (short)DocType.Lko,
                         datedoc = date.Date,
                         seria = seria,
@@ -374,7 +375,7 @@ namespace ValmeVan.Domain.Facade
                         ProgType = (short)ProgramContext.ProgramType,
                         inspector = ProgramContext.CurrentUser.login,
                         ParentUid = kli.UidKli,
-                        ParentType = (short)ParentTypes.Person,
+                        ParentType = (byte)ParentTypes.Person,
                         tipdoc = (short)DocType.LkoOutput,
                         datedoc = date.Date,
                         datedo = InjectionKernelHelper.Get<DocumentsFacade>().CalcTermByDate(date.Date, (short)DocType.LkoOutput, 0, _docSrocRepos),

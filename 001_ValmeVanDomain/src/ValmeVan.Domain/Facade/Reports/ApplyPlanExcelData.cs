@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ionic.Zip;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Helpers;
 using Syncfusion.XlsIO;

@@ -1,13 +1,9 @@
 #pragma warning disable CS1591
 #pragma warning disable CS1573
 using System;
-using AutoMapper;
-using ValmeVan.Common;
-using ValmeVan.Common.Extensions;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Repository;
-using ValmeVan.Invariants;
 using System.Diagnostics;
 using System.Linq;
 using Syncfusion.XlsIO;

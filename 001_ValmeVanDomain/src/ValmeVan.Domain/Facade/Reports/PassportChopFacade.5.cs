@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using ValmeVan.Domain.Export;
 using ValmeVan.Domain.Entities;
 using Syncfusion.XlsIO;
 using ValmeVan.Domain.Helpers;

@@ -1,20 +1,13 @@
 using ValmeVan.Domain.Entities;
-using ValmeVan.Domain.Entities.Pasporta;
-using ValmeVan.Domain.Facade.Pasporta;
 using ValmeVan.Domain.Repository;
-using ValmeVan.Domain.Specification;
-using ValmeVan.Domain.Specification.Kli;
-using ValmeVan.Domain.Specification.Uvd;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace ValmeVan.Domain.Facade.Reports
 {
-    public class StatisticsPpFacade
+    public partial class StatisticsPpFacade
     {
-        private IOrganizationsRepository _orgRepos;
-        private readonly IEmployeesRepository _kliRepos;
 
         public int KolSrokPeriodChopVidPp(List<Guid?> uidsUvd, DateTime dt1, DateTime dt2, int vidpp)
         {

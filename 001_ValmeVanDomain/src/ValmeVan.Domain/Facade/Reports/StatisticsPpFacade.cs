@@ -1,7 +1,5 @@
 using System;
 using Syncfusion.XlsIO;
-using ValmeVan.Domain.Repositories;
-using ValmeVan.Domain.Repositories.EntityFramework;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;

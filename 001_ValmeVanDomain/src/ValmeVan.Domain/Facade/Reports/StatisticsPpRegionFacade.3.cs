@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ValmeVan.Domain.CommonTypes.QueryElements;
 using ValmeVan.Domain.Entities;
-using ValmeVan.Domain.Facade.Base;
 using ValmeVan.Domain.Repository;
 using System.Data.SqlClient;
 using System.Data;

@@ -1,10 +1,5 @@
 using ValmeVan.Domain.Entities;
-using ValmeVan.Domain.Facade.v2;
-using ValmeVan.Domain.Facade.v2.Regions;
-using ValmeVan.Domain.Helper.msword;
 using ValmeVan.Domain.Helpers;
-using Syncfusion.DocIO;
-using Syncfusion.DocIO.DLS;
 using Syncfusion.XlsIO;
 using System;
 using System.Collections.Generic;

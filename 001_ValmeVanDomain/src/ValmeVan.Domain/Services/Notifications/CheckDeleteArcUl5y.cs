@@ -244,7 +244,7 @@ namespace ValmeVan.Domain.Services.Notifications
             if (count > 0)
             {
                 string sbj = string.Format("!!! Удалены ЮЛ в статусе Архив с датой снятия с учета до {0}: {1}", dateDo.ToShortDateString(), count);
-                _notificationWriter.Write(GetType().ToString(), sbj, "", UidKniFrom: UvdOwnerUid);
+                _notificationWriter.Write(GetType().ToString(), sbj, "", uidUvd: UvdOwnerUid);
             }
         }
     }

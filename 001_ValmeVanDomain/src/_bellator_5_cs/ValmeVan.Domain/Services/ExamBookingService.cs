@@ -9,7 +9,7 @@ namespace ValmeVan.Domain.Services
     /// <summary>
     /// Сервис для подготовки данных бронирования
     /// </summary>
-    public class ExamBookingService
+    public partial class ExamBookingService
     {
         private BellatorContext _context;
 

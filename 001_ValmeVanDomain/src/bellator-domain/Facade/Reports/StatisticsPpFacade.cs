@@ -1,10 +1,7 @@
-using ValmeVan.Domain.Models.Processors.Excel;
 using System;
 using System.Linq;
 using System.Linq.Expressions;
-using ValmeVan.Domain.Models.Processors.Excel.KpiDinamika;
 using ValmeVan.Domain.Repository;
-using ValmeVan.Infrastructure.Utils;
 using ValmeVan.Domain.Entities;
 
 namespace ValmeVan.Domain.Facade.Reports

@@ -5,7 +5,6 @@ using System.Linq;
 using ValmeVan.Domain.Abstract;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Repository;
-using ValmeVan.Generic.FuncsProcs;
 
 namespace ValmeVan.Domain.Facade.Reports
 {

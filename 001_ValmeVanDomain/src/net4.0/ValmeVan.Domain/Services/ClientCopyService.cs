@@ -4,6 +4,8 @@ using System.Linq;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Properties;
+using DocStatus = ValmeVan.Domain.Properties.DocStatus;
+using PrStatus = ValmeVan.Domain.Properties.PrStatus;
 using ValmeVan.Domain.Repository;
 
 namespace ValmeVan.Domain.Services
@@ -107,7 +109,7 @@ namespace ValmeVan.Domain.Services
             {
                 uidoc = Guid.NewGuid(),
                 ParentUid = newKeyKli,
-                ParentType = (int)ParentTypes.Клиент.ToValue(),
+                ParentType = (byte)ParentTypes.Клиент.ToValue(),
                 DateAdd = DateTime.Now,
                 ProgType = (short)ProgramContext.ProgramType,
                 inspector = inspector,
@@ -201,7 +203,7 @@ namespace ValmeVan.Domain.Services
                     //документ о приёме
                     mgo_doc newDoc = new mgo_doc();
                     newDoc.ParentUid = newKeyKli;
-                    newDoc.ParentType = (int)ParentTypes.Клиент.ToValue();
+                    newDoc.ParentType = (byte)ParentTypes.Клиент.ToValue();
                     newDoc.DateAdd = DateTime.Now;
                     newDoc.ProgType = (short)ProgramContext.ProgramType;
                     newDoc.inspector = inspector;

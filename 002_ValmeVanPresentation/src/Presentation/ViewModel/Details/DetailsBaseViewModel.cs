@@ -71,7 +71,7 @@ namespace ValmeVan.Presentation.ViewModel.Details
         /// <summary>
         ///     Collection of upper left tree view items
         /// </summary>
-        public ObservableCollection<TreeViewItemModel> TopLevelItems { get; private set; }
+        public ObservableCollection<TreeViewModel> TopLevelItems { get; private set; }
         public WindowsManager WndManager
         {
             get
@@ -720,7 +720,7 @@ namespace ValmeVan.Presentation.ViewModel.Details
             _repository = repository;
             this.ChildContent = null;
             this.EntityItemsVS = new CollectionViewSource();
-            this.TopLevelItems = new ObservableCollection<TreeViewItemModel>();
+            this.TopLevelItems = new ObservableCollection<TreeViewModel>();
             ClearFilters();
             if (IsInDesignMode)
             {

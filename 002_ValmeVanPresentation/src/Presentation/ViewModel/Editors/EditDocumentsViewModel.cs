@@ -5,7 +5,6 @@ using ValmeVan.Presentation.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Component = ValmeVan.Domain.Entities.mgo_component;
 using Doc = ValmeVan.Domain.Entities.mgo_doc;
 using DocRekv = ValmeVan.Domain.Entities.mgo_docrekv;
 
@@ -20,9 +19,6 @@ namespace ValmeVan.Presentation.ViewModel.Editors
     using ValmeVan.Domain.Services;
     using ValmeVan.Domain.Services.NouServices;
 
-    using DkDocument = Domain.Entities.mgo_dkdoc;
-    using DgDocument = Domain.Entities.mgo_dgdoc;
-    using OrName = Domain.Entities.mgo_licor; //Организация выдачи
     using System.Data;
 
     /// <summary>

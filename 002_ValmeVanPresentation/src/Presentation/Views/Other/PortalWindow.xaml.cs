@@ -8,7 +8,7 @@ namespace ValmeVan.Presentation.Views
 	/// <summary>
 	/// Логика взаимодействия для PortalWindow.xaml
 	/// </summary>
-	public partial class PortalWindow
+	public partial class PortalWindow : Window
 	{
 		readonly string _siteUrl = "https://portal.example";
 

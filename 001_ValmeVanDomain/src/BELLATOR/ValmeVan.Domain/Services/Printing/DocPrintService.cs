@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using ValmeVan.Domain.Entities;
-using ValmeVan.Domain.Facades;
 using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Models;
 using ValmeVan.Domain.Models.General;
 using ValmeVan.Domain.Repository;
-using ValmeVan.Domain.Services.Interfaces;
 using ValmeVan.Domain.Services.Printing.DocDataSources;
 using ValmeVan.Domain.Services.Printing.DocGenerators;
 // ReSharper disable CheckNamespace

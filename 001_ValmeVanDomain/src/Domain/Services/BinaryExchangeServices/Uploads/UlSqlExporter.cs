@@ -17,6 +17,7 @@ namespace ValmeVan.Domain.Services.BinaryExchangeServices.Uploads
             var mysqlTmpFolder = saveFolder; // Win указывается как c:\\webs\\.... уникальный идентификатор операции/сессии
             if (!mysqlTmpFolder.Contains("\\\\")) { mysqlTmpFolder = mysqlTmpFolder.Replace("\\", "\\\\"); }
             if (!mysqlTmpFolder.EndsWith("\\\\")) { mysqlTmpFolder += "\\\\"; }
+            if (Path.DirectorySeparatorChar != '\\') { mysqlTmpFolder = saveFolder; } // не Windows: путь MySQL без экранирования \
             var table = "mgo_address";
             var outFile = table + "_" + sessionKey + ".dmp";
             var outputOhrobjFile = System.IO.Path.Combine(mysqlTmpFolder, outFile); // позиция в mysql папки

@@ -8,7 +8,6 @@ using Bellator.Api.Models.DTO;
 using Bellator.Api.Models.UlDTO;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Helpers;
-using ValmeVan.Domain.Services.FileExchangeServices.Commons;
 
 namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads
 {
@@ -26,7 +25,7 @@ namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads
                 fileName = "Из ЧОП_" +
                            PathHelper.ClearStringForFileName(ul.namekrat + "_" + ul.ogrn + "_" + DateTime.Now.ToString("dd.MM.yyyy_HH-mm-ss") + "_" +
                             uvd.prog_ver +
-                            "_" + uvd.name_ao + ".chopo", "_");
+                            "_" + uvd.name_ao + ".chopl", "_");
             }
 
             var ulDocs = _context.mgo_doc.Where(w => w.ParentUid == ul.UidUl).AsNoTracking();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using ValmeVan.Domain.Entities;
-using ValmeVan.Domain.Enums;
 using ValmeVan.Domain.Models;
 using ValmeVan.Domain.Models.General;
 

@@ -1,10 +1,7 @@
 using System;
 using System.Linq;
-using AutoMapper;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Models.General;
-using ValmeVan.Domain.Services.General;
-using ValmeVan.Domain.Services.Printing.GeneralDataForDocuments;
 
 namespace ValmeVan.Domain.Services.Printing.DocDataSources
 {

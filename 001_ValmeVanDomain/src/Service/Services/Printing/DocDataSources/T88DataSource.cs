@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Models.General;
-using ValmeVan.Domain.Services.General;
 
 namespace ValmeVan.Domain.Services.Printing.DocDataSources
 {

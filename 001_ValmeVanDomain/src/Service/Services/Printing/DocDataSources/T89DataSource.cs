@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Models.General;
-using ValmeVan.Domain.Services.General;
-using ValmeVan.Domain.Services.Printing.GeneralDataForDocuments;
 
 namespace ValmeVan.Domain.Services.Printing.DocDataSources
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using ValmeVan.Domain.Models.General;
 using System;
 using ValmeVan.Domain.Helpers;
-using ValmeVan.Domain.Interfaces.Printing;
 
 namespace ValmeVan.Domain.Services.Printing.DocDataSources
 {

@@ -5,17 +5,8 @@ using ValmeVan.Domain.Repository;
 
 namespace ValmeVan.Domain.Facade.Reports
 {
-	public class ListEmployeesExcelFacade
+	public partial class ListEmployeesExcelFacade
 	{
-		IOrganizationsRepository _orgRepos;
-		IDocumentsRepository _docRepos;
-		IEmployeesRepository _kliRepos;
-
-		int kolProtSdano = 0;
-		int kolProtNoSdano = 0;
-		int kolActSdano = 0;
-		int kolActNoSdano = 0;
-		mgo_uvd uvd;
         public void StatisticsAktPpHandUvd(mgo_uvd uvd, DateTime dt1, DateTime dt2)
         {
             DateTime datebegin = dt1;

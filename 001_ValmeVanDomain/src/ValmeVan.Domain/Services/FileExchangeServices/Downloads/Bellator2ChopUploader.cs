@@ -6,19 +6,9 @@ using AutoMapper.QueryableExtensions;
 using AutoUpdaterDotNET;
 using Ionic.Zip;
 using ValmeVan.Domain.Entities;
-using ValmeVan.Domain.Entities.Albo;
-using ValmeVan.Domain.Entities.Enums;
-using ValmeVan.Domain.Entities.ExternalModels.Bellator2ChopModels;
-using ValmeVan.Domain.Entities.ExternalModels.Bellator2ChopModels.Tables;
-using ValmeVan.Domain.Entities.FileExchange;
-using ValmeVan.Domain.Entities.Mapping.Bellator2Chop.ReadExtensions;
-using ValmeVan.Domain.Entities.Mapping.Bellator2Chop.TableReadExtensions;
-using ValmeVan.Domain.Entities.Mapping.Bellator2Chop.WriteExtensions;
 using ValmeVan.Domain.Extensions;
 using ValmeVan.Domain.Helpers;
-using ValmeVan.Domain.Model.Enums;
 using ValmeVan.Domain.Services.BinaryExchangeServices.Uploads;
-using ValmeVan.Domain.Services.FileExchangeServices.Abstractions.Downloads;
 
 #endregion //
 

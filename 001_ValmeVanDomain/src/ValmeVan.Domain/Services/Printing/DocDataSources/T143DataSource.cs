@@ -15,12 +15,12 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 			this._context = context;
 		}
 
-		public PrintDataWithTables GetTempladeData(Guid uidUl, List<mgo_kli?>? klients = null)
+		public PrintDataWithTables GetTempladeData(Guid uidUl, List<mgo_kli> klients = null)
 		{
 
 			PrintDataWithTables result = new PrintDataWithTables();
 
-			mgo_ul? ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(k => k.UidUl == uidUl);
+			mgo_ul ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(k => k.UidUl == uidUl);
 			if (ul == null)
 			{
 				return result;
@@ -29,8 +29,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
 			List<mgo_slov> workers_dolg_slov = _context.mgo_slov.Where(w => w.nomsl == 7016).ToList();
 
-			mgo_kli? ceo = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
-			mgo_doc? docotv = _context.mgo_doc.AsNoTracking()
+			mgo_kli ceo = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+			mgo_doc docotv = _context.mgo_doc.AsNoTracking()
 				.Where(w => w.ParentUid == ul.UidUl && w.tipdoc == (int)TypeDoc.DocOrgOtv && w.doc_status == (short)DocStatus.Signed)
 				.OrderByDescending(d => d.datedoc).FirstOrDefault();
 
@@ -42,9 +42,9 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 				currOtv = _context.mgo_dk.AsNoTracking().FirstOrDefault(w => w.uidoc == docotv.uidoc)?.UidKli;
 			}
 
-			mgo_uvd? uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+			mgo_uvd uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 			var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
-			mgo_workers? ukravto = workers.FirstOrDefault(s => s.tip == (short)TypeWorker.EmployeeAuthor && s.arc != true);
+			mgo_workers ukravto = workers.FirstOrDefault(s => s.tip == (short)TypeWorker.EmployeeAuthor && s.arc != true);
 
 			result.CommonData["date"] = DateTime.Today.ToLongDateString();
 			result.CommonData["ulname"] = ul.namekrat;
@@ -70,13 +70,13 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
 
 
-			foreach (mgo_kli? klient in klients)
+			foreach (mgo_kli klient in klients)
 			{
 				PrintDataRow row = new PrintDataRow();
 				row["T1c1"] = rowCnt++;
 				row["c2"] = klient.GetFIO();
 
-				mgo_address? addr = _context.mgo_address.AsNoTracking().Where(w => w.ParentUid == klient.UidKli && w.tip == (int)AddrType.ProxyBellator).OrderByDescending(d => d.dateot).FirstOrDefault();
+				mgo_address addr = _context.mgo_address.AsNoTracking().Where(w => w.ParentUid == klient.UidKli && w.tip == (int)AddrType.ProxyBellator).OrderByDescending(d => d.dateot).FirstOrDefault();
 
 				row["c3"] = $"{klient.birthday.GetValueOrDefault().ToShortDateString()}, {addr?.addr_full}";
 				row["c4"] = $"{workers_dolg_slov?.FirstOrDefault(w => w.valsl == (short?)klient.dolg)?.rdesc}, приказ №{klient.dateot_doc} от {klient.dateot.GetValueOrDefault().ToShortDateString()}";
@@ -88,7 +88,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
 				row["c5"] = "";
 
-				mgo_address? addr_mr = _context.mgo_address.AsNoTracking().Where(w => w.ParentUid == klient.UidKli && w.tip == (int)AddrType.Born).OrderByDescending(d => d.dateot).FirstOrDefault();
+				mgo_address addr_mr = _context.mgo_address.AsNoTracking().Where(w => w.ParentUid == klient.UidKli && w.tip == (int)AddrType.Born).OrderByDescending(d => d.dateot).FirstOrDefault();
 				if (addr_mr != null)
 				{
 					row["c5"] = addr_mr.addr_full;
@@ -96,7 +96,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
 				row["c6"] = "";
 
-				mgo_doc? doc_pass = _context.mgo_doc.AsNoTracking()
+				mgo_doc doc_pass = _context.mgo_doc.AsNoTracking()
 					.Where(w => w.ParentUid == klient.UidKli && w.tipdoc == 11 && w.doc_status == (short)DocStatus.Signed)
 					.OrderByDescending(d => d.datedoc).FirstOrDefault();
 				if (doc_pass != null)

@@ -19,7 +19,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
         {
             var print = new PrintDataWithTables();
 
-            var doc                   = _context.mgo_doc.AsNoTracking().FirstOrDefault(k => k.uidoc == uidoc);
+            var doc                   = _context.mgo_doc.AsNoTracking().FirstOrDefault(d => d.uidoc == uidoc);
             if (doc == null)
             {
                 return print;

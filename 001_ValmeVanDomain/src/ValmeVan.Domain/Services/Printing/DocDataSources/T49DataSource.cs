@@ -1,6 +1,5 @@
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Models.General;
-using ValmeVan.Domain.Services.General;
 using System;
 using System.Linq;
 using System.Windows;

@@ -2,7 +2,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 {
     using Entities;
 
-    public class T61DataSource : ITemplateDataSource
+    public partial class T61DataSource : ITemplateDataSource
     {
         private readonly BellatorContext _context;
 

@@ -5,8 +5,6 @@ using System.Data.Entity;
 using System.Linq;
 using System.ServiceModel;
 using ValmeVan.Domain.Models.General;
-using ValmeVan.Domain.Services.Facades;
-using ValmeVan.Domain.Models.Printing;
 using ValmeVan.Domain.Services.Printing;
 namespace ValmeVan.Domain.Services.Printing.DocDataSources
 {

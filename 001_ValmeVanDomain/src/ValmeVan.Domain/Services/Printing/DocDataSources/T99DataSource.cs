@@ -1,7 +1,5 @@
 using ValmeVan.Domain.Entities;
-using ValmeVan.Domain.Models.Data;
 using ValmeVan.Domain.Models.General;
-using ValmeVan.Domain.Services.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,17 +18,17 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 		{
 			PrintDataWithTables result = new PrintDataWithTables();
 
-			mgo_doc? doc = _context.mgo_doc.AsNoTracking().FirstOrDefault(k => k.uidoc == uidoc);
+			mgo_doc doc = _context.mgo_doc.AsNoTracking().FirstOrDefault(k => k.uidoc == uidoc);
 			if (doc == null)
 			{
 				return result;
 			}
 
-			mgo_ul? ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-			mgo_uvd? uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+			mgo_ul ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
+			mgo_uvd uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 			var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
-			mgo_workers? ukravto = workers.FirstOrDefault(s => s.tip == (short)TypeWorker.EmployeeAuthor && s.arc != true);
-			mgo_workers? mstarshina = workers.FirstOrDefault(s => s.tip == (short)TypeWorker.Prapor && s.arc != true);
+			mgo_workers ukravto = workers.FirstOrDefault(s => s.tip == (short)TypeWorker.EmployeeAuthor && s.arc != true);
+			mgo_workers mstarshina = workers.FirstOrDefault(s => s.tip == (short)TypeWorker.Prapor && s.arc != true);
 
 
 			string act1 = "Необходимо сначала перевести документ в статус Прекращено действие или Отказ";

@@ -8,7 +8,6 @@ using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Repository;
 using Syncfusion.XlsIO;
-using ValmeVan.Domain.Facade.Reports.Base;
 
 #endregion
 

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Linq;
 using Ninject;
 using ValmeVan.Domain.Entities;
-using ValmeVan.Domain.Enums;
 using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Repository;
 using Syncfusion.XlsIO;

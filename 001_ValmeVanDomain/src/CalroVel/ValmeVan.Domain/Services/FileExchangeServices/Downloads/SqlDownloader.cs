@@ -62,7 +62,7 @@ namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads
                 logAction.Invoke("Загрузка пакета " + currentPart + "." + i + " из " + currentPart +"." + cnt);
                 Trace.WriteLine("Загрузка пакета " + tableName + " " + i + " из " + currentPart +"." + cnt);
 
-                var convertToCsvSqlQuery = " SET innodb_support_xa = 0; SET unique_checks=0; SET FOREIGN_KEY_CHECKS = 0; SET sql_log_bin=0; LOAD DATA INFILE '" + packetPath.Replace("'", "''") + "' REPLACE  INTO TABLE `" + tableName.Replace("`", "``") + "` FIELDS TERMINATED BY '\\terminator' LINES TERMINATED BY '\\nerminator';";
+                var convertToCsvSqlQuery = " SET unique_checks=0; SET FOREIGN_KEY_CHECKS = 0; SET sql_log_bin=0; LOAD DATA INFILE '" + packetPath.Replace("'", "''") + "' REPLACE  INTO TABLE `" + tableName.Replace("`", "``") + "` FIELDS TERMINATED BY '\\terminator' LINES TERMINATED BY '\\nerminator';";
 
                 DatabaseHelper.ExecuteNonQueryCommand(convertToCsvSqlQuery, dbName: dbName);
 
@@ -105,7 +105,7 @@ namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads
                 logAction.Invoke("Загрузка пакета " + currentPart + "." + i + " из " + currentPart + "." + cnt);
                 Trace.WriteLine("Загрузка пакета " + tableName + " " + i + " из " + currentPart + "." + cnt);
 
-                var convertToCsvSqlQuery = " SET autocommit=0; SET innodb_support_xa = 0; SET unique_checks=0; SET FOREIGN_KEY_CHECKS = 0; SET sql_log_bin=0; LOAD DATA INFILE '" + packetPath.Replace("'", "''") + "' REPLACE  INTO TABLE `" + tableName.Replace("`", "``") + "` FIELDS TERMINATED BY '\\terminator' LINES TERMINATED BY '\\nerminator'; COMMIT; ";
+                var convertToCsvSqlQuery = " SET autocommit=0; SET unique_checks=0; SET FOREIGN_KEY_CHECKS = 0; SET sql_log_bin=0; LOAD DATA INFILE '" + packetPath.Replace("'", "''") + "' REPLACE  INTO TABLE `" + tableName.Replace("`", "``") + "` FIELDS TERMINATED BY '\\terminator' LINES TERMINATED BY '\\nerminator'; COMMIT; ";
                 try
                 {
                     DatabaseHelper.ExecuteNonQueryCommand(convertToCsvSqlQuery, dbName: dbName);

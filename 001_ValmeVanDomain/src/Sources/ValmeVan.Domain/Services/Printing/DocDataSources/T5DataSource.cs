@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Helpers;
-using ValmeVan.Domain.Helpers.Log;
 using ValmeVan.Domain.Models.General;
 
 namespace ValmeVan.Domain.Services.Printing.DocDataSources

@@ -7,8 +7,6 @@ using MySql.Data.MySqlClient;
 
 using ValmeVan.Domain;
 using ValmeVan.Domain.Entities;
-using ValmeVan.Domain.Entities.FileExchange;
-using ValmeVan.Domain.Entities.mgo_bellator;
 using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Models;
 using ValmeVan.Domain.Repository;

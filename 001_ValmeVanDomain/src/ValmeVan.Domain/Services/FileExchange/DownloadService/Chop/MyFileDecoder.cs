@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 
 
 
-using ValmeVan.Domain.Entities.FileExchange;
 using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Models;
 

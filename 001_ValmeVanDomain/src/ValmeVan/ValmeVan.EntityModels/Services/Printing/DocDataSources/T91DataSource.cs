@@ -120,7 +120,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
             foreach (var o in vots)
             {
-                var codeGun = _context.mgo_gun_code.AsNoTracking().FirstOrDefault(s => s.code_gun == o.code_gun);
+                var codeGun = _context.mgo_gun_code.AsNoTracking().FirstOrDefault(g => g.code_gun == o.code_gun);
                 var s = _context.mgo_slov.AsNoTracking().FirstOrDefault(d => d.nomsl == 7030 && d.valsl == codeGun.kindgun_code);
                 if (j == 0)
                 {

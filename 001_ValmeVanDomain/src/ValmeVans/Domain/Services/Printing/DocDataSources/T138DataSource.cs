@@ -1,8 +1,6 @@
 using System.Linq;
-using AutoMapper;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Models.General;
-using ValmeVan.Domain.Services.Time;
 using System;
 
 namespace ValmeVan.Domain.Services.Printing.DocDataSources

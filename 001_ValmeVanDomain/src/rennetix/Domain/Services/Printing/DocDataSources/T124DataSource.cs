@@ -4,8 +4,6 @@ using System.Data;
 using System.Linq;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Models.General;
-using ValmeVan.Domain.Models.Request;
-using ValmeVan.Domain.Models.Response;
 using ValmeVan.Domain.Services.Printing;
 
 namespace ValmeVan.Domain.Services.Printing.DocDataSources

@@ -28,48 +28,6 @@ namespace ValmeVan.Presentation.ViewModel.Editors
     /// </summary>
     public partial class EditDocumentsViewModel : EditorBaseViewModel<mgo_doc>
     {
-        #region Поля 
-
-        private BellatorContext _context;
-        private IGunCodesRepository _gunCodesRepository;
-        private IPoDocumentsRepository _poRepos;
-        private IDocRekvRepository _rekvRepos;
-        private IWeaponsRepository _orRepos;
-        private IDgDocumentsRepository _dgRepos;
-        private IDkDocumentsRepository _dkRepos;
-        private ITipOrgRepository _tiporgRepos;
-        private IEmployeesRepository _kliRepos;
-        private ISecuredObjectsRepository _soRepos;
-        private IOrganizationsRepository _orgsRepos;
-        private IWeaponRoomsRepository _wrRepos;
-        public IDocSrokRepository _docSrocRepos;
-        public ISlovSoRepository _slovsoRepos;
-        private readonly IDocumentsRepository _docRepos;
-        private readonly IUvdRepository _uvdRepos;
-        private readonly IWorkersRepository _workRepos;
-        private readonly ILicOrRepository _licOrRepos;
-        private readonly ExamBookingService _examBookingService;
-        #endregion
-
-        #region Свойства
-
-        public object DocParent { get; set; }
-
-        public List<mgo_slov> ListNou
-        {
-            get
-            {
-                return ViewModelLocator.VedomostsStatic.ListNou;
-            }
-        }
-
-        public bool CanChangeAktPp { get; set; }
-
-        public string OrName { get; set; }
-        public ObservableCollection<mgo_lic_or> ItemsGun { get; set; }
-
-        public ObservableCollection<mgo_dk> ItemsDk { get; set; }
-        #endregion
         #region Поля
         private int _curYear = DateTime.Now.Year;
         private int _curMonth = DateTime.Now.Month;

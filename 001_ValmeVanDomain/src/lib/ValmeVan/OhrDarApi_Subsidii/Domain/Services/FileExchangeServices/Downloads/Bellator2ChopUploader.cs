@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using Bellator.Api.Models;
 using Bellator.Api.Models.DTO;
+using UlDTO = Bellator.Api.Models.UlDTO;
 using ValmeVan.Domain.Entities;
 using System.Data.Entity;
 using AutoMapper;
 using System.Data.Entity.Validation;
 using System.IO;
 using ValmeVan.Domain.Helpers;
-using MoonLib.Crypto;
 using System.Security.Cryptography.X509Certificates;
 
 namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads
@@ -24,7 +24,7 @@ namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads
             string file = "";
             if (string.IsNullOrEmpty(file))
             {
-                file = "Из ЧОП_" + PathHelper.ClearStringForFileName(ul.namekrat + "_" + ul.ogrn + "_" + DateTime.Now.ToString("dd.MM.yyyy_HH-mm-ss") + "_" + uvd.prog_ver + "_" + uvd.name_ao + ".chopio", "_");
+                file = "Из ЧОП_" + PathHelper.ClearStringForFileName(ul.namekrat + "_" + ul.ogrn + "_" + DateTime.Now.ToString("dd.MM.yyyy_HH-mm-ss") + "_" + uvd.prog_ver + "_" + uvd.name_ao + ".chopli", "_");
             }
             UlDTO.AddHistoryData ulAH = new UlDTO.AddHistoryData
             {

@@ -1,0 +1,10 @@
+namespace ValmeVan.Domain.Services.Printing
+{
+    /// <summary>
+    /// Состояние записи (pr_status)
+    /// </summary>
+    public enum ArcStatus
+    {
+        Действующий = 1
+    }
+}

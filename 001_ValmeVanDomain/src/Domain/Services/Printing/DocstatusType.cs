@@ -1,0 +1,10 @@
+namespace ValmeVan.Domain.Services.Printing
+{
+    /// <summary>
+    /// Состояния документов (doc_status)
+    /// </summary>
+    public enum DocstatusType
+    {
+        Execute = 1
+    }
+}

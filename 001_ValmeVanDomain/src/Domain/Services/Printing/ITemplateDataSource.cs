@@ -1,0 +1,9 @@
+namespace ValmeVan.Domain.Services.Printing
+{
+    /// <summary>
+    /// Источник данных шаблона печатного документа
+    /// </summary>
+    public interface ITemplateDataSource
+    {
+    }
+}

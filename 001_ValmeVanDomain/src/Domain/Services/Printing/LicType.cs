@@ -1,0 +1,10 @@
+namespace ValmeVan.Domain.Services.Printing
+{
+    /// <summary>
+    /// Типы лицензий
+    /// </summary>
+    public enum LicType
+    {
+        База = 1
+    }
+}

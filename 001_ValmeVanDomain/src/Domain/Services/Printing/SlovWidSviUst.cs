@@ -1,0 +1,10 @@
+namespace ValmeVan.Domain.Services.Printing
+{
+    /// <summary>
+    /// Номера словарей (mgo_slov.nomsl)
+    /// </summary>
+    public enum SlovWidSviUst
+    {
+        BellatorDolg = 7016
+    }
+}

@@ -1,0 +1,10 @@
+namespace ValmeVan.Domain.Services.Printing
+{
+    /// <summary>
+    /// Должности сотрудников ЛРР (mgo_workers.tip)
+    /// </summary>
+    public enum WorkerTypes
+    {
+        Bellator = 7
+    }
+}

@@ -1,0 +1,88 @@
+namespace ValmeVan.Presentation
+{
+    using System.Collections.Generic;
+    using System.Windows;
+    using GalaSoft.MvvmLight.Threading;
+    using ValmeVan.Domain.Entities;
+    using ValmeVan.Domain.Helpers;
+    using ValmeVan.Domain.Services;
+    using ValmeVan.Presentation.Infrastructure;
+    using ValmeVan.Presentation.Views;
+
+    /// <summary>
+    /// Приложение: менеджер окон, текущие организация и подразделение, выбранные записи, окно входа при старте
+    /// </summary>
+    public partial class App : Application
+    {
+        public static App CurrentApp
+        {
+            get { return (App)Current; }
+        }
+
+        public WindowsManager WndManager { get; private set; }
+
+        /// <summary>
+        /// Текущая организация (общая с контекстом программы)
+        /// </summary>
+        public mgo_ul CurrentOrganization
+        {
+            get { return ProgramContext.CurrentOrganization; }
+            set { ProgramContext.CurrentOrganization = value; }
+        }
+
+        /// <summary>
+        /// Текущее подразделение ЛРР (общее с контекстом программы)
+        /// </summary>
+        public mgo_uvd CurrentUvd
+        {
+            get { return ProgramContext.CurrentUvd; }
+            set { ProgramContext.CurrentUvd = value; }
+        }
+
+        public bool IsAppInShuttingDownProcess { get; set; }
+
+        public List<mgo_ohrobj> SelectedSecuredObjects { get; set; }
+
+        public List<mgo_ohrobj_other> SelectedSecuredObjectsOther { get; set; }
+
+        public List<mgo_clients> SelectedClients { get; set; }
+
+        public mgo_kxo CurrentWeaponRoom { get; set; }
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+            DispatcherHelper.Initialize();
+            ValmeVan.Domain.Services.FileExchangeServices.ExchangeMappingConfig.Configure();
+
+            // службы (WcfLicenseService, ExchangeService, FileService) работают на сервере БД
+            DatabaseHelper.DbAddress = DatabaseHelper.GetDatabaseServerAddress();
+
+            WndManager = new WindowsManager();
+
+            var loginWindow = new LoginWindow();
+            MainWindow = loginWindow;
+            loginWindow.Show();
+        }
+
+        /// <summary>
+        /// Заголовок главного окна: программа, версия, пользователь и текущая организация (mgo_ul) или подразделение (mgo_uvd)
+        /// </summary>
+        public void RefreshMainWindowTitle(string entityName)
+        {
+            if (MainWindow == null)
+                return;
+
+            var title = "Беллатор " + ProgramContext.ProgramTypeName + " " + AssemblyHelper.GetProgramVersion();
+            if (ProgramContext.CurrentUser != null)
+                title += " - " + ProgramContext.CurrentUser.GetFamIO();
+
+            if (entityName == typeof(mgo_ul).Name && CurrentOrganization != null)
+                title += " - " + CurrentOrganization.NameKratOrFull;
+            else if (entityName == typeof(mgo_uvd).Name && CurrentUvd != null)
+                title += " - " + CurrentUvd.name_uvd;
+
+            MainWindow.Title = title;
+        }
+    }
+}

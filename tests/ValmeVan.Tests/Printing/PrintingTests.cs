@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using DocumentFormat.OpenXml.Packaging;
+using ValmeVan.Domain.Entities;
+using ValmeVan.Domain.Helpers;
+using ValmeVan.Domain.Repository;
+using ValmeVan.Domain.Services;
+using ValmeVan.Domain.Services.Printing;
+using Xunit;
+
+namespace ValmeVan.Tests.Printing
+{
+    /// <summary>
+    /// Печать по шаблонам Word (mgo_shablons): служба печати из ядра выбирает генератор по tipshablon, генератор
+    /// заполняет шаблон из Templates данными подготовленных строк локальной MariaDB, TemplatesHelper сохраняет файл;
+    /// в сохранённом документе ищутся значения сущности
+    /// </summary>
+    public class PrintingTests
+    {
+        private readonly Guid _uvd = Guid.NewGuid(), _ul = Guid.NewGuid(), _kli = Guid.NewGuid();
+
+        public PrintingTests()
+        {
+            TestDatabase.EnsureCreated();
+            ProgramContext.CurrentUser = new mgo_workers { f = "Инспекторов", i = "Пётр", o = "Петрович", dolg = "инспектор" };
+            TestDatabase.Execute(
+                $"INSERT INTO mgo_uvd (UidUvd, region, name_ao, name_uvd, name_bellator) VALUES ('{_uvd}', '77', 'ЦАО', 'ОМВД Центр', 'ОЛРР Центр');" +
+                $"INSERT INTO mgo_ul (UidUl, UidUvd, namekrat, namefull, tiporg, pr_status, IsSynced) VALUES ('{_ul}', '{_uvd}', 'ЧОО Щит', 'ООО ЧОО Щит', 107, 1, 0);" +
+                $"INSERT INTO mgo_kli (UidKli, UidUl, f, i, o, birthday, pr_status) VALUES ('{_kli}', '{_ul}', 'Охранников', 'Иван', 'Иванович', '1980-01-01', 1);" +
+                $"INSERT INTO mgo_address (UidAddr, ParentUid, tip, dateot, pr_status, addr_full) VALUES (UUID(), '{_ul}', 1, '2020-01-01', 1, 'Москва, ул. Тверская, 1')");
+        }
+
+        private static mgo_shablons Shablon(string tbname, short tipshablon)
+        {
+            return InjectionKernelHelper.Get<IShablonsRepository>().Entities.First(s => s.tbname == tbname && s.tipshablon == tipshablon);
+        }
+
+        // файлы, которые печать сохранила в папку пользователя (TemplatesHelper.ShowFile)
+        private static List<string> Print(Func<bool> print)
+        {
+            var dir = Path.GetDirectoryName(TemplatesHelper.GetTmpFileName("x.docx"));
+            var before = Directory.GetFiles(dir);
+            Assert.True(print());
+            return Directory.GetFiles(dir).Except(before).ToList();
+        }
+
+        private static string PrintedText(Func<bool> print)
+        {
+            var file = Print(print).Single();
+            using (var doc = WordprocessingDocument.Open(file, false))
+                return doc.MainDocumentPart.Document.Body.InnerText;
+        }
+
+        private mgo_doc Doc(Guid parent, short tipdoc, string nomdocstr)
+        {
+            var uid = Guid.NewGuid();
+            TestDatabase.Execute($"INSERT INTO mgo_doc (uidoc, ParentUid, tipdoc, nomdocstr, seria, datedoc, doc_status) VALUES ('{uid}', '{parent}', {tipdoc}, '{nomdocstr}', 'АБ', '2024-03-05', 1)");
+            return InjectionKernelHelper.Get<BellatorContext>().mgo_doc.Single(d => d.uidoc == uid);
+        }
+
+        [Fact]
+        public void DocPrintFillsPersonDocumentTemplate()
+        {
+            var doc = Doc(_kli, 1, "123456");
+
+            var text = PrintedText(() => InjectionKernelHelper.Get<IDocPrintService>().DocPrint(doc, Shablon("mgo_doc", 1)));
+
+            Assert.Contains("Охранников", text);
+            Assert.Contains("ЧОО Щит", text);
+            Assert.Contains("Москва, ул. Тверская, 1", text);
+            Assert.DoesNotContain("#", text);
+        }
+
+        [Fact]
+        public void DocsPrintFillsOneTableRowPerDocument()
+        {
+            var kli2 = Guid.NewGuid();
+            TestDatabase.Execute($"INSERT INTO mgo_kli (UidKli, UidUl, f, i, o, birthday, pr_status) VALUES ('{kli2}', '{_ul}', 'Сторожев', 'Олег', 'Олегович', '1990-02-02', 1)");
+            var docs = new List<mgo_doc> { Doc(_kli, 15, "111111"), Doc(kli2, 15, "222222") };
+
+            var text = PrintedText(() => InjectionKernelHelper.Get<IDocPrintService>().DocsPrint(docs, Shablon("mgo_doc", (short)TemplateTypes.ExcelAldazaReportDocSokr)));
+
+            Assert.Contains("Охранников Иван Иванович", text);
+            Assert.Contains("Сторожев Олег Олегович", text);
+            Assert.True(text.IndexOf("111111", StringComparison.Ordinal) < text.IndexOf("222222", StringComparison.Ordinal));
+            Assert.Contains("ОЛРР Центр", text);
+            Assert.DoesNotContain("#", text);
+        }
+
+        [Fact]
+        public void OhrObjPrintListsSecuredObjects()
+        {
+            TestDatabase.Execute($"INSERT INTO mgo_ohrobj (UidOhrobj, UidUl, nameobj, pr_status) VALUES (UUID(), '{_ul}', 'Склад N 7', 1)");
+            var context = InjectionKernelHelper.Get<BellatorContext>();
+            var org = context.mgo_ul.Single(u => u.UidUl == _ul);
+            var objs = context.mgo_ohrobj.Where(o => o.UidUl == _ul).ToList();
+
+            var text = PrintedText(() => InjectionKernelHelper.Get<IOhrObjPrintService>().DocPrint(org, Shablon("mgo_ohrobj", 1), objs));
+
+            Assert.Contains("ЧОО Щит", text);
+            Assert.Contains("Склад N 7", text);
+        }
+
+        [Fact]
+        public void KxoUchAndAdresPrintFillTheirTemplates()
+        {
+            Guid kxo = Guid.NewGuid(), uch = Guid.NewGuid(), addr = Guid.NewGuid();
+            TestDatabase.Execute(
+                $"INSERT INTO mgo_kxo (UidKxo, UidUl, kxo_name, pr_status) VALUES ('{kxo}', '{_ul}', 'КХО N 1', 1);" +
+                $"INSERT INTO mgo_uch (UidUch, UidUl, rname, pr_status) VALUES ('{uch}', '{_ul}', 'Учредителев Семён Семёнович', 1);" +
+                $"INSERT INTO mgo_address (UidAddr, ParentUid, tip, dateot, pr_status, addr_full) VALUES ('{addr}', '{_kli}', {(int)TipAddress.UVDUL}, '2021-01-01', 1, 'Москва, ул. Охранная, 5')");
+
+            var kxoText = PrintedText(() => InjectionKernelHelper.Get<IKxoPrintService>().DocPrint(
+                InjectionKernelHelper.Get<BellatorContext>().mgo_kxo.Single(k => k.UidKxo == kxo), Shablon("mgo_kxo", 1)));
+            Assert.Contains("ООО ЧОО Щит", kxoText);
+
+            var uchText = PrintedText(() => InjectionKernelHelper.Get<IUchPrintService>().DocPrint(
+                InjectionKernelHelper.Get<BellatorContext>().mgo_uch.Single(u => u.UidUch == uch), Shablon("mgo_uch", 1)));
+            Assert.Contains("Учредителев", uchText);
+            Assert.Contains("ОЛРР Центр", uchText);
+
+            var adresText = PrintedText(() => InjectionKernelHelper.Get<IAdresPrintService>().DocPrint(
+                InjectionKernelHelper.Get<BellatorContext>().mgo_address.Single(a => a.UidAddr == addr), Shablon("mgo_address", (short)TipShablon.AktOsmVUvedOU)));
+            Assert.Contains("Москва, ул. Охранная, 5", adresText);
+            Assert.Contains("ОЛРР Центр", adresText);
+        }
+
+        [Fact]
+        public void ShablonWithUnknownTipshablonPrintsNothing()
+        {
+            var doc = Doc(_kli, 1, "999999");
+            var shablon = new mgo_shablons { tbname = "mgo_doc", tipshablon = 9999, namefile = "T44.docx" };
+
+            Assert.Empty(Print(() => InjectionKernelHelper.Get<IDocPrintService>().DocPrint(doc, shablon)));
+        }
+
+        [Fact]
+        public void ScanOfImageIsCompressedAndPdfKeptAsIs()
+        {
+            var service = InjectionKernelHelper.Get<IScanDocTransformService>();
+            var png = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+            var pdf = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
+            using (var bmp = new Bitmap(400, 300))
+            {
+                using (var g = Graphics.FromImage(bmp)) g.Clear(Color.White);
+                bmp.Save(png, ImageFormat.Png);
+            }
+            File.WriteAllBytes(pdf, new byte[] { 0x25, 0x50, 0x44, 0x46, 0x2D });
+
+            var scan = service.PrepareGraphicDocument(png);
+            using (var image = Image.FromStream(new MemoryStream(scan)))
+                Assert.Equal(400, image.Width);
+            Assert.Equal(File.ReadAllBytes(pdf), service.PrepareGraphicDocument(pdf));
+            Assert.False(service.DocumentCanProcess("scan.txt"));
+        }
+    }
+}
