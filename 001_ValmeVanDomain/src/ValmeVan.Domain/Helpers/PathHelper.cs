@@ -40,16 +40,19 @@ namespace ValmeVan.Domain.Helpers
             return Path.Combine(GetApplicationPath(), "Templates");
         }
 
+        private static bool _templatesCopied;
+
         /// <summary>
-        /// Рабочие шаблоны; недостающие копируются из эталонных
+        /// Рабочие шаблоны; недостающие копируются из эталонных (один раз за запуск программы)
         /// </summary>
         public static string GetTemplatesPath()
         {
             string path = CreateDir(Path.Combine(GetDataPath(), "Templates"));
-            if (Directory.Exists(GetEtalonTemplatesPath()))
+            if (!_templatesCopied && Directory.Exists(GetEtalonTemplatesPath()))
             {
                 foreach (var file in Directory.GetFiles(GetEtalonTemplatesPath()).Where(f => !File.Exists(Path.Combine(path, Path.GetFileName(f)))))
                     File.Copy(file, Path.Combine(path, Path.GetFileName(file)));
+                _templatesCopied = true;
             }
             return path;
         }

@@ -1,6 +1,5 @@
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Models.Enums;
-using ValmeVan.Domain.Services.DbUpdates;
 
 namespace ValmeVan.Domain.Services
 {
@@ -28,7 +27,7 @@ namespace ValmeVan.Domain.Services
         public static bool DataFromChopVerified { get; set; }
 
         /// <summary>
-        /// Версия протокола обмена между ЧОП и ЛРР (как BinaryExchange.ChopExchangeVersion: растёт с каждым обновлением БД)
+        /// Версия протокола обмена между ЧОП и ЛРР (растёт с каждым обновлением БД)
         /// </summary>
         public static int ExchangeProtocolVersion
         {
