@@ -60,7 +60,7 @@ namespace ValmeVan.Presentation.Views
 
     private void Window_Loaded(object sender, RoutedEventArgs e)
     {
-
+      ((MainViewModel)DataContext).WindowLoaded.Execute(null);
     }
   }
 }
