@@ -40,5 +40,10 @@ namespace ValmeVan.Presentation.Views
     {
     }
 
+    private void TreeView_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+    {
+      ((System.Windows.Input.ICommand)((FrameworkElement)sender).Tag).Execute(e);
+    }
+
   }
 }

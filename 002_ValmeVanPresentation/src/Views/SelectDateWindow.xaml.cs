@@ -1,0 +1,13 @@
+namespace ValmeVan.Presentation.Views
+{
+  /// <summary>
+  /// Выбор даты
+  /// </summary>
+  public partial class SelectDateWindow
+  {
+    public SelectDateWindow()
+    {
+      InitializeComponent();
+    }
+  }
+}

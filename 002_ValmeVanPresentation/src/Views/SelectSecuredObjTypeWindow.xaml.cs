@@ -1,0 +1,13 @@
+namespace ValmeVan.Presentation.Views
+{
+  /// <summary>
+  /// Выбор типа охраняемого объекта
+  /// </summary>
+  public partial class SelectSecuredObjTypeWindow
+  {
+    public SelectSecuredObjTypeWindow()
+    {
+      InitializeComponent();
+    }
+  }
+}
