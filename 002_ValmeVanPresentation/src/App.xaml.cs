@@ -19,6 +19,11 @@ namespace ValmeVan.Presentation
             get { return (App)Current; }
         }
 
+        public static new App Current
+        {
+            get { return (App)Application.Current; }
+        }
+
         public WindowsManager WndManager { get; private set; }
 
         /// <summary>

@@ -300,6 +300,27 @@ namespace ValmeVan.Domain.Entities
         [NotMapped]
         public mgo_dk DkDocumentsPrikaz { get { return _DkDocumentsPrikaz; } set { _DkDocumentsPrikaz = value; OnPropertyChanged(nameof(DkDocumentsPrikaz)); } }
 
+        private mgo_kli _DocClient;
+        /// <summary>
+        /// Сотрудник - владелец документа (для списка документов)
+        /// </summary>
+        [NotMapped]
+        public mgo_kli DocClient { get { return _DocClient; } set { _DocClient = value; OnPropertyChanged(nameof(DocClient)); } }
+
+        private int _KliCountProt;
+        /// <summary>
+        /// Количество результатов в протоколе
+        /// </summary>
+        [NotMapped]
+        public int KliCountProt { get { return _KliCountProt; } set { _KliCountProt = value; OnPropertyChanged(nameof(KliCountProt)); } }
+
+        private int _KliCountProtNoProcessed;
+        /// <summary>
+        /// Количество результатов в протоколе, по которым документы не созданы
+        /// </summary>
+        [NotMapped]
+        public int KliCountProtNoProcessed { get { return _KliCountProtNoProcessed; } set { _KliCountProtNoProcessed = value; OnPropertyChanged(nameof(KliCountProtNoProcessed)); } }
+
         public virtual ICollection<mgo_results> mgo_results { get; set; }
 
         public virtual ICollection<mgo_docrekv> mgo_docrekv { get; set; }

@@ -143,8 +143,8 @@ namespace ValmeVan.Domain.Entities
         [Column(TypeName = "char")]
         public string komissname { get { return _komissname; } set { _komissname = value; OnPropertyChanged(nameof(komissname)); } }
 
-        private bool? _downloaded;
-        public bool? downloaded { get { return _downloaded; } set { _downloaded = value; OnPropertyChanged(nameof(downloaded)); } }
+        private bool _downloaded;
+        public bool downloaded { get { return _downloaded; } set { _downloaded = value; OnPropertyChanged(nameof(downloaded)); } }
 
         private bool? _pr_prigl;
         public bool? pr_prigl { get { return _pr_prigl; } set { _pr_prigl = value; OnPropertyChanged(nameof(pr_prigl)); } }

@@ -129,6 +129,27 @@ namespace ValmeVan.Domain.Entities
         [StringLength(50)]
         public string FioStatus { get { return _FioStatus; } set { _FioStatus = value; OnPropertyChanged(nameof(FioStatus)); } }
 
+        private mgo_gun_code _GunCode;
+        /// <summary>
+        /// Код оружия (для списка оружия)
+        /// </summary>
+        [NotMapped]
+        public mgo_gun_code GunCode { get { return _GunCode; } set { _GunCode = value; OnPropertyChanged(nameof(GunCode)); } }
+
+        private string _UlRuk;
+        /// <summary>
+        /// Руководитель организации (для списка оружия)
+        /// </summary>
+        [NotMapped]
+        public string UlRuk { get { return _UlRuk; } set { _UlRuk = value; OnPropertyChanged(nameof(UlRuk)); } }
+
+        private string _UlAdres;
+        /// <summary>
+        /// Адрес и телефон организации (для списка оружия)
+        /// </summary>
+        [NotMapped]
+        public string UlAdres { get { return _UlAdres; } set { _UlAdres = value; OnPropertyChanged(nameof(UlAdres)); } }
+
         public virtual mgo_kxo mgo_kxo { get; set; }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -115,6 +115,15 @@ namespace ValmeVan.Domain.Entities
         }
 
         /// <summary>
+        /// Полное наименование: территории от субъекта РФ до текущей записи
+        /// </summary>
+        [NotMapped]
+        public string FullName
+        {
+            get { return String.Join(", ", GetChain().Select(r => r.rdesc)); }
+        }
+
+        /// <summary>
         /// Цепочка территорий от субъекта РФ до текущей записи (по na_cd_pre)
         /// </summary>
         private List<mgo_region> GetChain()

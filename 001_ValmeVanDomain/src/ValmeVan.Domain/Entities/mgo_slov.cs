@@ -37,7 +37,7 @@ namespace ValmeVan.Domain.Entities
 
         public short? rcode { get; set; }
 
-        public bool? arc { get; set; }
+        public bool arc { get; set; }
 
         public bool? pr_chop { get; set; }
 

@@ -48,7 +48,7 @@ namespace ValmeVan.Domain.Helpers
         /// <summary>
         /// Тип сущности (без прокси EF)
         /// </summary>
-        public static Type GetEntityType(object entity)
+        public static Type GetEntityType(this object entity)
         {
             return ObjectContext.GetObjectType(entity.GetType());
         }
@@ -75,7 +75,7 @@ namespace ValmeVan.Domain.Helpers
         /// <summary>
         /// Ключ-Guid сущности, Guid.Empty если сущности нет
         /// </summary>
-        public static Guid GetGuidKey(object entity, DbContext dc)
+        public static Guid GetGuidKey(this object entity, DbContext dc)
         {
             if (entity == null)
             {

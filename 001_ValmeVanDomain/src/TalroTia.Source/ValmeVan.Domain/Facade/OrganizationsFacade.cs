@@ -83,7 +83,7 @@ namespace ValmeVan.Domain.Facade
     /// <typeparam name="T">Тип элемента.</typeparam>
     /// <param name="items">Перечень элементов.</param>
     /// <param name="logAction">Функция для записи состояния.</param>
-    public void RecalcWithGunFlag<T>(List<T> items, Action<string> logAction)
+    public void RecalcWithGunFlag<T>(List<T> items, Action<string> logAction = null)
     {
       if (typeof(T) == typeof(mgo_ul))
       {

@@ -131,10 +131,10 @@ namespace ValmeVan.Presentation.ViewModel
         #region Constructors
 
         // constructor
-        public DocSetDialogViewModel(IMainDictionary mainDict, IDocSetRepository docSet)
+        public DocSetDialogViewModel(IMainDictionary mainDict, IDocSetRepository docSetRepos)
         {
             _mainDict = mainDict;
-            _docSet = docSet;
+            _docSet = docSetRepos;
 
             #region command bindings
 

@@ -368,7 +368,7 @@ namespace ValmeVan.Presentation.ViewModel.Editors
                     if (args != null && (args.Key != Key.F1 && args.Key != Key.Return))
                     {
                         if (!string.IsNullOrWhiteSpace(AdresUchU.street))
-                            PoliceDepartments = _streetsRepository.GetPoliceDepartmentsByStreet(street: AdresUchU.street);
+                            PoliceDepartments = _streetsRepository.GetPoliceDepartmentsByStreet(null, AdresUchU.street);
                     }
                     else if (args == null)
                     {
@@ -388,7 +388,7 @@ namespace ValmeVan.Presentation.ViewModel.Editors
                     if (args != null && (args.Key != Key.F1 && args.Key != Key.Return))
                     {
                         if (!string.IsNullOrWhiteSpace(AdresUchF.street))
-                            PoliceDepartments = _streetsRepository.GetPoliceDepartmentsByStreet(street: AdresUchF.street);
+                            PoliceDepartments = _streetsRepository.GetPoliceDepartmentsByStreet(null, AdresUchF.street);
                     }
                     else if (args == null)
                     {
@@ -531,7 +531,7 @@ namespace ValmeVan.Presentation.ViewModel.Editors
 
             if ((AdresUchU.na_cd_reg != null && AdresUchU.na_cd_reg.Contains("Z001.Z045")) || (AdresUchF.na_cd_reg != null && AdresUchF.na_cd_reg.Contains("Z001.Z045")))
             {
-                PoliceDepartments = _streetsRepository.GetPoliceDepartmentsByStreet();
+                PoliceDepartments = _streetsRepository.GetPoliceDepartmentsByStreet(null);
             }
 
             AdresUchU.PropertyChanged += AdresUchU_PropertyChanged;

@@ -359,7 +359,7 @@ namespace ValmeVan.Presentation.Infrastructure
             wnd.Close();
             return vm.SelectedItem;
         }
-        public mgo_slov ShowSelectCreateDocDialog(string tbName, int? tipDoc, bool groupOperation = false)
+        public mgo_slov ShowSelectCreateDocDialog(string tbName, int? tipDoc = null, bool groupOperation = false)
         {
             SelectCreateDocDialogWindow wnd = new SelectCreateDocDialogWindow();
             CurrentActiveDialog = wnd;
