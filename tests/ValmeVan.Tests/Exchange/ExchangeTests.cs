@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
+using System.Threading;
+using System.Windows.Threading;
 using Bellator.Api.Models.DTO;
 using Bellator.Api.Models.UlDTO;
 using ValmeVan.Domain.Helpers;
@@ -19,10 +20,36 @@ using Xunit;
 namespace ValmeVan.Tests.Exchange
 {
     /// <summary>
-    /// The exchange jobs at the domain entry points the service operations call (GetChopData/DownloadChop, UploadChop,
-    /// UploadBellatorToGuvd/DownloadBellatorToGuvd, DownloadExamResults), between two installations' databases
+    /// The service beside the installations' databases, started in-process as its program starts it. Its daily tasks
+    /// are marked as run today, so that nothing of its own works in the database while the tests swap installations
     /// </summary>
-    public class ExchangeTests : IDisposable
+    public class ExchangeServiceFixture : IDisposable
+    {
+        private readonly AldazaLicenseServiceCore _core;
+
+        public ExchangeServiceFixture()
+        {
+            TestDatabase.Recreate();
+            InjectionKernelHelper.Get<SettingsService>().LastTaskRunDatetime = DateTime.Now;
+            ExchangeMappingConfig.Configure();
+            _core = InjectionKernelHelper.Get<AldazaLicenseServiceCore>();
+            _core.Start(Dispatcher.CurrentDispatcher);
+        }
+
+        public void Dispose()
+        {
+            _core.Stop();
+            ProgramContext.ProgramType = ProgramTypes.Bellator;
+        }
+    }
+
+    /// <summary>
+    /// The exchange jobs through the service the way FileLoadDialog runs them: the file sent with FileService, then the
+    /// ExchangeService operation (GetChopData/DownloadChop, DownloadBellatorToGuvd, DownloadExamResults), between two
+    /// installations' databases; the service works in the database of the installation that receives the file.
+    /// Files the service makes (UploadChop, UploadBellatorToGuvd/UploadPoliceDeptToBellator) are fetched with FileService
+    /// </summary>
+    public class ExchangeTests : IClassFixture<ExchangeServiceFixture>, IDisposable
     {
         private static readonly Guid UvdChop = Guid.NewGuid();
         private static readonly Guid UvdLrr = Guid.NewGuid();
@@ -38,7 +65,21 @@ namespace ValmeVan.Tests.Exchange
 
         private void Log(string msg)
         {
-            _log.Add(msg);
+            lock (_log) _log.Add(msg);
+        }
+
+        private string LogText()
+        {
+            lock (_log) return string.Join("\n", _log);
+        }
+
+        /// <summary>
+        /// The service's messages come back one-way through the callback, possibly after the operation's reply
+        /// </summary>
+        private void AssertLogged(string text)
+        {
+            for (int i = 0; i < 100 && !LogText().Contains(text); i++) Thread.Sleep(100);
+            Assert.Contains(text, LogText());
         }
 
         private static long Count(string sql)
@@ -47,14 +88,38 @@ namespace ValmeVan.Tests.Exchange
         }
 
         /// <summary>
-        /// What the service does for DownloadChop of a .4op: GetChopData, the client picks the organisation, DownloadChop
+        /// FileLoadDialog with a .4op: the file sent, then ExchangeService.DownloadChop of the client: GetChopData,
+        /// the organisation picked on the client, DownloadChop
         /// </summary>
-        private DownloadChopResult ImportChopFile(string path, ProgramTypes programType, Guid uidUvd)
+        private DownloadChopResult DownloadChop(string path, ProgramTypes programType, Guid uidUvd)
         {
-            string sent = Installations.Send(path);
-            ChopData data = InjectionKernelHelper.Get<ChopDownloader>().GetChopData(sent, Log);
-            Guid? uidUlTo = InjectionKernelHelper.Get<SelectOrgServiceForDownload>().GetOrgForDownload(data, programType, Log);
-            return InjectionKernelHelper.Get<ChopDownloader>().Download(sent, Log, programType, uidUvd, "admin", data, uidUlTo.Value);
+            string fileNameOnServer = ServiceClient.SendFileToServer(path);
+            return ServiceClient.Exchange(Log, exchange =>
+            {
+                ChopData chopData = exchange.GetChopData(fileNameOnServer);
+                Guid? uidUlTo = InjectionKernelHelper.Get<SelectOrgServiceForDownload>().GetOrgForDownload(chopData, programType, Log);
+                return exchange.DownloadChop(fileNameOnServer, ServiceClient.DbAddress, ServiceClient.DbPort, programType, uidUvd, "admin", chopData, uidUlTo.Value);
+            });
+        }
+
+        /// <summary>
+        /// FileLoadDialog with a .chopl/.chopli: the file sent, then ExchangeService.DownloadChopNew of the client
+        /// </summary>
+        private DownloadChopResult DownloadChopNew(string path)
+        {
+            string fileNameOnServer = ServiceClient.SendFileToServer(path);
+            return ServiceClient.Exchange(Log, exchange =>
+                exchange.DownloadChop(fileNameOnServer, ServiceClient.DbAddress, ServiceClient.DbPort, ProgramTypes.Chop, Guid.Empty, "admin", null, Guid.Empty));
+        }
+
+        /// <summary>
+        /// FileLoadDialog with a .uvd/.op: the file sent, then ExchangeService.DownloadBellatorToGuvd of the client
+        /// </summary>
+        private bool DownloadBellatorToGuvd(string path)
+        {
+            string fileNameOnServer = ServiceClient.SendFileToServer(path);
+            return ServiceClient.Exchange(Log, exchange =>
+                exchange.DownloadBellatorToGuvd(fileNameOnServer, ServiceClient.DbAddress, ServiceClient.DbPort, ProgramTypes.Bellator));
         }
 
         [Fact]
@@ -72,9 +137,9 @@ namespace ValmeVan.Tests.Exchange
 
             Installations.Swap("xchg_lrr");
             Installations.AddUvd(UvdLrr, "ЛРР");
-            var result = ImportChopFile(file, ProgramTypes.Bellator, UvdLrr);
+            var result = DownloadChop(file, ProgramTypes.Bellator, UvdLrr);
 
-            Assert.True(result.Downloaded, string.Join("\n", _log));
+            Assert.True(result.Downloaded, LogText());
             Assert.Equal(0L, Count("select count(*) from mgo_ul where UidUl = '" + ul + "'"));
             Assert.Equal("Щит", TestDatabase.Scalar("select namekrat from mgo_ul where ogrn = '1027700000001' and UidUvd = '" + UvdLrr + "'"));
             Assert.Equal("г. Москва, ул. Тверская, 1", TestDatabase.Scalar(
@@ -108,9 +173,9 @@ namespace ValmeVan.Tests.Exchange
             string file = InjectionKernelHelper.Get<IUploadChopAnywhere>().Upload(ul, Log, ProgramTypes.Chop);
 
             Installations.Swap("xchg_lrr");
-            var result = ImportChopFile(file, ProgramTypes.Bellator, UvdLrr);
+            var result = DownloadChop(file, ProgramTypes.Bellator, UvdLrr);
 
-            Assert.True(result.Downloaded, string.Join("\n", _log));
+            Assert.True(result.Downloaded, LogText());
             Assert.Equal("Петров", TestDatabase.Scalar("select f from mgo_kli where UidKli = '" + kli + "'"));
             Assert.Equal(1L, Count("select count(*) from mgo_kli where UidUl = '" + ul + "' and f = 'Новиков'"));
             Assert.Equal(1L, Count("select pr_status from mgo_kli where UidKli = '" + kli + "'"));
@@ -135,7 +200,7 @@ namespace ValmeVan.Tests.Exchange
             Installations.AddOrg(ul, UvdLrr, "Щит", "1027700000003", false);
             Installations.AddKli(kli, ul, "Сидоров");
             Installations.AddAddress(Guid.NewGuid(), ul, 2, "г. Москва, ул. Арбат, 2");
-            string full = InjectionKernelHelper.Get<Bellator2ChopUploader>().Upload(ul, Log);
+            string full = ServiceClient.Exchange(Log, exchange => exchange.UploadChop(ul, ServiceClient.DbAddress, ServiceClient.DbPort, ProgramTypes.Bellator, 0));
 
             // ЛРР после выгрузки: новый сотрудник и изменённое имя
             Installations.AddKli(newKli, ul, "Новиков");
@@ -144,17 +209,16 @@ namespace ValmeVan.Tests.Exchange
             TestDatabase.Execute(string.Format(
                 "INSERT INTO mgo_update_history (UId, EntityTypeName, EntityKeys, EntityKeyColumns, PropertyName, PropertyNewValue, UidUl, Date) " +
                 "VALUES (uuid(), 'mgo_kli', '{0}', 'UidKli', 'i', 'Пётр', '{1}', NOW() + INTERVAL 1 MINUTE)", kli, ul));
-            string changes = InjectionKernelHelper.Get<Bellator2ChopUploader>().UploadChanges(ul, Log);
+            string changes = ServiceClient.Exchange(Log, exchange => exchange.UploadChop(ul, ServiceClient.DbAddress, ServiceClient.DbPort, ProgramTypes.Bellator, 1));
             Assert.EndsWith(".chopl", full);
             Assert.EndsWith(".chopli", changes);
 
             Installations.Swap("xchg_chop");
-            var chop = InjectionKernelHelper.Get<ChopDownloader>();
-            Assert.True(chop.Download(Installations.Send(full), Log, ProgramTypes.Chop, Guid.Empty, "admin", null, Guid.Empty).Downloaded, string.Join("\n", _log));
+            Assert.True(DownloadChopNew(ServiceClient.DownloadFileFromServer(full)).Downloaded, LogText());
             Assert.Equal("г. Москва, ул. Арбат, 2", TestDatabase.Scalar("select addr_full from mgo_address where ParentUid = '" + ul + "'"));
             Assert.Equal(1L, Count("select IsSynced from mgo_ul where UidUl = '" + ul + "'"));
 
-            Assert.True(chop.Download(Installations.Send(changes), Log, ProgramTypes.Chop, Guid.Empty, "admin", null, Guid.Empty).Downloaded, string.Join("\n", _log));
+            Assert.True(DownloadChopNew(ServiceClient.DownloadFileFromServer(changes)).Downloaded, LogText());
             Assert.Equal(1L, Count("select count(*) from mgo_kli where UidKli = '" + newKli + "'"));
             Assert.Equal("Пётр", TestDatabase.Scalar("select i from mgo_kli where UidKli = '" + kli + "'"));
         }
@@ -162,22 +226,28 @@ namespace ValmeVan.Tests.Exchange
         [Fact]
         public void LrrDataIsSentToGuvdAndLoadedThere()
         {
-            Installations.CreateFresh("xchg_guvd");
+            Installations.CreateFresh("xchg_guvd", "xchg_lrr");
             var ul = Guid.NewGuid();
             Installations.AddUvd(UvdLrr, "ЛРР");
             Installations.AddOrg(ul, UvdLrr, "Щит", "1027700000004", false);
             Installations.AddKli(Guid.NewGuid(), ul, "Сидоров");
-            var exchange = InjectionKernelHelper.Get<BinaryExchange>();
-            string uvdFile = exchange.UploadBellatorToGuvd(new List<Guid> { UvdLrr }, Log, new DateTime(2030, 1, 1), false).Single();
-            string opFile = exchange.UploadBellatorToGuvd(new List<Guid> { UvdLrr }, Log, null, true).Single();
+            // ЛРР выгружает для ЦЛРР (.uvd), подразделение полиции - для ЛРР (.op)
+            string uvdFile = ServiceClient.Exchange(Log, exchange => exchange.UploadBellatorToGuvd(new List<Guid> { UvdLrr }, ServiceClient.DbAddress, ServiceClient.DbPort, new DateTime(2030, 1, 1)).Single());
+            string opFile = ServiceClient.Exchange(Log, exchange => exchange.UploadPoliceDeptToBellator(new List<Guid> { UvdLrr }, ServiceClient.DbAddress, ServiceClient.DbPort, null).Single());
             Assert.EndsWith(".uvd", uvdFile);
             Assert.EndsWith(".op", opFile);
 
             Installations.Swap("xchg_guvd");
-            Assert.True(exchange.DownloadBellatorToGuvd(Installations.Send(uvdFile), Log, ProgramTypes.Bellator), string.Join("\n", _log));
+            Assert.True(DownloadBellatorToGuvd(ServiceClient.DownloadFileFromServer(uvdFile)), LogText());
             Assert.Equal("Щит", TestDatabase.Scalar("select namekrat from mgo_ul where UidUl = '" + ul + "'"));
             Assert.Equal(1L, Count("select count(*) from mgo_kli where UidUl = '" + ul + "' and f = 'Сидоров'"));
             Assert.Equal(new DateTime(2030, 1, 1), Convert.ToDateTime(TestDatabase.Scalar("select term_of_use from mgo_uvd where UidUvd = '" + UvdLrr + "'")));
+
+            Installations.Swap("xchg_guvd");
+            Installations.Swap("xchg_lrr");
+            Assert.True(DownloadBellatorToGuvd(ServiceClient.DownloadFileFromServer(opFile)), LogText());
+            Assert.Equal(1L, Count("select count(*) from mgo_kli where UidUl = '" + ul + "' and f = 'Сидоров'"));
+            Assert.Null(TestDatabase.Scalar("select term_of_use from mgo_uvd where UidUvd = '" + UvdLrr + "'") as DateTime?);
         }
 
         [Fact]
@@ -200,7 +270,8 @@ namespace ValmeVan.Tests.Exchange
             processor.SaveResultsInFile(results, booking);
             string file = Directory.GetFiles(PathHelper.GetAppUploadsDir(), "*" + booking + ".exres").Single();
 
-            processor.LoadResultsFromFile(Installations.Send(file));
+            string fileNameOnServer = ServiceClient.SendFileToServer(file);
+            Assert.True(ServiceClient.Exchange(Log, exchange => exchange.DownloadExamResults(fileNameOnServer)));
 
             Assert.Equal(1L, Count("select count(*) from mgo_doc where ParentUid = '" + kli + "' and tipdoc = 24 and nomdocstr = '15' and result = 1 and kodkat = 51"));
         }
@@ -209,7 +280,6 @@ namespace ValmeVan.Tests.Exchange
         public void FileFromNewerProtocolOrDamagedFileIsRefused()
         {
             TestDatabase.EnsureCreated();
-            var chop = InjectionKernelHelper.Get<ChopDownloader>();
 
             string part = Path.Combine(Installations.FilesDir, Guid.NewGuid().ToString(), "UlData");
             Directory.CreateDirectory(Path.GetDirectoryName(part));
@@ -217,14 +287,14 @@ namespace ValmeVan.Tests.Exchange
                 new UlData { ExchangeProtocolVersion = ProgramContext.ExchangeProtocolVersion + 1, Ul = new dto_ul() }, part);
             string newer = Path.Combine(Path.GetDirectoryName(part), "newer.chopl");
             new MyFileEncoder().Encode(newer, new List<string> { part }, Path.GetDirectoryName(part), null);
-            Assert.False(chop.Download(Installations.Send(newer), Log, ProgramTypes.Chop, Guid.Empty, "admin", null, Guid.Empty).Downloaded);
-            Assert.Contains("=== !!! ОШИБКА. НЕОБХОДИМО ОБНОВИТЬ ВЕРСИЮ ПРОГРАММЫ ДЛЯ ЗАГРУЗКИ ДАННОГО ФАЙЛА !!! ===", _log);
+            Assert.False(DownloadChopNew(newer).Downloaded);
+            AssertLogged("=== !!! ОШИБКА. НЕОБХОДИМО ОБНОВИТЬ ВЕРСИЮ ПРОГРАММЫ ДЛЯ ЗАГРУЗКИ ДАННОГО ФАЙЛА !!! ===");
 
             string damaged = Path.Combine(Path.GetDirectoryName(part), "damaged.chopl");
             var bytes = File.ReadAllBytes(newer);
             File.WriteAllBytes(damaged, bytes.Take(bytes.Length - 7).ToArray());
-            Assert.False(chop.Download(Installations.Send(damaged), Log, ProgramTypes.Chop, Guid.Empty, "admin", null, Guid.Empty).Downloaded);
-            Assert.Contains("=== !!! ОШИБКА РАСШИФРОВКИ ФАЙЛА. ФАЙЛ ПОВРЕЖДЁН !!! ===", _log);
+            Assert.False(DownloadChopNew(damaged).Downloaded);
+            AssertLogged("=== !!! ОШИБКА РАСШИФРОВКИ ФАЙЛА. ФАЙЛ ПОВРЕЖДЁН !!! ===");
         }
     }
 }

@@ -86,18 +86,6 @@ namespace ValmeVan.Tests.Exchange
             }
         }
 
-        /// <summary>
-        /// The file as the client sends it to the service: a copy in a folder of its own
-        /// </summary>
-        public static string Send(string path)
-        {
-            string dir = Path.Combine(FilesDir, Guid.NewGuid().ToString());
-            Directory.CreateDirectory(dir);
-            string copy = Path.Combine(dir, Path.GetFileName(path));
-            File.Copy(path, copy);
-            return copy;
-        }
-
         public static void AddUvd(Guid uidUvd, string name)
         {
             TestDatabase.Execute(string.Format("INSERT INTO mgo_uvd (UidUvd, name_uvd, name_ao, prog_ver, region) VALUES ('{0}', '{1}', 'ГУ', '7.40', '77')", uidUvd, name));
