@@ -129,7 +129,11 @@ namespace ValmeVan.Domain.Helpers
 
         public static string GetUserLoginFilePath(string ip, uint port)
         {
-            return Path.Combine(GetUserSettingsDir(), "login_" + ClearStringForFileName(ip, "_") + "_" + port + ".txt");
+            // ConfigHelper читает файл последнего логина и перед первой записью: файл заводится пустым
+            string path = Path.Combine(GetUserSettingsDir(), "login_" + ClearStringForFileName(ip, "_") + "_" + port + ".txt");
+            if (!File.Exists(path))
+                File.WriteAllText(path, string.Empty);
+            return path;
         }
 
         public static string GetListLoginFilePath()
