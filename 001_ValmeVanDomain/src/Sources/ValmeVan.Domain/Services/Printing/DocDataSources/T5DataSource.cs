@@ -56,7 +56,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             int lastidrow = 1;
             if (klients == null)
             {
-                klients = _context.mgo_kli.AsNoTracking().Where(w => w.UidUl == org.UidUl && (w.pr_status == 1 || w.pr_status == 2) && w.pr_oruzh == true).OrderBy(o => o.Fio).ToList();
+                klients = _context.mgo_kli.AsNoTracking().Where(w => w.UidUl == org.UidUl && (w.pr_status == 1 || w.pr_status == 2) && w.pr_oruzh == true).ToList().OrderBy(o => o.Fio).ToList();
             }
             foreach (var klient in klients)
             {
