@@ -32,9 +32,12 @@ namespace ValmeVan.Presentation.Infrastructure
             return "";
         }
 
+        /// <summary>
+        /// Код доступа по ключу; для недействительного ключа пустой (без номера ЧОП и кода)
+        /// </summary>
         public static AccessCode GetAccessCode(string licKey, Guid uidUl, string namekrat, string ogrn)
         {
-            return null;
+            return new AccessCode();
         }
 
         public static LicKeyData GetTmpLicKeyData(string licKey, Guid uidUl, string namekrat, string ogrn)
