@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using System.Windows.Input;
 
 namespace ValmeVan.Presentation.UserControls
 {
@@ -11,19 +10,6 @@ namespace ValmeVan.Presentation.UserControls
         public DetailsBaseView()
         {
             InitializeComponent();
-        }
-
-        /// <summary>
-        /// Выделенные строки таблицы передаются вью модели (SelectionChangedCommand)
-        /// </summary>
-        private void EntitiesGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            if (e.OriginalSource != EntitiesGrid || DataContext == null)
-                return;
-            var property = DataContext.GetType().GetProperty("SelectionChangedCommand");
-            var command = property != null ? property.GetValue(DataContext) as ICommand : null;
-            if (command != null)
-                command.Execute(EntitiesGrid.SelectedItems);
         }
     }
 }
