@@ -64,7 +64,8 @@ namespace ValmeVan.Tests.Client
             string dir = Path.Combine(Path.GetTempPath(), "client-tests-" + Guid.NewGuid());
             Directory.CreateDirectory(dir);
             string path = Path.Combine(dir, "обмен.4op");
-            File.WriteAllText(path, "файл обмена клиента", Encoding.UTF8);
+            // больше мегабайта: привязка клиента должна пропускать такой файл и обратно
+            File.WriteAllText(path, string.Concat(Enumerable.Repeat("файл обмена клиента ", 50000)), Encoding.UTF8);
             string onServer;
 
             Assert.True(FileService.SendFileToServer(path, _log.Add, out onServer));

@@ -113,6 +113,8 @@ namespace ValmeVan.Tests.Nou
 
                 var package = new NouBookingService(InjectionKernelHelper.Get<BellatorContext>()).PrepareChopBookingPackage(chop.ItemsDk(InjectionKernelHelper.Get<BellatorContext>()), scheduleId, chop.Ul);
                 Assert.Equal("", service.TryToBooking(chop.Ul, package));
+                // после записи заявление (tipdoc 70) получает этот статус, а редактор документа сохраняет его только со статусом 34
+                Assert.Equal(34, (short)DogovorStatus.SendNou);
 
                 var bookings = service.GetDateBookings(chop.Ul, day);
                 Assert.Equal(chop.Guards.OrderBy(g => g), bookings.Select(b => b.ChopGuardId).OrderBy(g => g));
@@ -216,12 +218,14 @@ namespace ValmeVan.Tests.Nou
             var chop = new Chop(2);
             var bookingId = Guid.NewGuid();
             var testDate = DateTime.Today.AddDays(-2);
+            TestDatabase.Execute($"UPDATE mgo_kli SET SerialNumber = NULL WHERE UidKli = '{chop.Guards[1]}'");
             using (var portal = StartPortal())
             {
                 Post(portal, "test/results?bookingId=" + bookingId, new[]
                 {
                     new ExamResultForChopDTO { SerialNumber = chop.Num + "1", TotalResult = true, Rank = "r4", ProtocolSerial = "ПР", TestNumber = 101, TestDate = testDate, VidPp = 2, ComissName = "Комиссия 77" },
-                    new ExamResultForChopDTO { SerialNumber = chop.Num + "2", TotalResult = false, Rank = "r4", ProtocolSerial = "ПР", TestNumber = 102, TestDate = testDate, VidPp = 2, ComissName = "Комиссия 77" }
+                    // охранник без серийного номера в реестре: ищется по ФИО и дате рождения среди организаций с категорией r4 (51)
+                    new ExamResultForChopDTO { SerialNumber = "П" + chop.Num, LastName = "Охранник2", FirstName = "Иван", MiddleName = "Иванович", BirthDay = new DateTime(1980, 1, 2), TotalResult = false, Rank = "r4", ProtocolSerial = "ПР", TestNumber = 102, TestDate = testDate, VidPp = 2, ComissName = "Комиссия 77" }
                 });
 
                 InjectionKernelHelper.Get<ExamResultsProcessor>().ProcessBookingResults(bookingId, chop.Num.ToString(), ProgrKindEnum.Chop);

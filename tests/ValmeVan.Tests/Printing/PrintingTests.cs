@@ -130,6 +130,32 @@ namespace ValmeVan.Tests.Printing
         }
 
         [Fact]
+        public void OrganizationCardFillsEveryTag()
+        {
+            TestDatabase.Execute(
+                $"INSERT INTO mgo_uch (UidUch, UidUl, rname, pr_status) VALUES (UUID(), '{_ul}', 'Учредителев С. С.', 1);" +
+                $"INSERT INTO mgo_kxo (UidKxo, UidUl, kxo_name, pr_status) VALUES (UUID(), '{_ul}', 'КХО N 2', 1)");
+            var context = InjectionKernelHelper.Get<BellatorContext>();
+            ProgramContext.CurrentUvd = context.mgo_uvd.Single(u => u.UidUvd == _uvd);
+
+            var text = PrintedText(() => InjectionKernelHelper.Get<IOrganizationPrintService>().DocPrint(context.mgo_ul.Single(u => u.UidUl == _ul), Shablon("mgo_ul", 1)));
+
+            Assert.Contains("Учредителев С. С.", text);
+            Assert.Contains("КХО N 2", text);
+            Assert.DoesNotContain("#", text);
+        }
+
+        [Fact]
+        public void LicenceDocumentIsOfferedItsTemplates()
+        {
+            // запрос SelectPrintDocDialogViewModel.SetItems в ЛРР (конструктору диалога нужен WPF): шаблоны по tipdoc документа
+            var names = InjectionKernelHelper.Get<IShablonsRepository>().Entities
+                .Where(s => s.tbname == "mgo_doc" && s.tipdoc == 8 && s.arc != true && s.pr_bellator == true).Select(s => s.namefile).ToList();
+
+            Assert.Equal(new[] { "T112.docx", "T134.docx", "T135.docx", "T136.docx" }, names.OrderBy(n => n));
+        }
+
+        [Fact]
         public void ShablonWithUnknownTipshablonPrintsNothing()
         {
             var doc = Doc(_kli, 1, "999999");

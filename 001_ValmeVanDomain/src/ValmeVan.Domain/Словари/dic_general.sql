@@ -1,14 +1,14 @@
 -- Общие словари: категории организаций (mgo_tiporg), типы объектов охраны (mgo_tip_oh), сроки документов (mgo_docsrok), тарифы (mgo_set_tarif)
 DELETE FROM `mgo_tiporg`;
 INSERT INTO `mgo_tiporg` (`tiporg`, `kodkategorii`) VALUES
-(107, 4),
-(107, 5),
-(107, 6),
-(108, 4),
-(115, 4),
-(115, 5),
-(115, 6),
-(2, 4);
+(107, 51),
+(107, 52),
+(107, 53),
+(108, 51),
+(115, 51),
+(115, 52),
+(115, 53),
+(2, 51);
 
 DELETE FROM `mgo_tip_oh`;
 INSERT INTO `mgo_tip_oh` (`icode`, `icode_pre`, `namekrat`, `namefull`) VALUES
