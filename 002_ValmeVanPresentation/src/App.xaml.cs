@@ -2,6 +2,7 @@ namespace ValmeVan.Presentation
 {
     using System.Collections.Generic;
     using System.Windows;
+    using System.Windows.Threading;
     using GalaSoft.MvvmLight.Threading;
     using ValmeVan.Domain.Entities;
     using ValmeVan.Domain.Helpers;
@@ -64,6 +65,7 @@ namespace ValmeVan.Presentation
             DatabaseHelper.DbAddress = DatabaseHelper.GetDatabaseServerAddress();
 
             WndManager = new WindowsManager();
+            DispatcherUnhandledException += App_DispatcherUnhandledException;
 
             var loginWindow = new LoginWindow();
             MainWindow = loginWindow;
@@ -87,7 +89,17 @@ namespace ValmeVan.Presentation
             else if (entityName == typeof(mgo_uvd).Name && CurrentUvd != null)
                 title += " - " + CurrentUvd.name_uvd;
 
-            MainWindow.Title = title;
+            // SetCurrentValue не снимает привязку Title к MainViewModel.MainTitle (ход операций через SetMainTitle)
+            MainWindow.SetCurrentValue(Window.TitleProperty, title);
+        }
+
+        /// <summary>
+        /// Необработанная ошибка: в журнал и в окно ошибки; "Продолжить" оставляет программу работать
+        /// </summary>
+        private void App_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
+        {
+            Logger.WriteLog(e.Exception.ToString(), "Error");
+            e.Handled = WndManager.ShowErrorDialog(e.Exception.Message, PathHelper.GetLogsDir());
         }
     }
 }

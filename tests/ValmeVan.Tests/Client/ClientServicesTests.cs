@@ -10,7 +10,9 @@ using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Models.DTO;
 using ValmeVan.Domain.Models.Enums;
 using ValmeVan.Domain.Services;
+using ValmeVan.Presentation.Infrastructure;
 using ValmeVan.Presentation.Services;
+using ValmeVan.Presentation.ViewModel;
 using ValmeVan.Tests.Service;
 using Xunit;
 
@@ -105,6 +107,19 @@ namespace ValmeVan.Tests.Client
 
             Assert.Equal(1L, Convert.ToInt64(TestDatabase.Scalar("select count(*) from mgo_doc where ParentUid = '" + kli
                 + "' and tipdoc = 24 and nomdocstr = '16' and result = 1 and kodkat = 52")));
+        }
+
+        [Fact]
+        public void LoginTakesTheServerFingerprint()
+        {
+            KeyAlg.SetFingerPrint(null);
+            var login = InjectionKernelHelper.Get<LoginViewModel>();
+            login.Login = "admin";
+
+            Assert.True(login.Authenticate("1"));
+
+            Assert.False(string.IsNullOrEmpty(KeyAlg.Fingerprint));
+            Assert.False(ProgramContext.HaveLicense);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Services;
+using ValmeVan.Presentation.Infrastructure;
 using ValmeVan.Presentation.ViewModel;
 using Xunit;
 
@@ -16,6 +17,9 @@ namespace ValmeVan.Tests.Client
         {
             TestDatabase.EnsureCreated();
             ProgramContext.CurrentUser = null;
+            KeyAlg.SetFingerPrint(null);
+            // контракты клиента из App.config под Mono (ClientServicesTests): без службы вход обращается к ней и не находит её
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ClientServicesTests).TypeHandle);
         }
 
         [Fact]
@@ -29,6 +33,8 @@ namespace ValmeVan.Tests.Client
             Assert.Null(login.ErrorMessage);
             Assert.Equal("admin", ProgramContext.CurrentUser.login);
             Assert.Equal(ProgramContext.CurrentUser.ProgramType, ProgramContext.ProgramType);
+            // служба лицензий не запущена: отпечатка сервера нет, вход всё равно выполнен
+            Assert.True(string.IsNullOrEmpty(KeyAlg.Fingerprint));
         }
 
         [Fact]

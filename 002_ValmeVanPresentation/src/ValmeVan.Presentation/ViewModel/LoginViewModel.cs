@@ -12,6 +12,7 @@ namespace ValmeVan.Presentation.ViewModel
     using ValmeVan.Domain.Repository;
     using ValmeVan.Domain.Services;
     using ValmeVan.Domain.Services.DbUpdates;
+    using ValmeVan.Presentation.Infrastructure;
     using ValmeVan.Presentation.Services;
     using ValmeVan.Presentation.Views;
 
@@ -165,6 +166,17 @@ namespace ValmeVan.Presentation.ViewModel
             ProgramContext.CurrentUser = user;
             ProgramContext.ProgramType = user.ProgramType;
             ProgramContext.CurrentUvd = _uvdRepository.Entities.FirstOrDefault(u => u.UidUvd == user.UidUvd);
+
+            // отпечаток сервера от службы лицензий (как AboutViewModel); служба недоступна - отпечаток остаётся пустым
+            try
+            {
+                var fingerprintGuid = Guid.NewGuid();
+                KeyAlg.SetFingerPrint(LicenseService.GetServerFingerprint(fingerprintGuid) + fingerprintGuid);
+            }
+            catch (Exception ex)
+            {
+                Logger.WriteLog(ex.ToString(), "");
+            }
 
             try
             {
