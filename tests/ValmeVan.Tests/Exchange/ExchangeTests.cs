@@ -132,12 +132,13 @@ namespace ValmeVan.Tests.Exchange
             Installations.AddOrg(ul, UvdChop, "Щит", "1027700000001", true);
             Installations.AddKli(kli, ul, "Сидоров");
             Installations.AddAddress(Guid.NewGuid(), kli, 4, "г. Москва, ул. Тверская, 1");
-            string file = InjectionKernelHelper.Get<IUploadChopAnywhere>().Upload(ul, Log, ProgramTypes.Chop);
+            // выгрузка организации из программы ЧОП, как её вызывает список организаций
+            string file = ServiceClient.Exchange(Log, exchange => exchange.UploadChop(ul, ServiceClient.DbAddress, ServiceClient.DbPort, ProgramTypes.Chop, 0));
             Assert.EndsWith(".4op", file);
 
             Installations.Swap("xchg_lrr");
             Installations.AddUvd(UvdLrr, "ЛРР");
-            var result = DownloadChop(file, ProgramTypes.Bellator, UvdLrr);
+            var result = DownloadChop(ServiceClient.DownloadFileFromServer(file), ProgramTypes.Bellator, UvdLrr);
 
             Assert.True(result.Downloaded, LogText());
             Assert.Equal(0L, Count("select count(*) from mgo_ul where UidUl = '" + ul + "'"));

@@ -10,6 +10,7 @@ using ValmeVan.Domain.Services;
 using ValmeVan.Domain.Services.BinaryExchanges.ExchangeFileTypes;
 using ValmeVan.Domain.Services.FileExchangeServices.Downloads;
 using ValmeVan.Domain.Services.FileExchangeServices.Downloads.Chop;
+using ValmeVan.Domain.Services.FileExchangeServices.Uploads.Chop;
 
 namespace Aldaza.LicenseService
 {
@@ -102,11 +103,13 @@ namespace Aldaza.LicenseService
         }
 
         /// <summary>
-        /// Выгрузка организации: uploadType 0 - полная, иначе - изменения
+        /// Выгрузка организации: ЧОП - в ЛРР (.4op); ЛРР - в ЧОП, uploadType 0 - полная, иначе - изменения
         /// </summary>
         public string UploadChop(Guid orgId, string databaseIp, uint databasePort, ProgramTypes programType, uint uploadType)
         {
             DatabaseHelper.ChangeDbSettings(databaseIp, databasePort);
+            if (programType == ProgramTypes.Chop)
+                return InjectionKernelHelper.Get<IUploadChopAnywhere>().Upload(orgId, GetLogAction(), programType);
             var uploader = InjectionKernelHelper.Get<Bellator2ChopUploader>();
             return uploadType == 0 ? uploader.Upload(orgId, GetLogAction()) : uploader.UploadChanges(orgId, GetLogAction());
         }
