@@ -203,10 +203,15 @@ namespace ValmeVan.Tests.Exchange
             Installations.AddAddress(Guid.NewGuid(), ul, 2, "г. Москва, ул. Арбат, 2");
             string full = ServiceClient.Exchange(Log, exchange => exchange.UploadChop(ul, ServiceClient.DbAddress, ServiceClient.DbPort, ProgramTypes.Bellator, 0));
 
-            // ЛРР после выгрузки: новый сотрудник и изменённое имя
+            // ЛРР после выгрузки: новый сотрудник, новые адрес и документ сотрудника (в истории - имена таблиц, как их пишет AddHistoryRepository), изменённое имя
+            var addr = Guid.NewGuid();
+            var doc = Guid.NewGuid();
             Installations.AddKli(newKli, ul, "Новиков");
-            TestDatabase.Execute(string.Format(
-                "INSERT INTO mgo_add_history (UId, EntityTypeName, EntityKeys, EntityKeyColumns, UidUl, Date) VALUES (uuid(), 'mgo_kli', '{0}', 'UidKli', '{1}', NOW() + INTERVAL 1 MINUTE)", newKli, ul));
+            Installations.AddAddress(addr, kli, 4, "г. Москва, ул. Новая, 3");
+            TestDatabase.Execute("INSERT INTO mgo_doc (uidoc, ParentUid, ParentType, tipdoc, nomdocstr) VALUES ('" + doc + "', '" + kli + "', 4, 1, 'Н-7')");
+            foreach (var added in new[] { "'mgo_kli', '" + newKli + "', 'UidKli'", "'mgo_address', '" + addr + "', 'UidAddr'", "'mgo_doc', '" + doc + "', 'uidoc'" })
+                TestDatabase.Execute(string.Format(
+                    "INSERT INTO mgo_add_history (UId, EntityTypeName, EntityKeys, EntityKeyColumns, UidUl, Date) VALUES (uuid(), {0}, '{1}', NOW() + INTERVAL 1 MINUTE)", added, ul));
             TestDatabase.Execute(string.Format(
                 "INSERT INTO mgo_update_history (UId, EntityTypeName, EntityKeys, EntityKeyColumns, PropertyName, PropertyNewValue, UidUl, Date) " +
                 "VALUES (uuid(), 'mgo_kli', '{0}', 'UidKli', 'i', 'Пётр', '{1}', NOW() + INTERVAL 1 MINUTE)", kli, ul));
@@ -222,6 +227,8 @@ namespace ValmeVan.Tests.Exchange
             Assert.True(DownloadChopNew(ServiceClient.DownloadFileFromServer(changes)).Downloaded, LogText());
             Assert.Equal(1L, Count("select count(*) from mgo_kli where UidKli = '" + newKli + "'"));
             Assert.Equal("Пётр", TestDatabase.Scalar("select i from mgo_kli where UidKli = '" + kli + "'"));
+            Assert.Equal("г. Москва, ул. Новая, 3", TestDatabase.Scalar("select addr_full from mgo_address where UidAddr = '" + addr + "' and ParentUid = '" + kli + "'"));
+            Assert.Equal("Н-7", TestDatabase.Scalar("select nomdocstr from mgo_doc where uidoc = '" + doc + "' and ParentUid = '" + kli + "'"));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 
 namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads
@@ -23,6 +24,14 @@ namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads
                     return table;
             }
             return tableName;
+        }
+
+        /// <summary>
+        /// Имена с владельцами для имени таблицы из истории добавлений ЛРР ("mgo_address" - "mgo_address_ul", "mgo_address_kli", ...)
+        /// </summary>
+        public static IEnumerable<string> ConvertOldTableToNew(string tableName)
+        {
+            return SharedTables.Contains(tableName) ? Owners.Select(o => tableName + "_" + o) : new[] { tableName };
         }
     }
 }

@@ -40,6 +40,9 @@ namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads
 
             var ulDtoData = MyFilePartDeserializer.DeserializeSyncPartUnicode<AddHistoryData>(tmpFiles);
             var addHistoryUl = ulDtoData.AddHistory.Where(a => a.Date > counterProgLastUploadDate).ToList();
+            // ЛРР пишет в историю имена таблиц без владельца ("mgo_address"): запись найдётся по имени с владельцем и ключу
+            addHistoryUl = addHistoryUl.SelectMany(a => OldToNewTableNameConverter.ConvertOldTableToNew(a.EntityTypeName)
+                .Select(name => new dto_add_history { EntityTypeName = name, EntityKeys = a.EntityKeys })).ToList();
 
             var ulUpdHistoryDto = MyFilePartDeserializer.DeserializeSyncPartUnicode<UpdateHistoryData>(tmpFiles);
             List<dto_update_history> updateHistoryDtosUl = ulUpdHistoryDto.UpdateHistory
