@@ -223,6 +223,9 @@ namespace ValmeVan.Tests.Exchange
             Assert.True(DownloadChopNew(ServiceClient.DownloadFileFromServer(full)).Downloaded, LogText());
             Assert.Equal("г. Москва, ул. Арбат, 2", TestDatabase.Scalar("select addr_full from mgo_address where ParentUid = '" + ul + "'"));
             Assert.Equal(1L, Count("select IsSynced from mgo_ul where UidUl = '" + ul + "'"));
+            // та же полная выгрузка ещё раз: предприятие уже загружено, изменения несёт только файл изменений
+            Assert.False(DownloadChopNew(ServiceClient.DownloadFileFromServer(full)).Downloaded);
+            AssertLogged("=== !!! ЗАГРУЗКА ОТМЕНЕНА, т.к. предприятие уже загружено. Загрузите файл изменений (.chopli) !!! ===");
 
             Assert.True(DownloadChopNew(ServiceClient.DownloadFileFromServer(changes)).Downloaded, LogText());
             Assert.Equal(1L, Count("select count(*) from mgo_kli where UidKli = '" + newKli + "'"));

@@ -67,6 +67,10 @@ namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads
                     if (ulFromTable.pr_status == 8)
                         return  "=== !!! ЗАГРУЗКА ОТМЕНЕНА, т.к. статус предприятия 'Ошибочная запись' и ещё не удалено !!! ===";
 
+                    // загрузчик изменений обновляет предприятие по истории добавлений и изменений; полная выгрузка (Bellator2ChopUploader.Upload) её не несёт
+                    if (MyFilePartDeserializer.DeserializeSyncPartUnicode<AddHistoryData>(tmpFiles) == null)
+                        return "=== !!! ЗАГРУЗКА ОТМЕНЕНА, т.к. предприятие уже загружено. Загрузите файл изменений (.chopli) !!! ===";
+
                     return _syncDownloader.Download(ul, tmpFiles, logAction);
                 }
             }
