@@ -1,11 +1,15 @@
 using System;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
+using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Threading;
 using ValmeVan.Domain.Entities;
+using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Repository;
 using ValmeVan.Domain.Services.Printing;
+using ValmeVan.Presentation.Services;
 
 namespace ValmeVan.Presentation.ViewModel.Details
 {
@@ -15,6 +19,7 @@ namespace ValmeVan.Presentation.ViewModel.Details
     public class BellatorDivisionsViewModel : DetailsBaseViewModel<mgo_uvd>, IDetailsWithKey
     {
         private static IBellatorPrintService _bellatorPrintService;
+        private RelayCommand _uploadBellatorToGuvdCommand;
 
         public Guid CurrentKey
         {
@@ -89,6 +94,34 @@ namespace ValmeVan.Presentation.ViewModel.Details
                 }
             }
             return shablon;
+        }
+
+        /// <summary>
+        /// Выгрузить выбранные подразделения в ГУВД; срок использования - из диалога выбора даты
+        /// </summary>
+        public RelayCommand UploadBellatorToGuvdCommand =>
+            _uploadBellatorToGuvdCommand ?? (_uploadBellatorToGuvdCommand = new RelayCommand(UploadBellatorToGuvd, () => SelectedEntity != null));
+
+        private void UploadBellatorToGuvd()
+        {
+            var termOfUse = WndManager.ShowSelectDateDialog();
+            if (!termOfUse.OkResult)
+                return;
+            Action<string> logAction = log => DispatcherHelper.CheckBeginInvokeOnUI(() => this.WndManager.SetMainTitle(log));
+            var uvds = SelectedEntities.Select(u => u.UidUvd).ToArray();
+            ViewModelLocator.MainStatic.IsBusy = true;
+            BackgroundWorker bw = new BackgroundWorker();
+            bw.DoWork += (s, e) => ExchangeService.UploadBellatorToGuvd(uvds, DatabaseHelper.DbAddress, DatabaseHelper.DbPort, termOfUse.Date, logAction);
+            bw.RunWorkerCompleted += (s, e) =>
+            {
+                ViewModelLocator.MainStatic.IsBusy = false;
+                if (e.Error != null)
+                {
+                    throw e.Error;
+                }
+                this.WndManager.ShowInfoMessage("Выгрузка окончена.");
+            };
+            bw.RunWorkerAsync();
         }
     }
 }

@@ -1,12 +1,16 @@
 using System;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
+using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
 using ValmeVan.Domain.Entities;
+using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Repository;
 using ValmeVan.Domain.Services.Printing;
+using ValmeVan.Presentation.Services;
 using ValmeVan.Presentation.UserControls;
 
 namespace ValmeVan.Presentation.ViewModel.Details
@@ -17,6 +21,8 @@ namespace ValmeVan.Presentation.ViewModel.Details
     public class OrganizationsViewModel : DetailsBaseViewModel<mgo_ul>, IDetailsWithKey
     {
         private static IOrganizationPrintService _orgPrintService;
+        private RelayCommand _uploadChopFullCommand;
+        private RelayCommand _uploadChopChangesCommand;
 
         /// <summary>
         /// Организация, к которой переходим (из редактора): показывается и выбирается при следующем обновлении списка
@@ -113,6 +119,37 @@ namespace ValmeVan.Presentation.ViewModel.Details
                 _orgPrintService.DocPrint(SelectedEntity, shablon);
             }
             return shablon;
+        }
+
+        /// <summary>
+        /// Выгрузить выбранную организацию полностью
+        /// </summary>
+        public RelayCommand UploadChopFullCommand =>
+            _uploadChopFullCommand ?? (_uploadChopFullCommand = new RelayCommand(() => UploadChop(0), () => SelectedEntity != null));
+
+        /// <summary>
+        /// Выгрузить изменения выбранной организации
+        /// </summary>
+        public RelayCommand UploadChopChangesCommand =>
+            _uploadChopChangesCommand ?? (_uploadChopChangesCommand = new RelayCommand(() => UploadChop(1), () => SelectedEntity != null));
+
+        private void UploadChop(uint uploadType)
+        {
+            Action<string> logAction = log => DispatcherHelper.CheckBeginInvokeOnUI(() => this.WndManager.SetMainTitle(log));
+            var uidUl = SelectedEntity.UidUl;
+            ViewModelLocator.MainStatic.IsBusy = true;
+            BackgroundWorker bw = new BackgroundWorker();
+            bw.DoWork += (s, e) => e.Result = ExchangeService.UploadChop(uidUl, DatabaseHelper.DbAddress, DatabaseHelper.DbPort, logAction, uploadType);
+            bw.RunWorkerCompleted += (s, e) =>
+            {
+                ViewModelLocator.MainStatic.IsBusy = false;
+                if (e.Error != null)
+                {
+                    throw e.Error;
+                }
+                this.WndManager.ShowInfoMessage("Выгрузка окончена: " + e.Result);
+            };
+            bw.RunWorkerAsync();
         }
     }
 }
