@@ -132,12 +132,13 @@ namespace ValmeVan.Tests.Exchange
             Installations.AddOrg(ul, UvdChop, "Щит", "1027700000001", true);
             Installations.AddKli(kli, ul, "Сидоров");
             Installations.AddAddress(Guid.NewGuid(), kli, 4, "г. Москва, ул. Тверская, 1");
-            string file = InjectionKernelHelper.Get<IUploadChopAnywhere>().Upload(ul, Log, ProgramTypes.Chop);
+            // выгрузка организации из программы ЧОП, как её вызывает список организаций
+            string file = ServiceClient.Exchange(Log, exchange => exchange.UploadChop(ul, ServiceClient.DbAddress, ServiceClient.DbPort, ProgramTypes.Chop, 0));
             Assert.EndsWith(".4op", file);
 
             Installations.Swap("xchg_lrr");
             Installations.AddUvd(UvdLrr, "ЛРР");
-            var result = DownloadChop(file, ProgramTypes.Bellator, UvdLrr);
+            var result = DownloadChop(ServiceClient.DownloadFileFromServer(file), ProgramTypes.Bellator, UvdLrr);
 
             Assert.True(result.Downloaded, LogText());
             Assert.Equal(0L, Count("select count(*) from mgo_ul where UidUl = '" + ul + "'"));
@@ -202,10 +203,15 @@ namespace ValmeVan.Tests.Exchange
             Installations.AddAddress(Guid.NewGuid(), ul, 2, "г. Москва, ул. Арбат, 2");
             string full = ServiceClient.Exchange(Log, exchange => exchange.UploadChop(ul, ServiceClient.DbAddress, ServiceClient.DbPort, ProgramTypes.Bellator, 0));
 
-            // ЛРР после выгрузки: новый сотрудник и изменённое имя
+            // ЛРР после выгрузки: новый сотрудник, новые адрес и документ сотрудника (в истории - имена таблиц, как их пишет AddHistoryRepository), изменённое имя
+            var addr = Guid.NewGuid();
+            var doc = Guid.NewGuid();
             Installations.AddKli(newKli, ul, "Новиков");
-            TestDatabase.Execute(string.Format(
-                "INSERT INTO mgo_add_history (UId, EntityTypeName, EntityKeys, EntityKeyColumns, UidUl, Date) VALUES (uuid(), 'mgo_kli', '{0}', 'UidKli', '{1}', NOW() + INTERVAL 1 MINUTE)", newKli, ul));
+            Installations.AddAddress(addr, kli, 4, "г. Москва, ул. Новая, 3");
+            TestDatabase.Execute("INSERT INTO mgo_doc (uidoc, ParentUid, ParentType, tipdoc, nomdocstr) VALUES ('" + doc + "', '" + kli + "', 4, 1, 'Н-7')");
+            foreach (var added in new[] { "'mgo_kli', '" + newKli + "', 'UidKli'", "'mgo_address', '" + addr + "', 'UidAddr'", "'mgo_doc', '" + doc + "', 'uidoc'" })
+                TestDatabase.Execute(string.Format(
+                    "INSERT INTO mgo_add_history (UId, EntityTypeName, EntityKeys, EntityKeyColumns, UidUl, Date) VALUES (uuid(), {0}, '{1}', NOW() + INTERVAL 1 MINUTE)", added, ul));
             TestDatabase.Execute(string.Format(
                 "INSERT INTO mgo_update_history (UId, EntityTypeName, EntityKeys, EntityKeyColumns, PropertyName, PropertyNewValue, UidUl, Date) " +
                 "VALUES (uuid(), 'mgo_kli', '{0}', 'UidKli', 'i', 'Пётр', '{1}', NOW() + INTERVAL 1 MINUTE)", kli, ul));
@@ -217,10 +223,15 @@ namespace ValmeVan.Tests.Exchange
             Assert.True(DownloadChopNew(ServiceClient.DownloadFileFromServer(full)).Downloaded, LogText());
             Assert.Equal("г. Москва, ул. Арбат, 2", TestDatabase.Scalar("select addr_full from mgo_address where ParentUid = '" + ul + "'"));
             Assert.Equal(1L, Count("select IsSynced from mgo_ul where UidUl = '" + ul + "'"));
+            // та же полная выгрузка ещё раз: предприятие уже загружено, изменения несёт только файл изменений
+            Assert.False(DownloadChopNew(ServiceClient.DownloadFileFromServer(full)).Downloaded);
+            AssertLogged("=== !!! ЗАГРУЗКА ОТМЕНЕНА, т.к. предприятие уже загружено. Загрузите файл изменений (.chopli) !!! ===");
 
             Assert.True(DownloadChopNew(ServiceClient.DownloadFileFromServer(changes)).Downloaded, LogText());
             Assert.Equal(1L, Count("select count(*) from mgo_kli where UidKli = '" + newKli + "'"));
             Assert.Equal("Пётр", TestDatabase.Scalar("select i from mgo_kli where UidKli = '" + kli + "'"));
+            Assert.Equal("г. Москва, ул. Новая, 3", TestDatabase.Scalar("select addr_full from mgo_address where UidAddr = '" + addr + "' and ParentUid = '" + kli + "'"));
+            Assert.Equal("Н-7", TestDatabase.Scalar("select nomdocstr from mgo_doc where uidoc = '" + doc + "' and ParentUid = '" + kli + "'"));
         }
 
         [Fact]
