@@ -11,7 +11,7 @@ namespace ValmeVan.Tests.Client
     /// login command runs after the database updates). The command itself starts from the WPF window and
     /// shows its result through App.WndManager, so it is not driven here.
     /// </summary>
-    public class LoginViewModelTests
+    public class LoginViewModelTests : System.IDisposable
     {
         public LoginViewModelTests()
         {
@@ -20,6 +20,12 @@ namespace ValmeVan.Tests.Client
             KeyAlg.SetFingerPrint(null);
             // контракты клиента из App.config под Mono (ClientServicesTests): без службы вход обращается к ней и не находит её
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(ClientServicesTests).TypeHandle);
+        }
+
+        public void Dispose()
+        {
+            // вход обращается к службе лицензий: под Mono канал оставляет на потоке свою транзакцию (см. ClientServicesTests)
+            System.Transactions.Transaction.Current = null;
         }
 
         [Fact]
