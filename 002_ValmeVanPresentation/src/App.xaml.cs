@@ -63,6 +63,7 @@ namespace ValmeVan.Presentation
 
             // службы (WcfLicenseService, ExchangeService, FileService) работают на сервере БД
             DatabaseHelper.DbAddress = DatabaseHelper.GetDatabaseServerAddress();
+            DatabaseHelper.DbPort = DatabaseHelper.GetDatabaseServerPort();
 
             WndManager = new WindowsManager();
             DispatcherUnhandledException += App_DispatcherUnhandledException;

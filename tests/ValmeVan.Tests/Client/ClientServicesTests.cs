@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Text;
 using System.Transactions;
+using MySql.Data.MySqlClient;
 using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Models.DTO;
 using ValmeVan.Domain.Models.Enums;
@@ -13,6 +15,7 @@ using ValmeVan.Domain.Services;
 using ValmeVan.Presentation.Infrastructure;
 using ValmeVan.Presentation.Services;
 using ValmeVan.Presentation.ViewModel;
+using ValmeVan.Tests.Exchange;
 using ValmeVan.Tests.Service;
 using Xunit;
 
@@ -52,6 +55,7 @@ namespace ValmeVan.Tests.Client
             _service = service;
             // как App.OnStartup: службы работают на сервере БД
             DatabaseHelper.DbAddress = DatabaseHelper.GetDatabaseServerAddress();
+            DatabaseHelper.DbPort = DatabaseHelper.GetDatabaseServerPort();
         }
 
         public void Dispose()
@@ -80,6 +84,29 @@ namespace ValmeVan.Tests.Client
 
             FileService.DeleteFile(onServer);
             Assert.False(File.Exists(Path.Combine(PathHelper.GetServerUploadsDir(), onServer)));
+        }
+
+        [Fact]
+        public void ExchangeCallLeavesTheServiceItsDatabasePort()
+        {
+            // как выгрузка из списка организаций: адрес и порт БД, заданные клиентом при запуске
+            // выгрузке нужна папка файлов MySQL, устроенная как на сервере (Installations)
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Installations).TypeHandle);
+            // настройки службы в процессе тестов - конфигурация тестов: другим тестам она возвращается прежней
+            string configFile = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).FilePath;
+            byte[] saved = File.ReadAllBytes(configFile);
+            try
+            {
+                ServiceClient.Exchange(_log.Add, exchange => exchange.UploadChop(_service.UidUl, DatabaseHelper.DbAddress, DatabaseHelper.DbPort, ProgramTypes.Chop, 0));
+
+                var config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+                Assert.Equal(ServiceClient.DbPort, new MySqlConnectionStringBuilder(config.ConnectionStrings.ConnectionStrings["BellatorContext"].ConnectionString).Port);
+            }
+            finally
+            {
+                File.WriteAllBytes(configFile, saved);
+                ConfigurationManager.RefreshSection("connectionStrings");
+            }
         }
 
         [Fact]

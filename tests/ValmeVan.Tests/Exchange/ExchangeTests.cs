@@ -203,13 +203,15 @@ namespace ValmeVan.Tests.Exchange
             Installations.AddAddress(Guid.NewGuid(), ul, 2, "г. Москва, ул. Арбат, 2");
             string full = ServiceClient.Exchange(Log, exchange => exchange.UploadChop(ul, ServiceClient.DbAddress, ServiceClient.DbPort, ProgramTypes.Bellator, 0));
 
-            // ЛРР после выгрузки: новый сотрудник, новые адрес и документ сотрудника (в истории - имена таблиц, как их пишет AddHistoryRepository), изменённое имя
+            // ЛРР после выгрузки: новый сотрудник, новые адрес и документ сотрудника с оружием (mgo_dg) (в истории - имена таблиц, как их пишет AddHistoryRepository), изменённое имя
             var addr = Guid.NewGuid();
             var doc = Guid.NewGuid();
+            var dg = Guid.NewGuid();
             Installations.AddKli(newKli, ul, "Новиков");
             Installations.AddAddress(addr, kli, 4, "г. Москва, ул. Новая, 3");
             TestDatabase.Execute("INSERT INTO mgo_doc (uidoc, ParentUid, ParentType, tipdoc, nomdocstr) VALUES ('" + doc + "', '" + kli + "', 4, 1, 'Н-7')");
-            foreach (var added in new[] { "'mgo_kli', '" + newKli + "', 'UidKli'", "'mgo_address', '" + addr + "', 'UidAddr'", "'mgo_doc', '" + doc + "', 'uidoc'" })
+            TestDatabase.Execute("INSERT INTO mgo_dg (uid, uidoc, UidKxoor) VALUES ('" + dg + "', '" + doc + "', '" + Guid.NewGuid() + "')");
+            foreach (var added in new[] { "'mgo_kli', '" + newKli + "', 'UidKli'", "'mgo_address', '" + addr + "', 'UidAddr'", "'mgo_doc', '" + doc + "', 'uidoc'", "'mgo_dg', '" + dg + "', 'uid'" })
                 TestDatabase.Execute(string.Format(
                     "INSERT INTO mgo_add_history (UId, EntityTypeName, EntityKeys, EntityKeyColumns, UidUl, Date) VALUES (uuid(), {0}, '{1}', NOW() + INTERVAL 1 MINUTE)", added, ul));
             TestDatabase.Execute(string.Format(
@@ -232,6 +234,7 @@ namespace ValmeVan.Tests.Exchange
             Assert.Equal("Пётр", TestDatabase.Scalar("select i from mgo_kli where UidKli = '" + kli + "'"));
             Assert.Equal("г. Москва, ул. Новая, 3", TestDatabase.Scalar("select addr_full from mgo_address where UidAddr = '" + addr + "' and ParentUid = '" + kli + "'"));
             Assert.Equal("Н-7", TestDatabase.Scalar("select nomdocstr from mgo_doc where uidoc = '" + doc + "' and ParentUid = '" + kli + "'"));
+            Assert.Equal(1L, Count("select count(*) from mgo_dg where uid = '" + dg + "' and uidoc = '" + doc + "'"));
         }
 
         [Fact]

@@ -34,8 +34,9 @@ namespace ValmeVan.Tests.Exchange
 
         private static bool IsLinkTo(string link, string target)
         {
-            var di = new DirectoryInfo(link);
-            return di.Exists && di.Attributes.HasFlag(FileAttributes.ReparsePoint);
+            // ссылка прошлого запуска могла остаться на временную папку с другим TMPDIR
+            var readlink = Process.Start(new ProcessStartInfo("readlink", "\"" + link + "\"") { RedirectStandardOutput = true, UseShellExecute = false });
+            return readlink.StandardOutput.ReadToEnd().Trim() == target;
         }
 
         /// <summary>

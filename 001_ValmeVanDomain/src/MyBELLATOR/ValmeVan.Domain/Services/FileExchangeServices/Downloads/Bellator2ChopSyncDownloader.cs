@@ -136,7 +136,7 @@ namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads
                 MyFilePartDeserializer.DeserializeSyncPartUnicode<KliDocsDataInclude>(tmpFiles);
 
             _context.mgo_dg.AddRange(Mapper.Map<List<mgo_dg>>(kliDocsDataInclude.KliDocDg).Where(w =>
-                addHistoryUl.Any(ah => ah.EntityTypeName == "mgo_dg_kli" && ah.EntityKeys == w.uidoc.ToString())));
+                addHistoryUl.Any(ah => ah.EntityTypeName == "mgo_dg_kli" && ah.EntityKeys == w.uid.ToString())));
             _context.mgo_docrekv.AddRange(Mapper.Map<List<mgo_docrekv>>(kliDocsDataInclude.KliDocRekv).Where(w =>
                 addHistoryUl.Any(ah => ah.EntityTypeName == "mgo_docrekv_kli" &&
                                        ah.EntityKeys == w.uidoc + "," + w.param)));
