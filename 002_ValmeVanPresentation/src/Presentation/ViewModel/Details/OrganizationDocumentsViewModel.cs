@@ -103,6 +103,49 @@ namespace ValmeVan.Presentation.ViewModel.Details {
             MainFilter.chddservice8 = false;
         }
 
+        /// <summary>
+        /// Документы текущей организации (ParentObject); в режиме всей базы - только по фильтру полей
+        /// </summary>
+        public override void ApplyFilter(bool filterAll = true, bool filterByFields = false) {
+            // Применим фильтр по главному полю
+            base.ApplyFilter(false);
+
+            var q = AllEntitiesQuery;
+
+            if (IsParentView) {
+                ParentObject = ((App) Application.Current).CurrentOrganization;
+
+                if (!ViewModelLocator.TabsStatic.AllDatabaseModeOn) {
+                    q = ParentRowsQuery.OrganizationDocuments(q, ParentObject.GetGuidKey(Repository.Context));
+                } else {
+                    q = filterByFields == false ? q.Where(i => i == null) : q;
+                }
+            }
+            if (filterByFields) {
+                // виды услуг ЧОО (7050) и ЧДД (7051)
+                q = q.Where(i =>
+                    (MainFilter.chodservice1 == false || i.chodservice1 == MainFilter.chodservice1)
+                    && (MainFilter.chodservice2 == false || i.chodservice2 == MainFilter.chodservice2)
+                    && (MainFilter.chodservice3 == false || i.chodservice3 == MainFilter.chodservice3)
+                    && (MainFilter.chodservice4 == false || i.chodservice4 == MainFilter.chodservice4)
+                    && (MainFilter.chodservice5 == false || i.chodservice5 == MainFilter.chodservice5)
+                    && (MainFilter.chodservice6 == false || i.chodservice6 == MainFilter.chodservice6)
+                    && (MainFilter.chodservice7 == false || i.chodservice7 == MainFilter.chodservice7)
+                    && (MainFilter.chddservice1 == false || i.chddservice1 == MainFilter.chddservice1)
+                    && (MainFilter.chddservice2 == false || i.chddservice2 == MainFilter.chddservice2)
+                    && (MainFilter.chddservice3 == false || i.chddservice3 == MainFilter.chddservice3)
+                    && (MainFilter.chddservice4 == false || i.chddservice4 == MainFilter.chddservice4)
+                    && (MainFilter.chddservice5 == false || i.chddservice5 == MainFilter.chddservice5)
+                    && (MainFilter.chddservice6 == false || i.chddservice6 == MainFilter.chddservice6)
+                    && (MainFilter.chddservice7 == false || i.chddservice7 == MainFilter.chddservice7)
+                    && (MainFilter.chddservice8 == false || i.chddservice8 == MainFilter.chddservice8));
+            }
+
+            q = q.OrderByDescending(i => i.datedoc);
+
+            EntityItems = new ObservableCollection<mgo_doc>(q);
+        }
+
         public void SelectTheseDocuments(List<Guid> docKeys) {
             if (EntityItems != null && EntityItems.Count > 0) {
                 var sItems = EntityItems.Where(d => docKeys.Contains(d.uidoc)).ToList();

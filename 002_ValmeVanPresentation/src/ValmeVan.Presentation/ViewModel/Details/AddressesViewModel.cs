@@ -178,6 +178,17 @@ namespace ValmeVan.Presentation.ViewModel.Details
         public RelayCommand<ObservableCollection<mgo_address>> CheckDataFromChopCommand { get; protected set; }
 
         /// <summary>
+        /// Адреса родителя (ParentKey и ParentObject задает WindowsManager.ShowChildDetails)
+        /// </summary>
+        public override void ApplyFilter(bool filterAll = true, bool filterByFields = false)
+        {
+            // Применим фильтр по главному полю
+            base.ApplyFilter(false);
+
+            EntityItems = new ObservableCollection<mgo_address>(ParentRowsQuery.Addresses(AllEntitiesQuery, ParentKey));
+        }
+
+        /// <summary>
         /// Печать адреса
         /// </summary>
         public override mgo_shablons PrintCommandExecute()

@@ -150,6 +150,25 @@ namespace ValmeVan.Presentation.ViewModel.Details {
                          items != null && items.Count > 0);
         }
 
+        /// <summary>
+        /// Учредители текущей организации; в режиме всей базы - только по фильтру полей
+        /// </summary>
+        public override void ApplyFilter(bool filterAll = true, bool filterByFields = false) {
+            base.ApplyFilter(false);
+
+            var query = AllEntitiesQuery;
+
+            if (!ViewModelLocator.TabsStatic.AllDatabaseModeOn) {
+                var org = ((App)App.Current).CurrentOrganization;
+                query = ParentRowsQuery.Founders(query, org != null ? org.UidUl : Guid.Empty);
+            } else if (!filterByFields) {
+                // Режим всей базы: без фильтров по полям данные не выводятся
+                query = query.Where(i => i == null);
+            }
+
+            EntityItems = new ObservableCollection<mgo_uch>(query);
+        }
+
         public override mgo_shablons PrintCommandExecute() {
             var shablon = base.PrintCommandExecute();
 

@@ -300,6 +300,43 @@ namespace ValmeVan.Presentation.ViewModel.Details {
         }
 
         /// <summary>
+        /// Вкладка - объекты текущей организации, дочерний список документа - объекты документа
+        /// </summary>
+        public override void ApplyFilter(bool filterAll = true, bool filterByFields = false) {
+            _isGroupView = false;
+            base.ApplyFilter(false);
+
+            var query = AllEntitiesQuery;
+
+            if (IsParentView) {
+                if (!ViewModelLocator.TabsStatic.AllDatabaseModeOn) {
+                    var org = ((App)Application.Current).CurrentOrganization;
+                    query = ParentRowsQuery.SecuredObjects(query, org != null ? org.UidUl : Guid.Empty);
+                } else if (!filterByFields) {
+                    // Режим всей базы: без фильтров по полям данные не выводятся
+                    query = query.Where(i => i == null);
+                }
+            } else if (ParentDocId != Guid.Empty) {
+                // объекты документа
+                _isGroupView = true;
+                query = _objRepos.GetSecuredObjectsForDocument(ParentDocId);
+            } else {
+                query = query.Where(i => i == null);
+            }
+
+            if (filterByFields) {
+                query = query.Where(i =>
+                    (MainFilter.pr_pultohr == false || i.pr_pultohr == MainFilter.pr_pultohr)
+                    && (MainFilter.pr_video == false || i.pr_video == MainFilter.pr_video)
+                    && (MainFilter.pr_knopka == false || i.pr_knopka == MainFilter.pr_knopka)
+                    && (MainFilter.IsOruzh == false || i.IsOruzh == MainFilter.IsOruzh)
+                    && (MainFilter.IsSpec == false || i.IsSpec == MainFilter.IsSpec));
+            }
+
+            EntityItems = new ObservableCollection<mgo_ohrobj>(query.OrderBy(i => i.nameobj));
+        }
+
+        /// <summary>
         /// Удаление
         /// </summary>
         public override void DeleteEntity() {
