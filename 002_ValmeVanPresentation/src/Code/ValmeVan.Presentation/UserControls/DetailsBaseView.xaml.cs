@@ -21,6 +21,8 @@ namespace ValmeVan.Presentation.UserControls
         {
             InitializeComponent();
             Messenger.Default.Register<NotificationMessage>(this, OnNotification);
+            // расширенный поиск виден, когда представление реестра задало его поля
+            Loaded += (s, e) => AdvancedSearch.Visibility = AdvancedFilterPanel.Children.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
         }
 
         /// <summary>
@@ -37,6 +39,11 @@ namespace ValmeVan.Presentation.UserControls
         /// Поля фильтра (MainFilter)
         /// </summary>
         public UIElementCollection FilterFields { get { return FilterPanel.Children; } }
+
+        /// <summary>
+        /// Поля расширенного поиска (AdvancedFilter)
+        /// </summary>
+        public UIElementCollection AdvancedFilterFields { get { return AdvancedFilterPanel.Children; } }
 
         /// <summary>
         /// Кнопки команд реестра
@@ -66,10 +73,10 @@ namespace ValmeVan.Presentation.UserControls
 
         private void FilterPanel_Click(object sender, RoutedEventArgs e)
         {
-            // кнопка строки фильтра: команда модели (Tag) очищает поле перед ней
+            // кнопка строки фильтра (или расширенного поиска): команда модели (Tag) очищает поле перед ней
             var button = e.OriginalSource as Button;
-            if (button != null && button.Parent == FilterPanel)
-                ((ICommand)FilterPanel.Tag).Execute(e);
+            if (button != null && button.Parent == sender)
+                ((ICommand)((FrameworkElement)sender).Tag).Execute(e);
         }
 
         /// <summary>

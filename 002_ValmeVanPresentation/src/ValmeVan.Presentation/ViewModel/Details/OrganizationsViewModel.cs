@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
@@ -34,10 +35,46 @@ namespace ValmeVan.Presentation.ViewModel.Details
             get { return SelectedEntity != null ? SelectedEntity.UidUl : Guid.Empty; }
         }
 
-        public OrganizationsViewModel(IOrganizationsRepository repository, IOrganizationPrintService orgPrintService)
+        private IUvdRepository _uvdRepos;
+        private List<mgo_slov> _slovAO;
+        private static List<mgo_slov> _slovTipOrg;
+
+        /// <summary>
+        /// Подразделения (расширенный поиск)
+        /// </summary>
+        public List<mgo_slov> SlovAO
+        {
+            get
+            {
+                if (_slovAO == null)
+                {
+                    var uvd = _uvdRepos.Entities.Where(w => w.UidUvd != Guid.Empty).OrderBy(w => w.name_ao);
+                    var slAo = new List<mgo_slov>();
+                    foreach (var u in uvd)
+                        slAo.Add(new mgo_slov { rdesc = u.UidUvd.ToString(), rdescf = u.name_ao });
+                    _slovAO = slAo;
+                }
+                return _slovAO;
+            }
+        }
+
+        /// <summary>
+        /// Типы организаций (расширенный поиск)
+        /// </summary>
+        public List<mgo_slov> SlovTipOrg
+        {
+            get
+            {
+                return _slovTipOrg ??
+                       (_slovTipOrg = MainDict.Entities.OrderBy(o => o.rdesc).Where(r => r.arc == false && r.nomsl == 7027).ToList());
+            }
+        }
+
+        public OrganizationsViewModel(IOrganizationsRepository repository, IOrganizationPrintService orgPrintService, IUvdRepository uvdRepos)
             : base(repository)
         {
             _orgPrintService = orgPrintService;
+            _uvdRepos = uvdRepos;
         }
 
         public override void ApplyFilter(bool filterAll = true, bool filterByFields = false)
