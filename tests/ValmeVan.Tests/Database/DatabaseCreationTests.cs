@@ -1,5 +1,10 @@
 using System;
+using System.Linq;
+using ValmeVan.Domain.Facade;
+using ValmeVan.Domain.Helpers;
+using ValmeVan.Domain.Repository;
 using ValmeVan.Domain.Services.DbUpdates;
+using ValmeVan.Domain.Services.NouServices;
 using Xunit;
 
 namespace ValmeVan.Tests.Database
@@ -16,6 +21,25 @@ namespace ValmeVan.Tests.Database
             Assert.True(Convert.ToInt64(TestDatabase.Scalar("select count(*) from mgo_slov")) > 0);
             Assert.True(Convert.ToInt64(TestDatabase.Scalar("select count(*) from mgo_shablons")) > 0);
             Assert.True(Convert.ToInt64(TestDatabase.Scalar("select count(*) from mgo_gun_code")) > 0);
+        }
+
+        [Fact]
+        public void DictionariesNameTheDocumentAndBookingStatusesTheCodeSets()
+        {
+            TestDatabase.EnsureCreated();
+            var slov = InjectionKernelHelper.Get<IMainDictionary>().Entities.Where(r => r.arc == false).ToList();
+            Func<int, int, string> name = (nomsl, valsl) => slov.SingleOrDefault(r => r.nomsl == nomsl && r.valsl == valsl)?.rdesc;
+
+            // 7008 (статус документа): заявления 48 и 70 создаются неотправленными, 12 и 28 - отправленными, как и 70 после отправки в НОУ
+            Assert.Equal("Не отправлено", name(7008, DocumentsFacade.GetDocumentKindByType(48).DocStatusIni));
+            Assert.Equal("Не отправлено", name(7008, DocumentsFacade.GetDocumentKindByType(70).DocStatusIni));
+            Assert.Equal("Отправлено", name(7008, (short)DogovorStatus.SendNou));
+            Assert.Equal("Отправлено", name(7008, DocumentsFacade.GetDocumentKindByType(12).DocStatusIni));
+            Assert.Equal("Отправлено", name(7008, DocumentsFacade.GetDocumentKindByType(28).DocStatusIni));
+            // 7055 (статус записи ЧОП в НОУ) - значения BookingStatusEnum
+            Assert.Equal(new[] { "Забронирован", "Подтвержден", "Закончен", "Отменен охранником", "Отменен загружающей организацией" },
+                new[] { BookingStatusEnum.BookedStatus, BookingStatusEnum.ConfirmedStatus, BookingStatusEnum.FinishStatus,
+                    BookingStatusEnum.CancelledByGuardStatus, BookingStatusEnum.CancelledByNouStatus }.Select(s => name(7055, (int)s)));
         }
 
         [Fact]
