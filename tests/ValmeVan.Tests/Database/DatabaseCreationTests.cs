@@ -36,6 +36,8 @@ namespace ValmeVan.Tests.Database
             Assert.Equal("Отправлено", name(7008, (short)DogovorStatus.SendNou));
             Assert.Equal("Отправлено", name(7008, DocumentsFacade.GetDocumentKindByType(12).DocStatusIni));
             Assert.Equal("Отправлено", name(7008, DocumentsFacade.GetDocumentKindByType(28).DocStatusIni));
+            // проект удостоверения, который читает пересчёт признаков охранников
+            Assert.Equal("Проект", name(7008, ValmeVan.Domain.Models.Static.StatusDoc.Проект));
             // 7055 (статус записи ЧОП в НОУ) - значения BookingStatusEnum
             Assert.Equal(new[] { "Забронирован", "Подтвержден", "Закончен", "Отменен охранником", "Отменен загружающей организацией" },
                 new[] { BookingStatusEnum.BookedStatus, BookingStatusEnum.ConfirmedStatus, BookingStatusEnum.FinishStatus,
