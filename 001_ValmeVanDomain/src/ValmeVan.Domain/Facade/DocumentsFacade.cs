@@ -245,6 +245,20 @@ namespace ValmeVan.Domain.Facade
                         _dhRepos.AddOrUpdateEntity(dh);
                     }
                 }
+                else if (childItemType == typeof(mgo_kli))
+                {
+                    foreach (var item in childItems)
+                    {
+                        var kli = (mgo_kli)item;
+                        var dk = new mgo_dk();
+                        dk.uidoc = docId;
+                        dk.UidKli = kli.UidKli;
+                        dk.kodkat = kli.kodkat;
+                        dk.vidpp = kli.vidpp;
+                        dk.datepp = kli.datepp;
+                        _dkRepos.AddOrUpdateEntity(dk);
+                    }
+                }
             }
         }
 
