@@ -22,15 +22,15 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             if (doc == null)
                 return data;
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            var addr_ul = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
-                .FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 2 || s.tip == 3) && s.pr_status == 1);
-            var eoc = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var address_uvd = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var Ruk = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList()
-                .FirstOrDefault(s => s.tip == (int)TypeWorkers.Руководитель && s.arc != true);
-            var docOtvTransp = _context.mgo_doc.AsNoTracking()
-                .OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == (int)TypeDocs.ДокументРаспорядительныйОтветственногоЗаПеревозку && s.doc_status == (int)StatusDocs.Исполнен && s.ParentUid == ul.UidUl);
+            var addr_ul = (ul != null) ? _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
+                .FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 2 || s.tip == 3) && s.pr_status == 1) : null;
+            var eoc = (ul != null) ? _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli) : null;
+            var uvd = (ul != null) ? _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd) : null;
+            var address_uvd = (uvd != null) ? _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd) : null;
+            var Ruk = (uvd != null) ? _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList()
+                .FirstOrDefault(s => s.tip == (int)TypeWorkers.Руководитель && s.arc != true) : null;
+            var docOtvTransp = (ul != null) ? _context.mgo_doc.AsNoTracking()
+                .OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == (int)TypeDocs.ДокументРаспорядительныйОтветственногоЗаПеревозку && s.doc_status == (int)StatusDocs.Исполнен && s.ParentUid == ul.UidUl) : null;
             var keyOtvTransp = (docOtvTransp != null) ? _context.mgo_dk.AsNoTracking().FirstOrDefault(s => s.uidoc == docOtvTransp.uidoc) : null;
             var otvTransp = (keyOtvTransp != null) ? _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == keyOtvTransp.UidKli) : null;
             var docAnketaOTvTransp = (otvTransp != null) ? _context.mgo_doc.AsNoTracking()
