@@ -24,13 +24,13 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 return data;
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
 
-            var docZay = _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == (int)TypeDocs.Заявлениещ && s.ParentUid == ul.UidUl);
-            var addr_ul = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
+            var docZay = ul == null ? null : _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == (int)TypeDocs.Заявлениещ && s.ParentUid == ul.UidUl);
+            var addr_ul = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
                 .FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 2 || s.tip == 3) && s.pr_status == 1);
-            var eoc = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var address_ul = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var ruk = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList()
+            var eoc = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var address_ul = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+            var ruk = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList()
                 .FirstOrDefault(s => s.tip == (int)TypeWorkers.Руководитель && s.arc != true);
 
             string Action = "ДЕЙСТВИЕ1";
