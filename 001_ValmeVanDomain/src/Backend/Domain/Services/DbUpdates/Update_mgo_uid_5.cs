@@ -19,38 +19,38 @@ namespace ValmeVan.Domain.Services.DbUpdates
                 {
                     if (updating != null) updating(null, new DbUpdatesService.UpdateInformation(System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType.Name));
                     var addForignKeyCommand = new MySqlCommand(@"ALTER TABLE `valmevan`.`mgo_docset` ADD CONSTRAINT `fk_docset_uvd` FOREIGN KEY `fk_docset_uvd` (`UidUvd`)
-                                   REFERENCES `valmevan`.`mgo_uvd` (`UidUvd`) ON DELETE NO ACTION ON UPDATE NO ACTION;", cn, tranz);
+                                   REFERENCES `valmevan`.`mgo_uvd` (`UidUvd`) ON DELETE NO ACTION ON UPDATE NO ACTION;".Replace("`valmevan`", "`" + database.Replace("`", "``") + "`"), cn, tranz);
                     addForignKeyCommand.ExecuteNonQuery();
 
                     addForignKeyCommand = new MySqlCommand(@"ALTER TABLE `valmevan`.`mgo_workers` ADD CONSTRAINT `fk_workers_uvd` FOREIGN KEY `fk_workers_uvd` (`UidUvd`)
-                                   REFERENCES `valmevan`.`mgo_uvd` (`UidUvd`) ON DELETE NO ACTION ON UPDATE NO ACTION;", cn, tranz);
+                                   REFERENCES `valmevan`.`mgo_uvd` (`UidUvd`) ON DELETE NO ACTION ON UPDATE NO ACTION;".Replace("`valmevan`", "`" + database.Replace("`", "``") + "`"), cn, tranz);
                     addForignKeyCommand.ExecuteNonQuery();
                     addForignKeyCommand = new MySqlCommand(@"ALTER TABLE `valmevan`.`mgo_ul` ADD CONSTRAINT `fk_ul_uvd` FOREIGN KEY `fk_ul_uvd` (`UidUvd`)
-                                   REFERENCES `valmevan`.`mgo_uvd` (`UidUvd`) ON DELETE NO ACTION ON UPDATE NO ACTION;", cn, tranz);
+                                   REFERENCES `valmevan`.`mgo_uvd` (`UidUvd`) ON DELETE NO ACTION ON UPDATE NO ACTION;".Replace("`valmevan`", "`" + database.Replace("`", "``") + "`"), cn, tranz);
                     addForignKeyCommand.ExecuteNonQuery();
 
                     addForignKeyCommand = new MySqlCommand(@"ALTER TABLE `valmevan`.`mgo_np` ADD CONSTRAINT `fk_np_ul` FOREIGN KEY `fk_np_ul` (`UidUl`)
-                                   REFERENCES `valmevan`.`mgo_ul` (`UidUl`) ON DELETE NO ACTION ON UPDATE NO ACTION;", cn, tranz);
+                                   REFERENCES `valmevan`.`mgo_ul` (`UidUl`) ON DELETE NO ACTION ON UPDATE NO ACTION;".Replace("`valmevan`", "`" + database.Replace("`", "``") + "`"), cn, tranz);
                     addForignKeyCommand.ExecuteNonQuery();
                     addForignKeyCommand = new MySqlCommand(@"ALTER TABLE `valmevan`.`mgo_uch` ADD CONSTRAINT `fk_uch_ul` FOREIGN KEY `fk_uch_ul` (`UidUl`)
-                                   REFERENCES `valmevan`.`mgo_ul` (`UidUl`) ON DELETE NO ACTION ON UPDATE NO ACTION;", cn, tranz);
+                                   REFERENCES `valmevan`.`mgo_ul` (`UidUl`) ON DELETE NO ACTION ON UPDATE NO ACTION;".Replace("`valmevan`", "`" + database.Replace("`", "``") + "`"), cn, tranz);
                     addForignKeyCommand.ExecuteNonQuery();
                     addForignKeyCommand = new MySqlCommand(@"ALTER TABLE `valmevan`.`mgo_kli` ADD CONSTRAINT `fk_kli_ul` FOREIGN KEY `fk_kli_ul` (`UidUl`)
-                                   REFERENCES `valmevan`.`mgo_ul` (`UidUl`) ON DELETE NO ACTION ON UPDATE NO ACTION;", cn, tranz);
+                                   REFERENCES `valmevan`.`mgo_ul` (`UidUl`) ON DELETE NO ACTION ON UPDATE NO ACTION;".Replace("`valmevan`", "`" + database.Replace("`", "``") + "`"), cn, tranz);
                     addForignKeyCommand.ExecuteNonQuery();
                     addForignKeyCommand = new MySqlCommand(@"ALTER TABLE `valmevan`.`mgo_ohrobj` ADD CONSTRAINT `fk_ohrobj_ul` FOREIGN KEY `fk_ohrobj_ul` (`UidUl`)
-                                   REFERENCES `valmevan`.`mgo_ul` (`UidUl`) ON DELETE NO ACTION ON UPDATE NO ACTION;", cn, tranz);
+                                   REFERENCES `valmevan`.`mgo_ul` (`UidUl`) ON DELETE NO ACTION ON UPDATE NO ACTION;".Replace("`valmevan`", "`" + database.Replace("`", "``") + "`"), cn, tranz);
                     addForignKeyCommand.ExecuteNonQuery();
 
                     addForignKeyCommand = new MySqlCommand(@"ALTER TABLE `valmevan`.`mgo_ohrobj_or` ADD CONSTRAINT `fk_ohrobj_or_ohr` FOREIGN KEY `fk_ohrobj_or_ohr` (`UidOhrobj`)
-                                   REFERENCES `valmevan`.`mgo_ohrobj` (`UidOhrobj`) ON DELETE NO ACTION ON UPDATE NO ACTION;", cn, tranz);
+                                   REFERENCES `valmevan`.`mgo_ohrobj` (`UidOhrobj`) ON DELETE NO ACTION ON UPDATE NO ACTION;".Replace("`valmevan`", "`" + database.Replace("`", "``") + "`"), cn, tranz);
                     addForignKeyCommand.ExecuteNonQuery();
 
                     addForignKeyCommand = new MySqlCommand(@"ALTER TABLE `valmevan`.`mgo_kxo` ADD CONSTRAINT `fk_kxo_ul` FOREIGN KEY `fk_kxo_ul` (`UidUl`)
-                                   REFERENCES `valmevan`.`mgo_ul` (`UidUl`) ON DELETE NO ACTION ON UPDATE NO ACTION;", cn, tranz);
+                                   REFERENCES `valmevan`.`mgo_ul` (`UidUl`) ON DELETE NO ACTION ON UPDATE NO ACTION;".Replace("`valmevan`", "`" + database.Replace("`", "``") + "`"), cn, tranz);
                     addForignKeyCommand.ExecuteNonQuery();
                     addForignKeyCommand = new MySqlCommand(@"ALTER TABLE `valmevan`.`mgo_kxo_or` ADD CONSTRAINT `fk_kxo_or_kxo` FOREIGN KEY `fk_kxo_or_kxo` (`UidKxo`)
-                                   REFERENCES `valmevan`.`mgo_kxo` (`UidKxo`) ON DELETE NO ACTION ON UPDATE NO ACTION;", cn, tranz);
+                                   REFERENCES `valmevan`.`mgo_kxo` (`UidKxo`) ON DELETE NO ACTION ON UPDATE NO ACTION;".Replace("`valmevan`", "`" + database.Replace("`", "``") + "`"), cn, tranz);
                     addForignKeyCommand.ExecuteNonQuery();
                 }
 
