@@ -44,7 +44,7 @@ namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads
 
 
             logAction.Invoke("Распаковка...");
-            using (var fileStream = new FileStream(tmpPath, FileMode.CreateNew, FileAccess.Write))
+            using (var fileStream = new FileStream(filePath, FileMode.CreateNew, FileAccess.Write))
             {
                 CopyStream(s, fileStream);
             }
@@ -72,7 +72,7 @@ namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads
                 i++;
             }
 
-            File.Delete(tmpPath);
+            File.Delete(filePath);
         }
 
 
@@ -87,7 +87,7 @@ namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads
 
 
             logAction.Invoke("Распаковка...");
-            using (var fileStream = new FileStream(tmpPath, FileMode.CreateNew, FileAccess.Write))
+            using (var fileStream = new FileStream(filePath, FileMode.CreateNew, FileAccess.Write))
             {
                 CopyStream(s, fileStream);
             }
@@ -121,7 +121,7 @@ namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads
                 i++;
             }
 
-            File.Delete(tmpPath);
+            File.Delete(filePath);
         }
 
 
