@@ -10,7 +10,7 @@ namespace ValmeVan.Domain.Services.BinaryExchangeServices.Downloads
         public static DataFromChopToBellator GetDataFromChopToBellator(string filePath)
         {
             DataFromChopToBellator data = null;
-            var binaryFormatter = new BinaryFormatter();
+            var binaryFormatter = new BinaryFormatter { Binder = new ExchangeTypeBinder() };
 
             using (var fileStream = new FileStream(filePath, FileMode.Open))
             {
@@ -28,6 +28,41 @@ namespace ValmeVan.Domain.Services.BinaryExchangeServices.Downloads
             binaryFormatter = null;
 
             return data;
+        }
+
+        private sealed class ExchangeTypeBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            public override System.Type BindToType(string assemblyName, string typeName)
+            {
+                var type = System.Type.GetType(typeName + ", " + assemblyName, false)
+                    ?? System.Reflection.Assembly.Load(new System.Reflection.AssemblyName(assemblyName).Name).GetType(typeName, false);
+                if (type == null || !IsAllowedType(type))
+                    throw new System.Runtime.Serialization.SerializationException("Недопустимый тип в файле: " + typeName);
+                return type;
+            }
+
+            private static bool IsAllowedType(System.Type t)
+            {
+                if (t.IsArray)
+                    return IsAllowedType(t.GetElementType());
+                if (t.IsGenericType)
+                {
+                    foreach (var arg in t.GetGenericArguments())
+                        if (!IsAllowedType(arg))
+                            return false;
+                    var def = t.GetGenericTypeDefinition();
+                    return def.Namespace == "System.Collections.Generic" || def == typeof(System.Nullable<>) || IsOwnType(def);
+                }
+                return t.IsEnum || t.IsPrimitive || t == typeof(string) || t == typeof(decimal)
+                    || t == typeof(System.DateTime) || t == typeof(System.TimeSpan) || t == typeof(System.Guid)
+                    || t == typeof(System.DateTimeOffset) || IsOwnType(t);
+            }
+
+            private static bool IsOwnType(System.Type t)
+            {
+                return t.Assembly == typeof(DataFromChopToBellator).Assembly
+                    || (t.Namespace != null && t.Namespace.StartsWith("ValmeVan"));
+            }
         }
 
 
