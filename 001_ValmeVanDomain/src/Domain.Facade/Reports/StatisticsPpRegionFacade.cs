@@ -149,14 +149,14 @@ namespace ValmeVan.Domain.Facade.Reports
             if (reg)
             {
                 kol = _kliRepos.Entities.Where(k => tiporgOuz.Contains(k.mgo_ul.tiporg) &&
-                    uvds.Contains(k.mgo_ul.UidUvd) && k.date_rsla >= dt1 && k.date_rsla < dt2 && k.datepp.Value.Year > dt1.Year && k.vidpp == 2 && k.komissname.Contains("москв") && ( gun == false || k.pr_oruzh == true ))
+                    uvds.Contains(k.mgo_ul.UidUvd) && k.date_rsla >= dt1 && k.date_rsla <= dt2 && k.datepp.Value.Year > dt1.Year && k.vidpp == 2 && k.komissname.Contains("москв") && ( gun == false || k.pr_oruzh == true ))
                         .Select(k => new { f = k.f, i = k.i, o = k.o, birthday = k.birthday }).Distinct().Count();
                 return kol;
             }
             else
             {
                 kol = _kliRepos.Entities.Where(k => tiporgOuz.Contains(k.mgo_ul.tiporg) &&
-                   uvds.Contains(k.mgo_ul.UidUvd) && k.date_rsla >= dt1 && k.date_rsla < dt2 && k.datepp.Value.Year > dt1.Year && k.vidpp == 2 && !k.komissname.Contains("москв") && ( gun == false || k.pr_oruzh == true ))
+                   uvds.Contains(k.mgo_ul.UidUvd) && k.date_rsla >= dt1 && k.date_rsla <= dt2 && k.datepp.Value.Year > dt1.Year && k.vidpp == 2 && !k.komissname.Contains("москв") && ( gun == false || k.pr_oruzh == true ))
                         .Select(k => new { f = k.f, i = k.i, o = k.o, birthday = k.birthday }).Distinct().Count();
                 return kol;
             }
