@@ -85,7 +85,7 @@ namespace ValmeVan.Domain.Facade.Reports
                         workSheet.Range["G" + row].Text = docSvid.seria + " " + docSvid.nomdocstr + " " + docSvid.datedoc.GetValueOrDefault().ToShortDateString();
                     }
 
-                    var prStatus = Slov.FirstOrDefault(w => w.nomsl == 30)?.rdesc;
+                    var prStatus = Slov.FirstOrDefault(w => w.nomsl == 7035 && w.valsl == a.pr_status)?.rdesc;
                     workSheet.Range["H" + row].Text = prStatus;
                     workSheet.Range["I" + row].Text = akt.pr_hand == "1" ? "ДА" : "";
 
