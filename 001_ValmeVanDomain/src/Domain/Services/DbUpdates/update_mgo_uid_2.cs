@@ -33,19 +33,19 @@ namespace ValmeVan.Domain.Services.DbUpdates
 
                     //Обновление GUID-полей
 
-                    new MySqlCommand("update `valmevan`.`mgo_uvd` set UidUvd=uuid();", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand("update `valmevan`.`mgo_address` set UidAddr=uuid();", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand("update `valmevan`.`mgo_docset` set UidDocset=uuid();", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand("update `valmevan`.`mgo_kli` set UidKli=uuid();", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand("update `valmevan`.`mgo_kxo` set UidKxo=uuid();", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand("update `valmevan`.`mgo_kxo_or` set UidKxoor=uuid();", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand("update `valmevan`.`mgo_np` set UidNp=uuid();", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand("update `valmevan`.`mgo_ohrobj` set UidOhrobj=uuid();", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand("update `valmevan`.`mgo_ohrobj_or` set UidOhror=uuid();", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand("update `valmevan`.`mgo_prim` set UidPrim=uuid();", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand("update `valmevan`.`mgo_services` set UidServ=uuid();", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand("update `valmevan`.`mgo_uch` set UidUch=uuid();", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand("update `valmevan`.`mgo_ul` set UidUl=uuid();", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_uvd` set UidUvd=uuid();", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_address` set UidAddr=uuid();", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_docset` set UidDocset=uuid();", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_kli` set UidKli=uuid();", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_kxo` set UidKxo=uuid();", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_kxo_or` set UidKxoor=uuid();", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_np` set UidNp=uuid();", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_ohrobj` set UidOhrobj=uuid();", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_ohrobj_or` set UidOhror=uuid();", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_prim` set UidPrim=uuid();", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_services` set UidServ=uuid();", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_uch` set UidUch=uuid();", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_ul` set UidUl=uuid();", cn, tranz).ExecuteNonQuery();
 
 
                     
