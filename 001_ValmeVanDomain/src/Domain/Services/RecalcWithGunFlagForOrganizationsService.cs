@@ -107,8 +107,11 @@ namespace ValmeVan.Domain.Services
                                     d.doc_status = (short)Models.Enums.DocStatusesTypes.SpecDatedo;
                                     d.dt_status = today;
 
-                                    org.pr_rxi = false;
-                                    org.RxiDateSrok = null;
+                                    if (org.pr_rxi != true)
+                                    {
+                                        org.pr_rxi = false;
+                                        org.RxiDateSrok = null;
+                                    }
 
                                     _unitOfWork.DocsRepos.AddOrUpdateEntityNoHistory(d);
                                 }
