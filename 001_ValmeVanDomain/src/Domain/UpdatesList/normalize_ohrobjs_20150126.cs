@@ -55,7 +55,7 @@ namespace ValmeVan.Domain.Services.DbUpdates
                 {
                     var objKey = MySqlHelper.EscapeString(item.Key);
                     var sb = new StringBuilder();
-                    sb.AppendLine("START TRANSACTION;");
+                    if (tranz == null) sb.AppendLine("START TRANSACTION;");
                     // обходим элементы этой группы
                     bool first = true;
                     foreach (var addr in item)
@@ -189,9 +189,9 @@ namespace ValmeVan.Domain.Services.DbUpdates
                         }
                     }
 
-                    sb.AppendLine("COMMIT;");
+                    if (tranz == null) sb.AppendLine("COMMIT;");
 
-                    new MySqlCommand(sb.ToString(), cn).ExecuteNonQuery();
+                    new MySqlCommand(sb.ToString(), cn, tranz).ExecuteNonQuery();
                 }
             }
             catch (Exception ex)
