@@ -21,10 +21,10 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var doc = _context.mgo_doc.AsNoTracking().FirstOrDefault(k => k.uidoc == uidoc);
             if (doc == null) return result;
             var kli = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == doc.ParentUid);
-            var addr = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.tip == 5 && s.ParentUid == kli.UidKli);
-            var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kli.UidUl);
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var ip = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            var addr = kli == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.tip == 5 && s.ParentUid == kli.UidKli);
+            var ul = kli == null ? null : _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kli.UidUl);
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var ip = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
             result.CommonData["date"] = DateTime.Today.ToLongDateString();
             var act1 = "в выдаче удостоверения";
             var act2 = "о выдаче удостоверения";
@@ -36,7 +36,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             result.CommonData["vhod"] = doc.osn_nomdocstr + " от " + doc.osn_datedoc.GetValueOrDefault().ToShortDateString();
             result.CommonData["lrrdolg"] = ip?.dolg + " " + uvd?.name_bellator;
             result.CommonData["lrrfio"] = ip?.GetFamIO();
-            result.CommonData["inspektor"] = ProgramContext.CurrentUser.dolg + " " + uvd.name_bellator + " " + ProgramContext.CurrentUser.zvan + " " + ProgramContext.CurrentUser.GetIOFam();
+            result.CommonData["inspektor"] = ProgramContext.CurrentUser.dolg + " " + uvd?.name_bellator + " " + ProgramContext.CurrentUser.zvan + " " + ProgramContext.CurrentUser.GetIOFam();
             result.CommonData["inspfio"] = ProgramContext.CurrentUser.GetIOFam();
             result.CommonData["zfio"] = kli?.GetFIO();
             result.CommonData["zfamio"] = kli?.GetFamIO();
