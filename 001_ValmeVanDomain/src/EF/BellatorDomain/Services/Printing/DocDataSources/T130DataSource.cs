@@ -30,8 +30,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             }
             var addr = _context.mgo_address.AsNoTracking().OrderByDescending(s=>s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
             var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var declarAddr = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var bld = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            var declarAddr = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+            var bld = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
             result.CommonData["date"] = DateTime.Today.ToLongDateString();
             result.CommonData["comissname"] = comissName;
             result.CommonData["lrrname"] = uvd?.name_bellator;
@@ -46,7 +46,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             result.CommonData["rukfio"] = ruk?.GetFIO();
             result.CommonData["rukiofam"] = ruk?.GetIOFam();
             var firstKli = klients.FirstOrDefault();
-            var vid  = _context.mgo_slov.AsNoTracking().FirstOrDefault(d => d.nomsl == 7013 && d.valsl == firstKli.vidpp);
+            var vid  = firstKli == null ? null : _context.mgo_slov.AsNoTracking().FirstOrDefault(d => d.nomsl == 7013 && d.valsl == firstKli.vidpp);
             result.CommonData["vidpp"] = vid != null ? vid.prim : "плановой";
             var tab1 = new PrintDataTable();
             result.Tables["T1c1"] = tab1;
