@@ -109,7 +109,7 @@ namespace ValmeVan.Domain.Facade.Reports
                             {
                                 if (lic.dateot.GetValueOrDefault().ToShortDateString() != "01.01.0001")
                                 {
-                                    if (lic.datedoc.GetValueOrDefault() >= dateBegin && lic.datedoc.GetValueOrDefault() <= dateEnd)
+                                    if (lic.datedoc.GetValueOrDefault() >= dateBegin && (dateEnd == null || lic.datedoc.GetValueOrDefault() <= dateEnd))
                                     {
 
                                         sheetLchdd.Range["A" + strExel].Text = "Региональный отдел лицензионного контроля";
@@ -159,7 +159,7 @@ namespace ValmeVan.Domain.Facade.Reports
                             {
                                 if (lic.dateot.GetValueOrDefault().ToShortDateString() != "01.01.0001")
                                 {
-                                    if (lic.datedoc.GetValueOrDefault() >= dateBegin && lic.datedoc.GetValueOrDefault() <= dateEnd)
+                                    if (lic.datedoc.GetValueOrDefault() >= dateBegin && (dateEnd == null || lic.datedoc.GetValueOrDefault() <= dateEnd))
                                     {
 
                                         sheetLchdd.Range["A" + strExel].Text = "Региональный отдел лицензионного контроля";
