@@ -27,11 +27,11 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             if (doc == null) return result;
 
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            var address = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
-            var rukovod = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var address = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
+            var rukovod = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
-            var workersU = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var workersU = (uvd == null ? _context.mgo_workers.AsNoTracking().Where(s => false) : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd)).ToList();
 
             var itBellator = workersU.FirstOrDefault(s => s.tip == 19 && s.arc != true);
             var itZam = workersU.FirstOrDefault(s => s.tip == 20 && s.arc != true);
