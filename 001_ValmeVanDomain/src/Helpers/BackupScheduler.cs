@@ -101,7 +101,6 @@ namespace ValmeVan.Domain.Services
             // по расписанию бэкап должен был быть после последнего, т.е. сейчас прошли его время.
             // нужно сделать бэкап
             result = MakeBackup(settings.LastBackupsCount, log);
-            result = true;
             return result;
         }
 
