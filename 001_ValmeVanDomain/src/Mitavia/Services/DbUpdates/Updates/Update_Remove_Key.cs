@@ -261,6 +261,7 @@ namespace ValmeVan.Domain.Services.DbUpdates.Updates
                         }
                         catch (Exception)
                         {
+                            if (!command.TrimStart().StartsWith("ALTER")) throw;
                         }
 
                         i++;
@@ -463,17 +464,17 @@ namespace ValmeVan.Domain.Services.DbUpdates.Updates
                     updating?.Invoke(null, new UpdateInformation(DbTableName.mgo_ohrobj_or.ToString() + " " + System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name));
 
                     new MySqlCommand(
-                        @"ALTER TABLE `mgo_ohrobj_or`
+                        @"DELETE FROM mgo_ohrobj_or
+                                            WHERE `UidOhrobj` = '' OR `UidOhrobj` IS NULL;
+
+                                          ALTER TABLE `mgo_ohrobj_or`
 	                                        ALTER `UidOhrobj` DROP DEFAULT;
                                           ALTER TABLE `mgo_ohrobj_or`
 	                                        CHANGE COLUMN `UidOhrobj` `UidOhrobj` CHAR(36) NOT NULL AFTER `UidOhror`,
                                             DROP INDEX `u_ohrobj_or`,
 	                                        ADD UNIQUE INDEX `u_ohrobj_or` (`UidOhrobj`, `code_gun`),
 	                                        DROP COLUMN `keyorg`,
-                                            DROP COLUMN `keyohrobj`;
-
-                                          DELETE FROM mgo_ohrobj_or
-                                            WHERE `UidOhrobj` = '' OR `UidOhrobj` IS NULL;",
+                                            DROP COLUMN `keyohrobj`;",
                         cn, tranz).ExecuteNonQuery();
                 }
 
