@@ -341,8 +341,9 @@ namespace ValmeVan.Domain.Services.FileExchangeServices.Downloads
                             set " + QuoteIdentifier(u.PropertyName) + @" = @propVal
                             where " + whereCond , updateParams, null,null);
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    throw new Exception("Ошибка сохранения. Применение истории изменений (" + u.EntityTypeName + "). " + e);
                 }
             }
  
