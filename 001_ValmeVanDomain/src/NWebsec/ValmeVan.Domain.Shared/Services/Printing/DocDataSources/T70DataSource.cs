@@ -23,16 +23,16 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             if (doc == null) return result;
 
             var ul = this._context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            var adres = this._context.mgo_address.AsNoTracking()
+            var adres = ul == null ? null : this._context.mgo_address.AsNoTracking()
                 .OrderByDescending(s => s.dateot)
                 .FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 2 || s.tip == 3) && s.pr_status == 1);
-            var eoa = this._context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var eoa = ul == null ? null : this._context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
 
-            var uvd = this._context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var adress = this._context.mgo_address.AsNoTracking()
+            var uvd = ul == null ? null : this._context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var adress = uvd == null ? null : this._context.mgo_address.AsNoTracking()
                 .OrderByDescending(d => d.dateot)
                 .FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var lrrds = this._context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList()
+            var lrrds = uvd == null ? null : this._context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList()
                 .FirstOrDefault(s => s.tip == 4 && s.arc != true);
 
            
