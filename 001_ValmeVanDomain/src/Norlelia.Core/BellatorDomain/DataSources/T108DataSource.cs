@@ -25,9 +25,9 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             if (mgo_doc == null) return data;
             var kli = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == mgo_doc.ParentUid);
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kli.UidUl);
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var uvd = ul != null ? _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd) : null;
 
-            var allWorkers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var allWorkers = (uvd != null ? _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd) : _context.mgo_workers.AsNoTracking().Where(s => false)).ToList();
 
             var bellator = allWorkers.Where(s => s.tip == 4 && s.arc != true).ToList().FirstOrDefault();
 
