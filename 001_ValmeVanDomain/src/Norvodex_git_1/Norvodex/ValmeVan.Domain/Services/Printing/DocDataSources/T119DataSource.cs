@@ -37,7 +37,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                                               s.pr_status == 1
                                       orderby s.dateot descending
                                       select s).FirstOrDefault();
-                pdata.CommonData["city"] = !String.IsNullOrWhiteSpace(adrReg?.gor) ? "": adrReg?.obl;
+                pdata.CommonData["city"] = !String.IsNullOrWhiteSpace(adrReg?.gor) ? adrReg?.gor : adrReg?.obl;
                 pdata.CommonData["datefull"] = kli.dateot.GetValueOrDefault().ToLongDateString();
                 pdata.CommonData["ulnamekrat"] = ul.namekrat;
                 pdata.CommonData["ulnamefull"] = ul.namefull;
