@@ -141,6 +141,7 @@ namespace ValmeVan.Tests.Core
             Assert.Equal(1L, Count($"SELECT COUNT(*) FROM mgo_ohrobj WHERE UidOhrobj = '{obj}' AND UidUl = '{from}'"));
 
             // архивные сотрудники, уволенные раньше даты, удаляются вместе с адресами и документами
+            TestDatabase.Execute($"INSERT INTO mgo_ul (UidUl, UidUvd, IsSynced) VALUES ('{from}', '{uvd}', 0)");
             TestDatabase.Execute($"INSERT INTO mgo_kli (UidKli, UidUl, pr_status, datedo) VALUES ('{oldKli}', '{from}', 3, '2001-01-01'), ('{newKli}', '{from}', 3, '{DateTime.Today:yyyy-MM-dd}')");
             TestDatabase.Execute($"INSERT INTO mgo_doc (uidoc, ParentUid, ParentType, tipdoc, doc_status) VALUES ('{Guid.NewGuid()}', '{oldKli}', 4, 11, 1)");
             var log = new List<string>();

@@ -239,7 +239,8 @@ namespace ValmeVan.Domain.Services
             Double prog = 0;
             Double uprog = 0;
             logAction(prog.ToString("F2") + "%");
-            List<Guid> emls = _kliRepos.Entities.Where(u => u.pr_status == 3 && u.datedo < dateDo).Select(s => s.UidKli).ToList();
+            List<Guid?> uvdUls = _orgRepos.Entities.Where(o => o.UidUvd == uidUvd).Select(s => (Guid?)s.UidUl).ToList();
+            List<Guid> emls = _kliRepos.Entities.Where(u => uvdUls.Contains(u.UidUl) && u.pr_status == 3 && u.datedo < dateDo).Select(s => s.UidKli).ToList();
             uprog = 100.00 / emls.Count();
             foreach (Guid uid in emls)
             {
@@ -276,7 +277,8 @@ namespace ValmeVan.Domain.Services
             Double prog = 0;
             Double uprog = 0;
             logAction(prog.ToString("F2") + "%");
-            List<Guid> ohrobjs = _ohrRepos.Entities.Where(u => u.pr_status == 3 && u.datedo < dateDo).Select(s => s.UidOhrobj).ToList();
+            List<Guid?> uvdUls = _orgRepos.Entities.Where(o => o.UidUvd == uidUvd).Select(s => (Guid?)s.UidUl).ToList();
+            List<Guid> ohrobjs = _ohrRepos.Entities.Where(u => uvdUls.Contains(u.UidUl) && u.pr_status == 3 && u.datedo < dateDo).Select(s => s.UidOhrobj).ToList();
             uprog = 100.00 / ohrobjs.Count();
             foreach (Guid uid in ohrobjs)
             {
@@ -522,7 +524,8 @@ namespace ValmeVan.Domain.Services
             prog = 0;
             uprog = 0;
             logAction(prog.ToString("F2") + "% Сотрудники");
-            List<Guid> emls = _kliRepos.Entities.Where(u => u.pr_status == 8 && u.DateStatus < dateDo).Select(s => s.UidKli).ToList();
+            List<Guid?> uvdUls = _orgRepos.Entities.Where(o => o.UidUvd == uidUvd).Select(s => (Guid?)s.UidUl).ToList();
+            List<Guid> emls = _kliRepos.Entities.Where(u => uvdUls.Contains(u.UidUl) && u.pr_status == 8 && u.DateStatus < dateDo).Select(s => s.UidKli).ToList();
             uprog = 100.00 / emls.Count();
             foreach (Guid uid in emls)
             {
@@ -556,7 +559,7 @@ namespace ValmeVan.Domain.Services
             prog = 0;
             uprog = 0;
             logAction(prog.ToString("F2") + "% Охр. объекты");
-            List<Guid> ohrobjs = _ohrRepos.Entities.Where(u => u.pr_status == 8 && u.DateStatus < dateDo).Select(s => s.UidOhrobj).ToList();
+            List<Guid> ohrobjs = _ohrRepos.Entities.Where(u => uvdUls.Contains(u.UidUl) && u.pr_status == 8 && u.DateStatus < dateDo).Select(s => s.UidOhrobj).ToList();
             uprog = 100.00 / ohrobjs.Count();
             foreach (Guid uid in ohrobjs)
             {
@@ -598,7 +601,13 @@ namespace ValmeVan.Domain.Services
             prog = 0;
             uprog = 0;
             logAction(prog.ToString("F2") + "% Документы");
-            List<mgo_doc> docs = _docRepos.Entities.Where(w => w.doc_status == 33 && w.dt_status < dateDo).ToList();
+            List<Guid?> docParents = new List<Guid?>(uvdUls);
+            docParents.Add(uidUvd);
+            docParents.AddRange(_uchRepos.Entities.Where(u => uvdUls.Contains(u.UidUl)).Select(s => (Guid?)s.UidUch).ToList());
+            docParents.AddRange(_kliRepos.Entities.Where(u => uvdUls.Contains(u.UidUl)).Select(s => (Guid?)s.UidKli).ToList());
+            docParents.AddRange(_ohrRepos.Entities.Where(u => uvdUls.Contains(u.UidUl)).Select(s => (Guid?)s.UidOhrobj).ToList());
+            docParents.AddRange(_kxoRepos.Entities.Where(u => uvdUls.Contains(u.UidUl)).Select(s => (Guid?)s.UidKxo).ToList());
+            List<mgo_doc> docs = _docRepos.Entities.Where(w => docParents.Contains(w.ParentUid) && w.doc_status == 33 && w.dt_status < dateDo).ToList();
             uprog = 100.00 / docs.Count();
             foreach (mgo_doc doc in docs)
             {
