@@ -93,7 +93,7 @@ namespace ValmeVan.Domain.Facade
             {
                 double current_percent = 0;
                 double onePercent = 0;
-                logAction.Invoke(current_percent.ToString("F2") + "%");
+                logAction?.Invoke(current_percent.ToString("F2") + "%");
                 List<mgo_ul> orgs = items as List<mgo_ul>;
                 onePercent = 100d / items.Count();
                 if (orgs != null)
@@ -107,16 +107,16 @@ namespace ValmeVan.Domain.Facade
                             RecalcPeriodicCheckTermForClients(org, query, logAction); ///ПП
 
                         current_percent += onePercent;
-                        logAction.Invoke(current_percent.ToString("F2") + "%");
+                        logAction?.Invoke(current_percent.ToString("F2") + "%");
                     }
                 }
-                logAction.Invoke("100%");
+                logAction?.Invoke("100%");
             }
             if (typeof(T) == typeof(mgo_uvd))
             {
                 double current_percent = 0;
                 double onePercent = 0;
-                logAction.Invoke(current_percent.ToString("F2") + "%");
+                logAction?.Invoke(current_percent.ToString("F2") + "%");
                 List<mgo_uvd> uvds = items as List<mgo_uvd>;
                 if (uvds != null)
                 {
@@ -134,13 +134,13 @@ namespace ValmeVan.Domain.Facade
                                 RecalcPeriodicCheckTermForClients(org, query.ToList(), logAction); ///ПП
 
                             current_percent += onePercent;
-                            logAction.Invoke(current_percent.ToString("F2") + "%");
+                            logAction?.Invoke(current_percent.ToString("F2") + "%");
                         }
                         uvd.recalc_pp_ver = uvd.prog_ver;
                         _uvdRepos.AddOrUpdateEntity(uvd);
                     }
                 }
-                logAction.Invoke("100%");
+                logAction?.Invoke("100%");
             }
         }
 
@@ -168,7 +168,7 @@ namespace ValmeVan.Domain.Facade
             {
                 double current_percent = 0;
                 double onePercent = 0;
-                logAction.Invoke(current_percent.ToString("F2") + "% СОТР.");
+                logAction?.Invoke(current_percent.ToString("F2") + "% СОТР.");
                 List<mgo_ul> orgs = items as List<mgo_ul>;
                 onePercent = 100d / items.Count();
                 if (orgs != null)
@@ -182,16 +182,16 @@ namespace ValmeVan.Domain.Facade
                             RecalcWithGunFlagForClients(org, query); ///-оружие
 
                         current_percent += onePercent;
-                        logAction.Invoke(current_percent.ToString("F2") + "% СОТР.");
+                        logAction?.Invoke(current_percent.ToString("F2") + "% СОТР.");
                     }
                 }
-                logAction.Invoke("100% СОТР.");
+                logAction?.Invoke("100% СОТР.");
             }
             if (typeof(T) == typeof(mgo_uvd))
             {
                 double current_percent = 0;
                 double onePercent = 0;
-                logAction.Invoke(current_percent.ToString("F2") + "% СОТР.");
+                logAction?.Invoke(current_percent.ToString("F2") + "% СОТР.");
                 List<mgo_uvd> uvds = items as List<mgo_uvd>;
                 if (uvds != null)
                 {
@@ -209,11 +209,11 @@ namespace ValmeVan.Domain.Facade
                                 RecalcWithGunFlagForClients(org, query); ///-оружие
 
                             current_percent += onePercent;
-                            logAction.Invoke(current_percent.ToString("F2") + "% СОТР.");
+                            logAction?.Invoke(current_percent.ToString("F2") + "% СОТР.");
                         }
                     }
                 }
-                logAction.Invoke("100% СОТР.");
+                logAction?.Invoke("100% СОТР.");
             }
             return;
         }
