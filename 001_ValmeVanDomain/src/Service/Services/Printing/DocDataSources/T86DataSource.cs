@@ -24,17 +24,17 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var doc = _context.mgo_doc.AsNoTracking().FirstOrDefault(k => k.uidoc == uidoc);
             if (doc == null) return returnedPrintData;
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            var adresUl = _context.mgo_address.AsNoTracking()
+            var adresUl = ul == null ? null : _context.mgo_address.AsNoTracking()
             .OrderByDescending(s => s.dateot)
             .FirstOrDefault(s =>
                 s.ParentUid == ul.UidUl
                 && (s.tip == (int)FwkLists.mgoAdressList.YurAdr || s.tip == (int)FwkLists.mgoAdressList.YurAdrIndividual)
                 && s.pr_status == (int)FwkLists.prAddrType.actual);
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var uvdAddres = _context.mgo_address.AsNoTracking()
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var uvdAddres = uvd == null ? null : _context.mgo_address.AsNoTracking()
             .OrderByDescending(d => d.dateot)
                 .FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var nach = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == (int)FwkLists.mgoWorkerListList.Dolg && s.arc != true);
+            var nach = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == (int)FwkLists.mgoWorkerListList.Dolg && s.arc != true);
 
 
             returnedPrintData.CommonData["ClrrName"] = uvd?.name_uvd;
