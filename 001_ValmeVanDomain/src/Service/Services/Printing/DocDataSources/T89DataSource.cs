@@ -27,13 +27,13 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var doc = _context.mgo_doc.AsNoTracking().FirstOrDefault(k => k.uidoc == uidoc);
             if (doc == null) return returnedPrintData;
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            var adresUl = _context.mgo_address.AsNoTracking()
+            var adresUl = ul == null ? null : _context.mgo_address.AsNoTracking()
                 .OrderByDescending(s => s.dateot)
                 .FirstOrDefault(s =>
                     s.ParentUid == ul.UidUl
                     && (s.tip == (int)FwkLists.mgoAdressList.FactAdr || s.tip == (int)FwkLists.mgoAdressList.YurAdrIndividual)
                     && s.pr_status == (int)FwkLists.prAddrType.actual);
-            var ulnach = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var ulnach = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
 
 
             returnedPrintData.CommonData["ulnamekrat"] = ul != null ? ul.namekrat : "ПРЕДПРИЯТИЕ";
