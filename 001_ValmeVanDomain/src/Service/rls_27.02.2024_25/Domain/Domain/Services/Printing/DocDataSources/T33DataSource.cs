@@ -41,7 +41,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             // Получаем запись учреждения
             mgo_uvd uvd = _context.mgo_uvd
                              .AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            mgo_workers workers = _context.mgo_workers
+            mgo_workers workers = uvd == null ? null : _context.mgo_workers
                                             .AsNoTracking()
                                             .Where(s => s.UidUvd == uvd.UidUvd)
                                             .ToList()
@@ -57,7 +57,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             res.CommonData["lrrfiodp"] = workers?.GetIOFam_DP();
             res.CommonData["ulname"] = ul.namekrat;
             res.CommonData["delonum"] = ul.delo_num;
-            mgo_slov dolgRuk = _context.mgo_slov
+            mgo_slov dolgRuk = ruk == null ? null : _context.mgo_slov
                             .AsNoTracking().FirstOrDefault(d => d.nomsl == 7016 && d.valsl == ruk.dolg);
             res.CommonData["rukdolg"] = dolgRuk != null ? dolgRuk.rdesc : "";
             res.CommonData["rukfio"] = ruk?.GetIOFam();
