@@ -27,15 +27,15 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             mgo_ul ul = _context.mgo_ul
                      .AsNoTracking().FirstOrDefault(s => s.UidUl == uch.UidUl);
             // Получаем запись учреждения
-            mgo_uvd uvd = _context.mgo_uvd
+            mgo_uvd uvd = ul == null ? null : _context.mgo_uvd
                      .AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
             // Получаем адрес учреждения
-            mgo_address uvdAdress = _context.mgo_address
+            mgo_address uvdAdress = uvd == null ? null : _context.mgo_address
                                          .AsNoTracking()
                                          .OrderByDescending(d => d.dateot)
                                          .FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
             // Получаем директора ЭН
-            mgo_workers ens = _context.mgo_workers
+            mgo_workers ens = uvd == null ? null : _context.mgo_workers
                                     .AsNoTracking()
                                     .Where(s => s.UidUvd == uvd.UidUvd)
                                     .ToList()
