@@ -30,7 +30,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                                        .FirstOrDefault();
 
             // Получем учреждение которое контролирует сотруник
-            mgo_uvd uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            mgo_uvd uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
             res.CommonData["uvdname"] = uvd?.name_uvd;
             res.CommonData["fam"] = kli.f;
