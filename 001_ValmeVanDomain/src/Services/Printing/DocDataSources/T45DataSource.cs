@@ -29,9 +29,9 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
             var upol = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().Where(s => s.tip == 4 && s.arc != true).FirstOrDefault();
             var keyor = _context.mgo_dg.AsNoTracking().FirstOrDefault(dg => dg.uidoc == doc.uidoc);
-            var ore = _context.mgo_kxo_or.AsNoTracking().FirstOrDefault(s => s.UidKxoor == keyor.UidKxoor);
-            var gun = _context.mgo_gun_code.AsNoTracking().FirstOrDefault(s => s.code_gun == ore.code_gun);
-            var calibr = _context.mgo_gun_calibr.AsNoTracking().FirstOrDefault(s => s.rnumber == gun.calibr_code1);
+            var ore = keyor == null ? null : _context.mgo_kxo_or.AsNoTracking().FirstOrDefault(s => s.UidKxoor == keyor.UidKxoor);
+            var gun = ore == null ? null : _context.mgo_gun_code.AsNoTracking().FirstOrDefault(s => s.code_gun == ore.code_gun);
+            var calibr = gun == null ? null : _context.mgo_gun_calibr.AsNoTracking().FirstOrDefault(s => s.rnumber == gun.calibr_code1);
             
             result.CommonData["ord1"] = doc.datedoc.GetValueOrDefault().ToString("dd");
             result.CommonData["orm1"] = doc.datedoc.GetValueOrDefault().GetRusMonthStr();
