@@ -197,7 +197,7 @@ namespace ValmeVan.Domain.Services
 
                         #region Уведомление
 
-                        if (vipiska1.vidana_code != ulUvd.region && vipiska1.StatusPp != "2")
+                        if (ulUvd != null && vipiska1.vidana_code != ulUvd.region && vipiska1.StatusPp != "2")
                         {
                             var today = DateTime.Today;
                             var dtAkt = vipiska1.datedoc.GetValueOrDefault();
