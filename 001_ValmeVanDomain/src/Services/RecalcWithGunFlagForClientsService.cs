@@ -428,7 +428,7 @@ namespace ValmeVan.Domain.Services
                 foreach (var d in listDocs.Where(s =>
                     (s.tipdoc == (short)Docs.Parfum || s.tipdoc == (short)Docs.ParfumSmall) && s.doc_status == (short)StatusDoc.Действ).ToList())
                 {
-                    if ((tekDate - d.datedoc.Value).Days > 365)
+                    if ((tekDate - d.datedoc.GetValueOrDefault()).Days > 365)
                     {
                         d.doc_status = (short)StatusDoc.СнятСУчета;
                         d.dt_status = tekDate;
