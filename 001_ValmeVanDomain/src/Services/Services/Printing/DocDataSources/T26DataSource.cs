@@ -35,8 +35,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var rukovod = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
             var rukovodkxo = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == kxo.UidKli);
             var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var uvdadr = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(d => d.ParentUid == uvd.UidUvd);
-            var uvdich = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            var uvdadr = uvd != null ? _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(d => d.ParentUid == uvd.UidUvd) : null;
+            var uvdich = uvd != null ? _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true) : null;
 
             pdWT.CommonData["uvdname"] = uvd?.name_uvd;
             pdWT.CommonData["uvdadres"] = uvdadr?.addr_full;
