@@ -29,9 +29,9 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var bld = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s =>
                 s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
             var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var bellatorAdr = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot)
+            var bellatorAdr = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot)
                 .FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var bellatorDolg = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(
+            var bellatorDolg = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(
                 s => s.tip == 4 && s.arc != true);
 
             result.CommonData["uvdname"] = uvd?.name_uvd;
