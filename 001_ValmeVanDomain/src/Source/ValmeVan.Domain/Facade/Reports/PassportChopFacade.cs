@@ -78,7 +78,7 @@ namespace ValmeVan.Domain.Facade.Reports
                 foreach (var ob in obj)
                 {
                     var tip = _tipobjRepos.Entities.FirstOrDefault(s1 => s1.icode == ob.ObjType);
-                    s += $"{tip.namekrat} - {ob.CurentGroup.Count()}; {Environment.NewLine}";
+                    s += $"{tip?.namekrat} - {ob.CurentGroup.Count()}; {Environment.NewLine}";
                 }
                 sheet.Range[$"K{str}"].Text = s;
                 s = "";
