@@ -113,6 +113,7 @@ namespace ValmeVan.Domain.Facade
 
             if (typeof(T) == typeof(mgo_ul))
             {
+                logAction = logAction ?? (s => { });
                 double persent = 0;
                 double multiplier = 0;
                 logAction.Invoke(persent.ToString("F2") + "% ОХР. ОБ.");
