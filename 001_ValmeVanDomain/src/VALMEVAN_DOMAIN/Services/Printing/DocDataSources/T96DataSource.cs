@@ -41,7 +41,9 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
             var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
-            var searcuvd = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var searcuvd = (uvd != null
+                ? _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd)
+                : _context.mgo_workers.AsNoTracking().Take(0)).ToList();
             var lrrdp = searcuvd.FirstOrDefault(s => s.tip == 19 && s.arc != true);
             var bellator = searcuvd.FirstOrDefault(s => s.tip == 20 && s.arc != true);
             string act1 = "ДЕЙСТВИЕ1";
