@@ -28,17 +28,17 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var gnk = _context.mgo_kxo.AsNoTracking().FirstOrDefault(s => s.UidKxo == doc.ParentUid);
             if (gnk == null) return tableData;
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == gnk.UidUl);
-            var protocol = _context.mgo_doc.AsNoTracking()
+            var protocol = ul == null ? null : _context.mgo_doc.AsNoTracking()
                 .OrderByDescending(d => d.datedoc)
                 .FirstOrDefault(s => s.tipdoc == (int) TDocType.dt143Protocol && s.ParentUid == ul.UidUl);
-            var adresul = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
+            var adresul = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
                 .FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == (int) AddrType.atUL || s.tip == (int) AddrType.atPlace) && s.pr_status == (int) PRType.prPrimary);
-            var nachUl = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var nachUl = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
             var chief = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == gnk.UidKli);
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var adrlrrord = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var adrlrrord = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
                 .FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var Worker = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList()
+            var Worker = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList()
                 .FirstOrDefault(s => s.tip == (int)BellatorWorkerType.wtRuk && !s.arc.GetValueOrDefault());
 
             tableData.CommonData["date"] = DateTime.Today.ToShortDateString();
@@ -110,17 +110,17 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var gnk = _context.mgo_kxo.AsNoTracking().FirstOrDefault(s => s.UidKxo == doc.ParentUid);
             if (gnk == null) return tableData;
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == gnk.UidUl);
-            var protocol = _context.mgo_doc.AsNoTracking()
+            var protocol = ul == null ? null : _context.mgo_doc.AsNoTracking()
                 .OrderByDescending(d => d.datedoc)
                 .FirstOrDefault(s => s.tipdoc == (int)TDocType.dt143Protocol && s.ParentUid == ul.UidUl);
-            var adresul = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
+            var adresul = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
                 .FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == (int)AddrType.atUL || s.tip == (int)AddrType.atPlace) && s.pr_status == (int)PRType.prPrimary);
-            var nachUl = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var nachUl = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
             var chief = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == gnk.UidKli);
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var adrlrrord = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var adrlrrord = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
                 .FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var Worker = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList()
+            var Worker = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList()
                 .FirstOrDefault(s => s.tip == (int)BellatorWorkerType.wtRuk && !s.arc.GetValueOrDefault());
 
             tableData.CommonData["date"] = DateTime.Today.ToShortDateString();
