@@ -25,11 +25,11 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
 
-            var ulAddresses = _context.mgo_address.AsNoTracking()
+            var ulAddresses = ul == null ? null : _context.mgo_address.AsNoTracking()
                 .OrderByDescending(s => s.dateot)
                 .FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
 
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
             data.CommonData["NameKrat"] = ul != null ? ul.namekrat : "ПРЕДПРИЯТИЕ"; // краткое наименование предприятия
             if (ulAddresses != null)
