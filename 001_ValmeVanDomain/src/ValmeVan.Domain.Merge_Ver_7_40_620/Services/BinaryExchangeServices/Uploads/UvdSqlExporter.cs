@@ -370,7 +370,7 @@ namespace ValmeVan.Domain.Services.BinaryExchangeServices.Uploads {
             var fileName25 = tableName25 + "_" + sessionKey + ".dmp";
             var fullPath25 = Path.Combine(PathHelper.GetServerUploadsDir(), fileName25);
 
-            DatabaseHelper.ExecuteNonQueryCommand("select n.* into outfile '" + fullPath25 + "' FIELDS TERMINATED BY '\\terminator' LINES TERMINATED BY '\\nerminator'" +
+            DatabaseHelper.ExecuteNonQueryCommand("select distinct n.* into outfile '" + fullPath25 + "' FIELDS TERMINATED BY '\\terminator' LINES TERMINATED BY '\\nerminator'" +
                                                   " from " + tableName25 + " AS n INNER JOIN mgo_results AS u ON n.UidClient = u.UidClient INNER JOIN mgo_uvd AS uvd ON u.UidUvd = uvd.UidUvd where uvd.UidUvd = '" + bellator.UidUvd + "'");
             tmpFileNames.Add(Path.Combine(tmpAppDir, fileName25));
 
