@@ -31,12 +31,12 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             }
 
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kxo.UidUl);
-            var fulladr = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
-            var endadr = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 2 || s.tip == 3) && s.pr_status == 1);
-            var ruk = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var adrlrr = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var listworkers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var fulladr = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
+            var endadr = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 2 || s.tip == 3) && s.pr_status == 1);
+            var ruk = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var adrlrr = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+            var listworkers = (uvd == null ? _context.mgo_workers.AsNoTracking().Where(s => false) : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd)).ToList();
             var work = listworkers.FirstOrDefault(s => s.tip == 4 && !(s.arc==true));
             var kad = listworkers.FirstOrDefault(s => s.tip == 7 && !(s.arc==true));
 
@@ -60,7 +60,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             rez.CommonData["lrrdolg"] = kad != null ? kad.dolg + " " + uvd?.name_uvd : "";
             rez.CommonData["lrrzvan"] = kad?.zvan;
             rez.CommonData["lrrfio"] = kad?.GetIOFam();
-            rez.CommonData["inspektor"] = ProgramContext.CurrentUser.dolg + " " + uvd.name_bellator+" "+ ProgramContext.CurrentUser.zvan + " " + ProgramContext.CurrentUser.GetIOFam();
+            rez.CommonData["inspektor"] = ProgramContext.CurrentUser.dolg + " " + uvd?.name_bellator+" "+ ProgramContext.CurrentUser.zvan + " " + ProgramContext.CurrentUser.GetIOFam();
             rez.CommonData["inspdolg"] = ProgramContext.CurrentUser.dolg + " " + uvd?.name_bellator;
             rez.CommonData["inspzvan"] = ProgramContext.CurrentUser.zvan;
             rez.CommonData["inspfio"] = ProgramContext.CurrentUser.GetIOFam();
@@ -69,7 +69,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             rez.CommonData["rukfio1"] = ruk != null ? ruk.GetIOFam() : "";
             rez.CommonData["uladresu"] = fulladr?.addr_full;
             rez.CommonData["uladresf"] = endadr?.addr_full;
-            var kolsotr = _context.mgo_kli.AsNoTracking().Where(w => w.UidUl == ul.UidUl && (w.pr_status == 1)).Count();
+            var kolsotr = ul == null ? 0 : _context.mgo_kli.AsNoTracking().Where(w => w.UidUl == ul.UidUl && (w.pr_status == 1)).Count();
             rez.CommonData["kolsotr"] = kolsotr;
             rez.CommonData["kxoadres"] = kxo?.kxo_name;
 
