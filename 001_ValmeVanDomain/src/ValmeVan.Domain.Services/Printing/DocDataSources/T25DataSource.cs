@@ -33,14 +33,14 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             }
 
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kxo.UidUl);
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var adrlrr = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var listworkers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
-            var kad = listworkers.FirstOrDefault(s => s.tip == 4 && !(s.arc == true));
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var adrlrr = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+            var listworkers = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var kad = listworkers?.FirstOrDefault(s => s.tip == 4 && !(s.arc == true));
             var om = _context.mgo_kxo_or.AsNoTracking().OrderBy(o => o.orname).Where(w => w.UidKxo == kxo.UidKxo && w.sostor == 0).ToList();
 
             rez.CommonData["rxinum"] = doc.seria+" № "+doc.nomdocstr+" от "+ doc.datedoc.GetValueOrDefault().ToShortDateString()+"г.";
-            rez.CommonData["ulname"] = ul.namekrat;
+            rez.CommonData["ulname"] = ul?.namekrat;
             rez.CommonData["kxoname"] = kxo.kxo_name;
             rez.CommonData["datedo"] = doc.datedo.GetValueOrDefault().ToShortDateString()+"г.";
             rez.CommonData["uvddolg"] = kad?.dolg+" "+ uvd?.name_bellator;
