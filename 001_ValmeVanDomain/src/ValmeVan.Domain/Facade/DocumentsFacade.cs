@@ -287,7 +287,7 @@ namespace ValmeVan.Domain.Facade
                     if (org.tiporg != parentOrg.tiporg && !(parentOrg.tiporg == 2 && org.tiporg == 107))
                         continue;
 
-                    mgo_doc newDoc = firstDoc;
+                    mgo_doc newDoc = _context.mgo_doc.AsNoTracking().FirstOrDefault(w => w.uidoc == firstDoc.uidoc);
                     newDoc.uidoc = Guid.NewGuid();
                     newDoc.ParentUid = kli.UidKli;
                     newDoc.DateAdd = DateTime.Now;
