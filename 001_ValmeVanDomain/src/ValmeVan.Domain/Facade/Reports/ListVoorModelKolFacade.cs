@@ -99,8 +99,8 @@ namespace ValmeVan.Domain.Facade.Reports
                     sheet.Range["C" + i].Text = or.CurentGroup.Sum(k => k.kolp).ToString();
                     int? cg = or.CurentGroup != null ? or.CurentGroup.FirstOrDefault().code_gun : 0;
                     var codegun = _gunRepos.Entities.Where(c => c.code_gun == cg).FirstOrDefault();
-                    var m = _dicRepos.Entities.Where(c => c.nomsl == 7030 && c.valsl == codegun.kindgun_code).FirstOrDefault();
-                    var n = _dicRepos.Entities.Where(c => c.nomsl == 7029 && c.valsl == codegun.type_gun_code).FirstOrDefault();
+                    var m = codegun != null ? _dicRepos.Entities.Where(c => c.nomsl == 7030 && c.valsl == codegun.kindgun_code).FirstOrDefault() : null;
+                    var n = codegun != null ? _dicRepos.Entities.Where(c => c.nomsl == 7029 && c.valsl == codegun.type_gun_code).FirstOrDefault() : null;
                     sheet.Range["D" + i].Text = m != null ? m.rdescf : "";
                     sheet.Range["E" + i].Text = n != null ? n.rdescf : "";
 
@@ -138,8 +138,8 @@ namespace ValmeVan.Domain.Facade.Reports
                     int? cg = or.CurentGroup.FirstOrDefault().code_gun;
                     var codegun = _gunRepos.Entities.Where(c => c.code_gun == cg).FirstOrDefault();
 
-                    var m = _dicRepos.Entities.Where(c => c.nomsl == 7030 && c.valsl == codegun.kindgun_code).FirstOrDefault();
-                    var n = _dicRepos.Entities.Where(c => c.nomsl == 7029 && c.valsl == codegun.type_gun_code).FirstOrDefault();
+                    var m = codegun != null ? _dicRepos.Entities.Where(c => c.nomsl == 7030 && c.valsl == codegun.kindgun_code).FirstOrDefault() : null;
+                    var n = codegun != null ? _dicRepos.Entities.Where(c => c.nomsl == 7029 && c.valsl == codegun.type_gun_code).FirstOrDefault() : null;
 
                     sheet.Range["D" + i].Text = m != null ? m.rdescf : "";
                     sheet.Range["E" + i].Text = n != null ? n.rdescf : "";
@@ -177,8 +177,8 @@ namespace ValmeVan.Domain.Facade.Reports
                     int? cg = or.CurentGroup.FirstOrDefault().code_gun;
                     var codegun = _gunRepos.Entities.Where(c => c.code_gun == cg).FirstOrDefault();
 
-                    var m = _dicRepos.Entities.Where(c => c.nomsl == 7030 && c.valsl == codegun.kindgun_code).FirstOrDefault();
-                    var n = _dicRepos.Entities.Where(c => c.nomsl == 7029 && c.valsl == codegun.type_gun_code).FirstOrDefault();
+                    var m = codegun != null ? _dicRepos.Entities.Where(c => c.nomsl == 7030 && c.valsl == codegun.kindgun_code).FirstOrDefault() : null;
+                    var n = codegun != null ? _dicRepos.Entities.Where(c => c.nomsl == 7029 && c.valsl == codegun.type_gun_code).FirstOrDefault() : null;
 
                     sheet.Range["D" + i].Text = m != null ? m.rdescf : "";
                     sheet.Range["E" + i].Text = n != null ? n.rdescf : "";
@@ -215,8 +215,8 @@ namespace ValmeVan.Domain.Facade.Reports
                     int? cg = or.CurentGroup.FirstOrDefault().code_gun;
                     var codegun = _gunRepos.Entities.Where(c => c.code_gun == cg).FirstOrDefault();
 
-                    var m = _dicRepos.Entities.Where(c => c.nomsl == 7030 && c.valsl == codegun.kindgun_code).FirstOrDefault();
-                    var n = _dicRepos.Entities.Where(c => c.nomsl == 7029 && c.valsl == codegun.type_gun_code).FirstOrDefault();
+                    var m = codegun != null ? _dicRepos.Entities.Where(c => c.nomsl == 7030 && c.valsl == codegun.kindgun_code).FirstOrDefault() : null;
+                    var n = codegun != null ? _dicRepos.Entities.Where(c => c.nomsl == 7029 && c.valsl == codegun.type_gun_code).FirstOrDefault() : null;
 
                     sheet.Range["D" + i].Text = m != null ? m.rdescf : "";
                     sheet.Range["E" + i].Text = n != null ? n.rdescf : "";
@@ -255,8 +255,8 @@ namespace ValmeVan.Domain.Facade.Reports
                     int? cg = or.CurentGroup.FirstOrDefault().code_gun;
                     var codegun = _gunRepos.Entities.Where(c => c.code_gun == cg).FirstOrDefault();
 
-                    var m = _dicRepos.Entities.Where(c => c.nomsl == 7030 && c.valsl == codegun.kindgun_code).FirstOrDefault();
-                    var n = _dicRepos.Entities.Where(c => c.nomsl == 7029 && c.valsl == codegun.type_gun_code).FirstOrDefault();
+                    var m = codegun != null ? _dicRepos.Entities.Where(c => c.nomsl == 7030 && c.valsl == codegun.kindgun_code).FirstOrDefault() : null;
+                    var n = codegun != null ? _dicRepos.Entities.Where(c => c.nomsl == 7029 && c.valsl == codegun.type_gun_code).FirstOrDefault() : null;
 
                     sheet.Range["D" + i].Text = m != null ? m.rdescf : "";
                     sheet.Range["E" + i].Text = n != null ? n.rdescf : "";
@@ -292,8 +292,8 @@ namespace ValmeVan.Domain.Facade.Reports
                     int? cg = or.CurentGroup.FirstOrDefault().code_gun;
                     var codegun = _gunRepos.Entities.Where(c => c.code_gun == cg).FirstOrDefault();
 
-                    var m = _dicRepos.Entities.Where(c => c.nomsl == 7030 && c.valsl == codegun.kindgun_code).FirstOrDefault();
-                    var n = _dicRepos.Entities.Where(c => c.nomsl == 7029 && c.valsl == codegun.type_gun_code).FirstOrDefault();
+                    var m = codegun != null ? _dicRepos.Entities.Where(c => c.nomsl == 7030 && c.valsl == codegun.kindgun_code).FirstOrDefault() : null;
+                    var n = codegun != null ? _dicRepos.Entities.Where(c => c.nomsl == 7029 && c.valsl == codegun.type_gun_code).FirstOrDefault() : null;
                     sheet.Range["D" + i].Text = m != null ? m.rdescf : "";
                     sheet.Range["E" + i].Text = n != null ? n.rdescf : "";
                     j++;
@@ -330,8 +330,8 @@ namespace ValmeVan.Domain.Facade.Reports
                     int? cg = or.CurentGroup.FirstOrDefault().code_gun;
                     var codegun = _gunRepos.Entities.Where(c => c.code_gun == cg).FirstOrDefault();
 
-                    var m = _dicRepos.Entities.Where(c => c.nomsl == 7030 && c.valsl == codegun.kindgun_code).FirstOrDefault();
-                    var n = _dicRepos.Entities.Where(c => c.nomsl == 7029 && c.valsl == codegun.type_gun_code).FirstOrDefault();
+                    var m = codegun != null ? _dicRepos.Entities.Where(c => c.nomsl == 7030 && c.valsl == codegun.kindgun_code).FirstOrDefault() : null;
+                    var n = codegun != null ? _dicRepos.Entities.Where(c => c.nomsl == 7029 && c.valsl == codegun.type_gun_code).FirstOrDefault() : null;
                     sheet.Range["D" + i].Text = m != null ? m.rdescf : "";
                     sheet.Range["E" + i].Text = n != null ? n.rdescf : "";
                     j++;
@@ -367,8 +367,8 @@ namespace ValmeVan.Domain.Facade.Reports
                     int? cg = or.CurentGroup.FirstOrDefault().code_gun;
                     var codegun = _gunRepos.Entities.Where(c => c.code_gun == cg).FirstOrDefault();
 
-                    var m = _dicRepos.Entities.Where(c => c.nomsl == 7030 && c.valsl == codegun.kindgun_code).FirstOrDefault();
-                    var n = _dicRepos.Entities.Where(c => c.nomsl == 7029 && c.valsl == codegun.type_gun_code).FirstOrDefault();
+                    var m = codegun != null ? _dicRepos.Entities.Where(c => c.nomsl == 7030 && c.valsl == codegun.kindgun_code).FirstOrDefault() : null;
+                    var n = codegun != null ? _dicRepos.Entities.Where(c => c.nomsl == 7029 && c.valsl == codegun.type_gun_code).FirstOrDefault() : null;
                     sheet.Range["D" + i].Text = m != null ? m.rdescf : "";
                     sheet.Range["E" + i].Text = n != null ? n.rdescf : "";
                     j++;
