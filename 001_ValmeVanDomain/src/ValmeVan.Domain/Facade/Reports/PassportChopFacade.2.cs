@@ -27,6 +27,12 @@ namespace ValmeVan.Domain.Facade.Reports
             {
                 sheet.Range["B" + 2].Text = ul_cnt.namekrat + "(ОГРН: " + ul_cnt.ogrn + ")";
             }
+            else
+            {
+                workbook.Close();
+                excelEngine.Dispose();
+                return;
+            }
             var index = 5;
             Maxprogress = 100d / _orgRepos.Entities.Where(u => u.ogrn == ul_cnt.ogrn).Count();
             foreach (var ul in _orgRepos.Entities.Where(u => u.ogrn == ul_cnt.ogrn))
@@ -86,13 +92,13 @@ namespace ValmeVan.Domain.Facade.Reports
                 str = "";
                 foreach (var k in _kxoRepos.Entities.Where(k => k.UidUl == ul.UidUl && k.pr_status == 1))
                 {
-                    str = k.kxo_name + ";" + System.Environment.NewLine;
+                    str = str + k.kxo_name + ";" + System.Environment.NewLine;
                     var kxo_lic = _docRepos.Entities.OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 19 && s.doc_status == 1 && s.ParentUid == k.UidKxo);
                     if (kxo_lic != null)
                     {
                         str = str + kxo_lic.GetDocSNDS() + ";" + System.Environment.NewLine;
                     }
-                    var kxo_or = _orRepos.Entities.Where(or => or.mgo_kxo.UidUl == ul.UidUl && or.sostor == 0);
+                    var kxo_or = _orRepos.Entities.Where(or => or.mgo_kxo.UidKxo == k.UidKxo && or.sostor == 0);
                     var doc = kxo_or.GroupBy(or => or.orname).OrderBy(g => g.Key).Select(g => new { OrName = g.Key, CurentGroup = g });
                     foreach (var or in doc)
                     {
