@@ -143,9 +143,9 @@ public class ImageHelper
 
         var img = new Bitmap(image);
 
-        for (var i = 0; i < img.Width - 10; i += 10)
+        for (var i = 0; i < img.Width; i += 10)
         {
-            for (var j = 0; j < img.Height - 10; j += 10)
+            for (var j = 0; j < img.Height; j += 10)
             {
                 var color = img.GetPixel(i, j);
                 if (dict.ContainsKey(color))
