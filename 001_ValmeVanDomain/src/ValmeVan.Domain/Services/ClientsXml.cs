@@ -222,7 +222,7 @@ namespace ValmeVan.Domain.Services
         {
             DateTime? birthday = null;
 
-            if (Birthday.Length == 10) // dd.mm.yyyy
+            if (Birthday != null && Birthday.Length == 10) // dd.mm.yyyy
             {
                 birthday = new DateTime(int.Parse(Birthday.Substring(6, 4)), int.Parse(Birthday.Substring(3, 2)), int.Parse(Birthday.Substring(0, 2)));
             }
