@@ -22,11 +22,13 @@ namespace ValmeVan.Domain.Services.DbUpdates
                         updating(null, new DbUpdatesService.UpdateInformation(MethodInfo.GetCurrentMethod().DeclaringType.Name));
                     }
 
-                    var uid =
-                        (Guid) new MySqlCommand(string.Format("select UidUvd from `mgo_uvd` where pr_cur='1'"), cn)
+                    var uidValue =
+                        new MySqlCommand(string.Format("select UidUvd from `mgo_uvd` where pr_cur='1'"), cn)
                             .ExecuteScalar();
+                    var uid = uidValue == null || uidValue is DBNull ? (Guid?)null : (Guid)uidValue;
                     new MySqlCommand("ALTER TABLE `mgo_results` ADD COLUMN `UidUvd` CHAR(36) NULL DEFAULT NULL;", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand(string.Format("UPDATE `mgo_results` SET `UidUvd` = '{0}';", uid), cn, tranz).ExecuteNonQuery();
+                    if (uid.HasValue)
+                        new MySqlCommand(string.Format("UPDATE `mgo_results` SET `UidUvd` = '{0}';", uid.Value), cn, tranz).ExecuteNonQuery();
                 }                
             }
             catch (Exception ex)
