@@ -265,11 +265,11 @@ namespace ValmeVan.Domain.Services
                 and n1.pr_status = n2.pr_status
                 and n1.dateot = n2.dateot
                 and n1.uidul = '{0}'
-                ;", safeChopId);
+                ;", "{0}");
 
             foreach(var one in q.Split(';'))
             {
-                result.Add(one);
+                result.Add(string.Format(one, safeChopId));
             }
 
             return result.ToList();
