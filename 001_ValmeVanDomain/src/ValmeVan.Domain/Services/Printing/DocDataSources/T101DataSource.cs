@@ -28,17 +28,19 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
             var ahu = _context.mgo_doc.AsNoTracking()
                 .OrderByDescending(d => d.datedoc)
-               .FirstOrDefault(s => s.tipdoc == 8 && s.doc_status == 1 && s.ParentUid == ul.UidUl);
+               .FirstOrDefault(s => s.tipdoc == 8 && s.doc_status == 1 && s.ParentUid == doc.ParentUid);
             if (ahu == null)
             {
                ahu = _context.mgo_doc.AsNoTracking()
                     .OrderByDescending(d => d.datedoc)
-                .FirstOrDefault(s => s.tipdoc == 8 && s.ParentUid == ul.UidUl);
+                .FirstOrDefault(s => s.tipdoc == 8 && s.ParentUid == doc.ParentUid);
             }
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
 
-            var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var workers = uvd == null
+                ? _context.mgo_workers.AsNoTracking().Take(0).ToList()
+                : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
 
             // "начальник 'Имя Фамилия'"
             var nachBELLATOR = workers.FirstOrDefault(s => s.tip == 19 & s.arc != true);
@@ -79,7 +81,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 doc.datedo.GetValueOrDefault().GetDateNoQuoteDayMonthWordsYear();
 
             data.CommonData["ulnamekrat"] = ul != null ? ul.namekrat : "ПРЕДПРИЯТИЕ";
-            data.CommonData["ulinn"] = ul.inn;
+            data.CommonData["ulinn"] = ul != null ? ul.inn : "";
 
             data.CommonData["nameclrr"] = uvd != null ? uvd.name_bellator : "";
             data.CommonData["NachDolg"] = nachBELLATOR != null ? nachBELLATOR.dolg_dp : "";
