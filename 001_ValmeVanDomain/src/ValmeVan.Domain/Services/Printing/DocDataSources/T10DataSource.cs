@@ -22,7 +22,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             if (ul == null) return result;
 
             var bellator = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var bellatorAdr = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == bellator.UidUvd);
+            var bellatorAdr = bellator == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == bellator.UidUvd);
             result.CommonData["ulname"] = ul?.namekrat + " (" + ul?.delo_num + ")";
             result.CommonData["lrrname"] = bellator?.name_bellator;
             result.CommonData["lrradres"] = bellatorAdr?.addr_full;
