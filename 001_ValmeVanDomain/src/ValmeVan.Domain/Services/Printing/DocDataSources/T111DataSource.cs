@@ -22,7 +22,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             //ПРЕДПРИЯТИЕ
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
             //АДРЕС
-            var ulad = _context.mgo_address.AsNoTracking().OrderByDescending(s=>s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl
+            var ulad = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s=>s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl
                                                                                                              && (s.tip == 2
                                                                                                                  ||
                                                                                                                  s.tip ==
@@ -30,23 +30,23 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                                                                                                              s.pr_status ==
                                                                                                              1);
             //ГРАЖДАНИН
-            var emt = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var emt = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
             //инфо о действующей лицензии
-            var cg = _context.mgo_doc.AsNoTracking()
+            var cg = ul == null ? null : _context.mgo_doc.AsNoTracking()
                 .OrderByDescending(d => d.datedoc)
                 .FirstOrDefault(s => s.tipdoc == 8
                                      && s.doc_status == 1
                                      && s.ParentUid == ul.UidUl);
 
-            if (cg == null)
+            if (cg == null && ul != null)
                 cg = _context.mgo_doc.AsNoTracking()
                     .OrderByDescending(d => d.datedoc)
                     .FirstOrDefault(s => s.tipdoc == 8
                                          && s.ParentUid == ul.UidUl);
             var or = cg;
             //Ответственное лицо
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var workers =  _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var workers = (uvd == null ? _context.mgo_workers.AsNoTracking().Where(s => false) : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd)).ToList();
             var lrrwo = workers.FirstOrDefault(s => s.tip == (int) OtvUvdTip.Лицо_от_объекта
                                                     && s.arc != true);
             var lrrwf = workers.FirstOrDefault(s => s.tip == (int) OtvUvdTip.Лицо_от_филиала
