@@ -41,7 +41,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 .FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status==1);
              
             var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var lrrwork = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var uidUvd = uvd?.UidUvd;
+            var lrrwork = _context.mgo_workers.AsNoTracking().Where(s => uidUvd != null && s.UidUvd == uidUvd).ToList();
             var lrrwork2 = lrrwork.FirstOrDefault(s => s.tip == 4 && s.arc != true);  
 
 
