@@ -40,13 +40,13 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var ulprov = _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc)
                 .FirstOrDefault(s => s.tipdoc == (int)TipDocType.UlProv && s.ParentUid == ul.UidUl);
             var po = ulprov != null ? _context.mgo_po.AsNoTracking().FirstOrDefault(s => s.uidoc == ulprov.uidoc) : null;
-            var rezultProv = ulprov != null ? _context.mgo_slov.AsNoTracking().FirstOrDefault(s => s.nomsl == (int) NomslType.UlPoResult && s.valsl == po.rezult_cd) : null;
+            var rezultProv = po != null ? _context.mgo_slov.AsNoTracking().FirstOrDefault(s => s.nomsl == (int) NomslType.UlPoResult && s.valsl == po.rezult_cd) : null;
 
             var doc = _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc)
                 .FirstOrDefault(s => s.tipdoc == (int)TipDocType.PSO && s.doc_status == (int)DocstatusType.Execute && s.ParentUid == uidKxo);
 
             var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var workdp = _context.mgo_workers.AsNoTracking()
+            var workdp = uvd == null ? null : _context.mgo_workers.AsNoTracking()
                 .Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
 
 
