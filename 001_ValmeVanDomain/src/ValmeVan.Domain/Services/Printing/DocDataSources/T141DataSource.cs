@@ -36,7 +36,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             }
             var postan = docl;
             var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var workers = (uvd != null ? _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd) : _context.mgo_workers.AsNoTracking().Take(0)).ToList();
             var molrl = workers.FirstOrDefault(s => s.tip == (int)PositionUVDTip.MOLRR && s.arc != true);
             string act1 = "ДЕЙСТВИЕ1";
             if (postan != null)
