@@ -43,7 +43,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 			}
 
 			mgo_uvd uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-			var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+			var workers = uvd == null ? new List<mgo_workers>() : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
 			mgo_workers ukravto = workers.FirstOrDefault(s => s.tip == (short)TypeWorker.EmployeeAuthor && s.arc != true);
 
 			result.CommonData["date"] = DateTime.Today.ToLongDateString();
