@@ -26,10 +26,12 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 return result;
 
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var emz = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+            var ulUidUvd = ul?.UidUvd;
+            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ulUidUvd);
+            var uvdUid = uvd?.UidUvd;
+            var emz = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvdUid);
 
-            var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var workers = _context.mgo_workers.AsNoTracking().Where(s => uvdUid != null && s.UidUvd == uvdUid).ToList();
             //Получим первого начальника ТЭВ в ТЭВ
             var tuv = workers.FirstOrDefault(s => s.tip == 4 && s.arc != true);
             
@@ -50,7 +52,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             result.CommonData["lrrzvan"] = inspektor?.zvan;
             result.CommonData["lrrfio"] = inspektor?.GetIOFam();
 
-            result.CommonData["inspektor"] = ProgramContext.CurrentUser.dolg + " " + uvd.name_bellator + " " + ProgramContext.CurrentUser.zvan + " " + ProgramContext.CurrentUser.GetIOFam();
+            result.CommonData["inspektor"] = ProgramContext.CurrentUser.dolg + " " + uvd?.name_bellator + " " + ProgramContext.CurrentUser.zvan + " " + ProgramContext.CurrentUser.GetIOFam();
             result.CommonData["inspdolg"] = ProgramContext.CurrentUser.dolg + " " + uvd?.name_bellator;
             result.CommonData["inspzvan"] = ProgramContext.CurrentUser.zvan;
             result.CommonData["inspfio"] = ProgramContext.CurrentUser.GetIOFam();
