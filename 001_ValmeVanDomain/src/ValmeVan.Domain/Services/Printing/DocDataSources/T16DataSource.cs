@@ -30,17 +30,20 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
 
-            var ruk = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);//руководитель ЛРР
+            var nachUidKli = ul?.NachUidKli;
+            var ruk = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == nachUidKli);//руководитель ЛРР
 
             if (ruk != null)
             {
                 doljruklia = _context.mgo_slov.AsNoTracking().FirstOrDefault(d => d.nomsl == 7016 && (int?)d.valsl == ruk.dolg);//должность руководителя ЛРР
             }
 
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var emz = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+            var ulUidUvd = ul?.UidUvd;
+            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ulUidUvd);
+            var uvdUid = uvd?.UidUvd;
+            var emz = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvdUid);
 
-            var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var workers = _context.mgo_workers.AsNoTracking().Where(s => uvdUid != null && s.UidUvd == uvdUid).ToList();
             //Получим первого начальника ТЭВ в ТЭВ
             var tuv = workers.FirstOrDefault(s => s.tip == 4 && s.arc != true);
 
@@ -65,7 +68,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             result.CommonData["lrrzvan"] = inspektor?.zvan;
             result.CommonData["lrrfio"] = inspektor?.GetIOFam();
 
-            result.CommonData["inspektor"] = ProgramContext.CurrentUser.dolg + " " + uvd.name_bellator + " " + ProgramContext.CurrentUser.zvan + " " + ProgramContext.CurrentUser.GetIOFam();
+            result.CommonData["inspektor"] = ProgramContext.CurrentUser.dolg + " " + uvd?.name_bellator + " " + ProgramContext.CurrentUser.zvan + " " + ProgramContext.CurrentUser.GetIOFam();
             result.CommonData["inspdolg"] = ProgramContext.CurrentUser.dolg + " " + uvd?.name_bellator;
             result.CommonData["inspzvan"] = ProgramContext.CurrentUser.zvan;
             result.CommonData["inspfio"] = ProgramContext.CurrentUser.GetIOFam();
