@@ -36,7 +36,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             data.CommonData["lrrfiodp"] = bellator?.GetIOFam_DP();
             data.CommonData["ulname"] = ul.namekrat;
             data.CommonData["delonum"] = ul.delo_num;
-            var kzrr = _context.mgo_slov.AsNoTracking().FirstOrDefault(d => d.nomsl == (int)SlovWidSviUst.BellatorDolg && d.valsl == ruk.dolg);
+            var kzrr = ruk == null ? null : _context.mgo_slov.AsNoTracking().FirstOrDefault(d => d.nomsl == (int)SlovWidSviUst.BellatorDolg && d.valsl == ruk.dolg);
             data.CommonData["rukdolg"] = kzrr != null ? kzrr.rdesc : "";
             data.CommonData["rukfio"] = ruk?.GetIOFam();
 
