@@ -47,7 +47,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                     break;
                 case (short)ValmeVanDocTypes.Postanovlenie_Kli:
                     kli = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == doc.ParentUid);
-                    ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kli.UidUl);
+                    ul = kli == null ? null : _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kli.UidUl);
 
                     if (kli != null)
                     {
@@ -60,10 +60,10 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                     break;
             }
 
-            uvd =
+            uvd = ul == null ? null :
                 _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
-            addr = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot)
+            addr = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot)
                 .FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
 
 
@@ -78,7 +78,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             data.CommonData["text"] = doc.vidana;
             data.CommonData["uvdadres"] = addr?.addr_full;
             data.CommonData["inspfio"] = ProgramContext.CurrentUser.dolg + " " +
-                                         uvd.name_bellator + " " +
+                                         uvd?.name_bellator + " " +
                                          ProgramContext.CurrentUser.zvan + " " +
                                          ProgramContext.CurrentUser.GetIOFam();
             data.CommonData["insptelefon"] = ProgramContext.CurrentUser.telefon;
