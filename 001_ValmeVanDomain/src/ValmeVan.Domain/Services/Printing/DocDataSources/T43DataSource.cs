@@ -34,7 +34,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var     uvdAddr  = _context.mgo_address.AsNoTracking().OrderByDescending(d=>d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
             var     uvdNach  = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc!=true);
             var keyor = _context.mgo_dg.AsNoTracking().FirstOrDefault(dg => dg.uidoc == doc.uidoc);
-            var     k        = _context.mgo_kxo_or.AsNoTracking().FirstOrDefault(s => s.UidKxoor == keyor.UidKxoor);
+            var     k        = keyor == null ? null : _context.mgo_kxo_or.AsNoTracking().FirstOrDefault(s => s.UidKxoor == keyor.UidKxoor);
 
 
 
