@@ -47,6 +47,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 foreach (var pay in pays)
                 {
                     var rtT1c1 = new PrintDataRow();
+                    fullName = "";
+                    ul = null;
 
                     DateTime dtPay = pay.date_pay.GetValueOrDefault();
                     var doc = _context.mgo_doc
@@ -60,7 +62,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
                     if (pay.tipdoc == (int) TipDoc.DVU || pay.tipdoc == (int) TipDoc.DVUOsv)
                     {
-                        kli = _context.mgo_kli
+                        kli = doc == null ? null : _context.mgo_kli
                             .AsNoTracking()
                             .FirstOrDefault(s => s.UidKli == doc.ParentUid);
 
@@ -71,7 +73,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                     }
                     else if (pay.tipdoc == (int) TipDoc.DVI)
                     {
-                        kxo = _context.mgo_kxo
+                        kxo = doc == null ? null : _context.mgo_kxo
                             .AsNoTracking()
                             .FirstOrDefault(s => s.UidKxo == doc.ParentUid);
 
