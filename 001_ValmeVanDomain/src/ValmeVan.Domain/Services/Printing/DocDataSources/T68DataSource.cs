@@ -28,18 +28,18 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 			mgo_ul ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
 
 			//адрес юр лица
-			mgo_address uladdress = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == (int)TipAdres.Correspondence || s.tip == (int)TipAdres.TipUl) && s.pr_status == (int)TipPrizStatus.Active);
+			mgo_address uladdress = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == (int)TipAdres.Correspondence || s.tip == (int)TipAdres.TipUl) && s.pr_status == (int)TipPrizStatus.Active);
 
 			//руководитель
-			mgo_kli emy = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+			mgo_kli emy = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
 
-			mgo_uvd uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+			mgo_uvd uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
 			// адрес управления
-			mgo_address uvdaddress = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+			mgo_address uvdaddress = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
 
 			//начальник
-			mgo_workers workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == (int)TipWorkers.LocalBoss && s.arc != true);
+			mgo_workers workers = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == (int)TipWorkers.LocalBoss && s.arc != true);
 
 			data.CommonData["uvdname"] = uvd?.name_uvd;
 			data.CommonData["uvdadres"] = uvdaddress?.addr_full;
