@@ -22,26 +22,26 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
 			mgo_ul ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
 
-			mgo_doc lastdoc = _context.mgo_doc
+			mgo_doc lastdoc = ul == null ? null : _context.mgo_doc
 				.AsNoTracking()
 				.OrderByDescending(d => d.datedoc)
 				.FirstOrDefault(s => s.tipdoc == (int)TipDoc.tdProverka_Vidacha_Razreshenie && s.ParentUid == ul.UidUl);
 
 			//адрес юр лица
-			mgo_address uladdress = _context.mgo_address
+			mgo_address uladdress = ul == null ? null : _context.mgo_address
 				.AsNoTracking()
 				.OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == (int)TipAdres.Registration || s.tip == (int)TipAdres.TipUl) && s.pr_status == (int)TipPrizStatus.Active);
 
 			//руководитель
-			mgo_kli emy = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+			mgo_kli emy = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
 
-			mgo_uvd uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+			mgo_uvd uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
 			// адрес управления
-			mgo_address uvdaddress = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+			mgo_address uvdaddress = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
 
 			//начальник
-			mgo_workers workers = _context.mgo_workers
+			mgo_workers workers = uvd == null ? null : _context.mgo_workers
 				.AsNoTracking()
 				.Where(s => s.UidUvd == uvd.UidUvd)
 				.ToList()
