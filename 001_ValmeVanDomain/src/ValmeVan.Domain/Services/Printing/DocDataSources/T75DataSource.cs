@@ -20,14 +20,14 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var doc = _context.mgo_doc.AsNoTracking().FirstOrDefault(k => k.uidoc == uidoc);
             if (doc == null) return res;
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            var basedoc = _context.mgo_doc.AsNoTracking().OrderByDescending(d=>d.datedoc).FirstOrDefault(s=>s.tipdoc == 23 && s.ParentUid == ul.UidUl);
-            var ulAdr = _context.mgo_address.AsNoTracking()
+            var basedoc = ul == null ? null : _context.mgo_doc.AsNoTracking().OrderByDescending(d=>d.datedoc).FirstOrDefault(s=>s.tipdoc == 23 && s.ParentUid == ul.UidUl);
+            var ulAdr = ul == null ? null : _context.mgo_address.AsNoTracking()
                 .OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 2 || s.tip == 3) && s.pr_status == 1);
-            var ulRuk = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var uvdAdr = _context.mgo_address.AsNoTracking()
+            var ulRuk = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var uvdAdr = uvd == null ? null : _context.mgo_address.AsNoTracking()
                 .OrderByDescending(d=>d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var uvdRuk = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            var uvdRuk = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
             // Параметры
             res.CommonData["date"] = DateTime.Today.ToShortDateString();
             res.CommonData["naspunkt"] = uvdAdr != null ? uvdAdr.obl : "";
