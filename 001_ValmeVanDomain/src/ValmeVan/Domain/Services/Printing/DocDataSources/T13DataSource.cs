@@ -23,24 +23,24 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             }
             mgo_kli kli = _context.mgo_kli.AsNoTracking()
                 .FirstOrDefault(s => s.UidKli == doc.ParentUid);
-            mgo_ul ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s =>
+            mgo_ul ul = kli == null ? null : _context.mgo_ul.AsNoTracking().FirstOrDefault(s =>
                        s.UidUl == kli.UidUl);
-            mgo_address address = _context.mgo_address.AsNoTracking()
+            mgo_address address = ul == null ? null : _context.mgo_address.AsNoTracking()
                 .OrderByDescending(d => d.dateot)
                 .FirstOrDefault(s => s.ParentUid == ul.UidUl
                 && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
-            mgo_uvd uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var bellatorArc = _context.mgo_workers.AsNoTracking()
+            mgo_uvd uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var bellatorArc = uvd == null ? null : _context.mgo_workers.AsNoTracking()
                 .Where(s => s.UidUvd == uvd.UidUvd)
                 .ToList()
                 .FirstOrDefault(s => s.tip == 4 && s.arc != true );
             mgo_dg keyor = _context.mgo_dg.AsNoTracking()
                   .FirstOrDefault(dg => dg.uidoc == doc.uidoc);
-            mgo_kxo_or kxoor = _context.mgo_kxo_or.AsNoTracking()
+            mgo_kxo_or kxoor = keyor == null ? null : _context.mgo_kxo_or.AsNoTracking()
                 .FirstOrDefault(s => s.UidKxoor == keyor.UidKxoor);
-            var gunCode = _context.mgo_gun_code.AsNoTracking()
+            var gunCode = kxoor == null ? null : _context.mgo_gun_code.AsNoTracking()
                 .FirstOrDefault(s => s.code_gun == kxoor.code_gun);
-            var gunCalibr = _context.mgo_gun_calibr.AsNoTracking()
+            var gunCalibr = gunCode == null ? null : _context.mgo_gun_calibr.AsNoTracking()
                .FirstOrDefault(s => s.rnumber == gunCode.calibr_code1);
             result.CommonData["f"] = kli?.f;
             result.CommonData["i"] = kli?.i;
