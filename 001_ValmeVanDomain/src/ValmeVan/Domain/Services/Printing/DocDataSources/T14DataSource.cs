@@ -25,11 +25,11 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             }
             mgo_ul ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s =>
                        s.UidUl == doc.ParentUid);
-            mgo_uvd uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            mgo_address address = _context.mgo_address.AsNoTracking()
+            mgo_uvd uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            mgo_address address = uvd == null ? null : _context.mgo_address.AsNoTracking()
                 .OrderByDescending(d => d.dateot)
                 .FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var workersUVD = _context.mgo_workers.AsNoTracking()
+            var workersUVD = uvd == null ? new List<mgo_workers>() : _context.mgo_workers.AsNoTracking()
                 .Where(s => s.UidUvd == uvd.UidUvd)
                 .ToList();
             mgo_workers uvdArc = workersUVD
@@ -53,7 +53,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             result.CommonData["lrrzvan"] = bellatorArc?.zvan;
             result.CommonData["lrrfio"] = bellatorArc?.GetIOFam();
             result.CommonData["inspektor"] = ProgramContext.CurrentUser.dolg 
-                + " " + uvd.name_bellator + " " 
+                + " " + uvd?.name_bellator + " " 
                 + ProgramContext.CurrentUser.zvan
                 + " " + ProgramContext.CurrentUser.GetIOFam();
             result.CommonData["inspdolg"] = ProgramContext.CurrentUser.dolg + " " + uvd?.name_bellator;
@@ -98,9 +98,10 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                     kli = _context.mgo_kli.AsNoTracking()
                         .FirstOrDefault(s => s.UidKli == rsla.ParentUid);
                 }
-                short pr_task = short.Parse(rsla.pr_task.ToString());
-                mgo_slov slov = _context.mgo_slov.AsNoTracking()
-                    .FirstOrDefault(s => s.nomsl == 7017 && s.valsl == pr_task);
+                short pr_task;
+                mgo_slov slov = short.TryParse(rsla?.pr_task.ToString(), out pr_task)
+                    ? _context.mgo_slov.AsNoTracking()
+                    .FirstOrDefault(s => s.nomsl == 7017 && s.valsl == pr_task) : null;
                 prow["T2c1"] = (i++);
                 prow["c2"] = kli?.GetFIO();
                 prow["c3"] = slov?.rdesc;
@@ -125,6 +126,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                     keyor = _context.mgo_dg.AsNoTracking()
                          .FirstOrDefault(dg => dg.uidoc == rsla.uidoc);
                 }
+                kxoor = null;
                 if (keyor != null)
                 {
                     kxoor = _context.mgo_kxo_or.AsNoTracking()
