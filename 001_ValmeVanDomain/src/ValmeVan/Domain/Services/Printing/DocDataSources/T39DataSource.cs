@@ -41,10 +41,10 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var bellator = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == (int)mgo_enums.WorkerType.Start && s.arc != true);
             var pp = _context.mgo_dg.AsNoTracking().FirstOrDefault(dg => dg.uidoc == doc.uidoc);
 
-            var orOr = _context.mgo_kxo_or.AsNoTracking().FirstOrDefault(s => s.UidKxoor == pp.UidKxoor);
+            var orOr = pp == null ? null : _context.mgo_kxo_or.AsNoTracking().FirstOrDefault(s => s.UidKxoor == pp.UidKxoor);
 
-            var gun_code = _context.mgo_gun_code.AsNoTracking().FirstOrDefault(s => s.code_gun == orOr.code_gun);
-            var gun_calibr = _context.mgo_gun_calibr.AsNoTracking().FirstOrDefault(s => s.rnumber == gun_code.calibr_code1);
+            var gun_code = orOr == null ? null : _context.mgo_gun_code.AsNoTracking().FirstOrDefault(s => s.code_gun == orOr.code_gun);
+            var gun_calibr = gun_code == null ? null : _context.mgo_gun_calibr.AsNoTracking().FirstOrDefault(s => s.rnumber == gun_code.calibr_code1);
 
             result.CommonData["ulname"] = klo.namekrat;
             result.CommonData["lrrdolgdp"] = bellator?.dolg_dp;
