@@ -520,6 +520,8 @@ namespace ValmeVan.Domain.Facade
 								_docRepos.DeleteEntityByKeyWitUidUl(uidUl, rec);
 							}
 						}
+						else
+							sb.AppendLine(sMessage);
 					}
 
 					DatabaseHelper.ClearResults(doc.uidoc);
