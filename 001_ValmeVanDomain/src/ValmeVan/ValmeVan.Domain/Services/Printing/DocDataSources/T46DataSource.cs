@@ -32,16 +32,16 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var doc = _context.mgo_doc.AsNoTracking().FirstOrDefault(k => k.uidoc == uidoc);
             if (doc == null) return ret;
             var kli = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == doc.ParentUid);
-            var menLSDoc = _context.mgo_doc.AsNoTracking().OrderByDescending(d=>d.datedoc)
+            var menLSDoc = kli == null ? null : _context.mgo_doc.AsNoTracking().OrderByDescending(d=>d.datedoc)
                 .FirstOrDefault(d => d.ParentUid == kli.UidKli && d.tipdoc == 11 && d.doc_status == 1);
-            var enbornaddr = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.tip == 8 && s.ParentUid == kli.UidKli && s.pr_status == 1);
-            var reginaddr = _context.mgo_address.AsNoTracking().OrderByDescending(d=>d.dateot).FirstOrDefault(s => s.tip == 5 && s.ParentUid == kli.UidKli && s.pr_status == 1);
-            var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kli.UidUl);
+            var enbornaddr = kli == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.tip == 8 && s.ParentUid == kli.UidKli && s.pr_status == 1);
+            var reginaddr = kli == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d=>d.dateot).FirstOrDefault(s => s.tip == 5 && s.ParentUid == kli.UidKli && s.pr_status == 1);
+            var ul = kli == null ? null : _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kli.UidUl);
             //Адрес ЮЛ по прописке
-            var asul = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var adruvd = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var bellator = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            var asul = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var adruvd = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+            var bellator = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
             var kuda = _context.mgo_docrekv.AsNoTracking().FirstOrDefault(s => s.uidoc == doc.uidoc && s.param == 8);
             var komu = _context.mgo_docrekv.AsNoTracking().FirstOrDefault(s => s.uidoc == doc.uidoc && s.param == 9);
             var adres = _context.mgo_docrekv.AsNoTracking().FirstOrDefault(s => s.uidoc == doc.uidoc && s.param == 10);
@@ -90,9 +90,9 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                     break;
             }
             ret.CommonData["namedoc"] = namedoc;
-            ret.CommonData["rekvdoc"] = doc.seria + " № " + doc.nomdocstr + " от " + doc.datedoc.Value.ToString("dd") + " " +
+            ret.CommonData["rekvdoc"] = doc.seria + " № " + doc.nomdocstr + " от " + doc.datedoc.GetValueOrDefault().ToString("dd") + " " +
                                         doc.datedoc.GetValueOrDefault().GetRusMonthStr() + " " +
-                                        doc.datedoc.Value.ToString("yyyy") + "г." + vidandoc;
+                                        doc.datedoc.GetValueOrDefault().ToString("yyyy") + "г." + vidandoc;
             ret.CommonData["lrrdolg"] = lrrdolg;
             ret.CommonData["lrrzvan"] = lrrzvan;
             //кодаты документа назначения
@@ -137,10 +137,10 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var doc = docs.FirstOrDefault();
             if (doc == null) return ret;
             var kliul = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == doc.ParentUid);
-            var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kliul.UidUl);
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var adruvd = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var bellator = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            var ul = kliul == null ? null : _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kliul.UidUl);
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var adruvd = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+            var bellator = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
          mgo_kli _kli=null;
             //common
             //данные органа выдачи лицензии
