@@ -51,6 +51,7 @@ namespace ValmeVan.Domain.Services
       string LogInfo = "Обработка завершена.";
       string fam; string name; string otch; DateTime? dr;
       string p3; string p14; int thisYear = DateTime.Now.Year;
+      excelEngine = null; workbook = null; workSheet = null;
       try
       {
         excelEngine = new ExcelEngine();
@@ -79,7 +80,9 @@ namespace ValmeVan.Domain.Services
           foreach (mgo_kli kli in klis)
           {
             mgo_ul ul = _context.mgo_ul.FirstOrDefault(w => w.UidUl == kli.UidUl);
+            if (ul == null) continue;
             mgo_uvd uvd = _context.mgo_uvd.FirstOrDefault(w => w.UidUvd == ul.UidUvd);
+            if (uvd == null) continue;
 
             if (p3 == ul.namekrat && p14 == uvd.name_ao)
             {
@@ -119,10 +122,14 @@ namespace ValmeVan.Domain.Services
         LogInfo = "Обработка была прервана.";
       }
       logAction(LogInfo);
-      workbook.SaveAs(pathReport);
-      workbook.Close();
-      excelEngine.Dispose();
-      Process.Start(pathReport);
+      if (workSheet != null)
+      {
+        workbook.SaveAs(pathReport);
+        workbook.Close();
+        Process.Start(pathReport);
+      }
+      else if (workbook != null) workbook.Close();
+      if (excelEngine != null) excelEngine.Dispose();
       return;
     }
     /*  ==================================================================================================================================  */
@@ -134,6 +141,7 @@ namespace ValmeVan.Domain.Services
     {
       string LogInfo = "Обработка завершена.";
       string fam; string name; string otch; DateTime? dr;
+      excelEngine = null; workbook = null; workSheet = null;
       try
       {
         excelEngine = new ExcelEngine();
@@ -203,7 +211,7 @@ namespace ValmeVan.Domain.Services
             workSheet.Range["I" + row].Text = lastDiplom.datedoc.GetValueOrDefault().ToShortDateString();
             mgo_kli kli = _kliRepos.Entities.FirstOrDefault(k => k.UidKli == lastDiplom.ParentUid);
             mgo_ul ul = _orgRepos.Entities.FirstOrDefault(o => o.UidUl == kli.UidUl);
-            mgo_uvd uvd = _uvdRepos.Entities.FirstOrDefault(u => u.UidUvd == ul.UidUvd);
+            mgo_uvd uvd = ul == null ? null : _uvdRepos.Entities.FirstOrDefault(u => u.UidUvd == ul.UidUvd);
             if (uvd != null) workSheet.Range["J" + row].Text = uvd.name_ao;
             mgo_workers work = _workRepos.Entities.FirstOrDefault(w => w.login == lastDiplom.inspector);
             if (work != null) workSheet.Range["K" + row].Text = work.GetFamIO();
@@ -225,10 +233,14 @@ namespace ValmeVan.Domain.Services
         LogInfo = "Обработка была прервана.";
       }
       logAction(LogInfo);
-      workbook.SaveAs(pathReport);
-      workbook.Close();
-      excelEngine.Dispose();
-      Process.Start(pathReport);
+      if (workSheet != null)
+      {
+        workbook.SaveAs(pathReport);
+        workbook.Close();
+        Process.Start(pathReport);
+      }
+      else if (workbook != null) workbook.Close();
+      if (excelEngine != null) excelEngine.Dispose();
       return;
     }
     /*  ==================================================================================================================================  */
@@ -241,6 +253,7 @@ namespace ValmeVan.Domain.Services
       string LogInfo = "Обработка завершена.";
       string ul; string name; string adr;
       string strah; string traum; string cost;
+      excelEngine = null; workbook = null; workSheet = null;
       try
       {
         excelEngine = new ExcelEngine();
@@ -270,10 +283,14 @@ namespace ValmeVan.Domain.Services
         LogInfo = "Обработка была прервана.";
       }
       logAction(LogInfo);
-      workbook.SaveAs(pathReport);
-      workbook.Close();
-      excelEngine.Dispose();
-      Process.Start(pathReport);
+      if (workSheet != null)
+      {
+        workbook.SaveAs(pathReport);
+        workbook.Close();
+        Process.Start(pathReport);
+      }
+      else if (workbook != null) workbook.Close();
+      if (excelEngine != null) excelEngine.Dispose();
       return;
     }
     /*  ==================================================================================================================================  */
