@@ -26,13 +26,14 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             if (doc == null) return dataWithTables;
 
             mgo_ul ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            mgo_address ur = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
+            mgo_address ur = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
                 .FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == (int)TypesAddress.MAIN || s.tip == (int)TypesAddress.OSN) &&
                 s.pr_status == (int)EntityStatuses.Active);
-            mgo_kli res = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            mgo_kli res = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
 
-            mgo_uvd lic = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var wrks = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == lic.UidUvd).ToList();
+            mgo_uvd lic = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var wrks = (lic != null ? _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == lic.UidUvd)
+                : _context.mgo_workers.AsNoTracking().Where(s => false)).ToList();
             var guardshort = wrks.FirstOrDefault(s => s.tip == (int)TypesWorkers.GuardsShort && s.arc != true);
             var guardfull = wrks.FirstOrDefault(s => s.tip == (int)TypesWorkers.GuardsFull && s.arc != true);
 
