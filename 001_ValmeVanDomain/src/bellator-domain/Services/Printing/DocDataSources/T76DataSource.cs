@@ -27,12 +27,12 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 return templData;
             }
             var UL = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == Kxo.UidUl);
-            var ULP = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == UL.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
-            var UL_NACH = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == UL.NachUidKli);
+            var ULP = UL == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == UL.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
+            var UL_NACH = UL == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == UL.NachUidKli);
             var ISP = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == Kxo.UidKli);
-            var UVD = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == UL.UidUvd);
-            var ADRUVD = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == UVD.UidUvd);
-            var UVDIsp = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == UVD.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            var UVD = UL == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == UL.UidUvd);
+            var ADRUVD = UVD == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == UVD.UidUvd);
+            var UVDIsp = UVD == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == UVD.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
             templData.CommonData["uvdname"] = UVD?.name_uvd;
             templData.CommonData["uvdadres"] = ADRUVD?.addr_full;
             templData.CommonData["uvdfio"] = UVDIsp?.GetIOFam();
@@ -66,7 +66,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 PrintDataRow node1__1 = new PrintDataRow();
                 PrintDataRow node1__2 = new PrintDataRow();
                 var codeGun = _context.mgo_gun_code.AsNoTracking().FirstOrDefault(s => s.code_gun == opkoryle.code_gun);
-                var name = _context.mgo_slov.AsNoTracking().FirstOrDefault(s => s.nomsl == 7030 && (int)s.valsl == codeGun.kindgun_code);
+                var name = codeGun == null ? null : _context.mgo_slov.AsNoTracking().FirstOrDefault(s => s.nomsl == 7030 && (int)s.valsl == codeGun.kindgun_code);
                 kolp = opkoryle.kolp.Value;
 
                 node1__1["T1c1"] = $"{name?.rdesc.ToLower()} {opkoryle.orname} - {kolp} ({RusNumbers.RusSpelledOut(kolp, is_female)}) ед.";
