@@ -27,12 +27,12 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 return templData;
             }
             var UL = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kxo.UidUl);
-            var Enf = _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 23 && s.ParentUid == UL.UidUl);
-            var Adr = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == UL.UidUl && (s.tip == 2 || s.tip == 3) && s.pr_status == 1);
-            var UL_NACH = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == UL.NachUidKli);
-            var UVD = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == UL.UidUvd);
-            var ADRUVD = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == UVD.UidUvd);
-            var UVDIsp = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == UVD.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            var Enf = UL == null ? null : _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 23 && s.ParentUid == UL.UidUl);
+            var Adr = UL == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == UL.UidUl && (s.tip == 2 || s.tip == 3) && s.pr_status == 1);
+            var UL_NACH = UL == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == UL.NachUidKli);
+            var UVD = UL == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == UL.UidUvd);
+            var ADRUVD = UVD == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == UVD.UidUvd);
+            var UVDIsp = UVD == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == UVD.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
             templData.CommonData["date"] = DateTime.Today.ToShortDateString();
             templData.CommonData["naspunkt"] = ADRUVD != null ? ADRUVD.obl : "";
             string act1 = "ДЕЙСТВИЕ1",
