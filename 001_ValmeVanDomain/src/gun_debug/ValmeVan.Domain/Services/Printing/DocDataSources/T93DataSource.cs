@@ -25,10 +25,10 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 return ret;
 
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            var uaddr = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 2 || s.tip == 3) && s.pr_status == 1);
-            var ruk = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
-            var bellatorUvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == bellatorUvd.UidUvd).ToList();
+            var uaddr = ul != null ? _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 2 || s.tip == 3) && s.pr_status == 1) : null;
+            var ruk = ul != null ? _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli) : null;
+            var bellatorUvd = ul != null ? _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd) : null;
+            var workers = (bellatorUvd != null ? _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == bellatorUvd.UidUvd) : _context.mgo_workers.AsNoTracking().Where(s => false)).ToList();
 
             var zdgl = workers.FirstOrDefault(s => s.tip == 4 && s.arc != true);
             var ofpb = workers.FirstOrDefault(s => s.tip == 7 && s.arc != true);
@@ -53,7 +53,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             foreach (var znlrr in _context.mgo_kxo_or.AsNoTracking().Where(o => o.uidoc == doc.uidoc && o.code_gun > 23).ToList())
             {
                 var codeGun = _context.mgo_gun_code.AsNoTracking().FirstOrDefault(s => s.code_gun == znlrr.code_gun);
-                var label = _context.mgo_slov.AsNoTracking().FirstOrDefault(s => s.nomsl == 7030 && (int)s.valsl == codeGun.kindgun_code);
+                var label = codeGun != null ? _context.mgo_slov.AsNoTracking().FirstOrDefault(s => s.nomsl == 7030 && (int)s.valsl == codeGun.kindgun_code) : null;
                 if (appendOrCount == 0)
                 {
                     commonTextOr += label != null ? (label.rdesc.ToLower() + " " + znlrr.orname) : "";
