@@ -25,17 +25,17 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             mgo_address urloaddr = null;
 
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            var uaddr = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
-            var ruk = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var uaddr = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
+            var ruk = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
             if (ruk != null)
                 uldoc = _context.mgo_doc.AsNoTracking().OrderByDescending(s => s.datedoc).FirstOrDefault(d => d.tipdoc == (int)EnumBellatorTypeDoc.Dopusk && d.ParentUid == ruk.UidKli && d.doc_status == 1);
 
-            var bellatorUvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == bellatorUvd.UidUvd).ToList();
+            var bellatorUvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var workers = bellatorUvd != null ? _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == bellatorUvd.UidUvd).ToList() : new List<mgo_workers>();
             var zdgl = (workers.FirstOrDefault(s => s.tip == 4 && s.arc != true));
             var ofpb = workers.FirstOrDefault(s => s.tip == 7 && s.arc != true);
 
-            var komuUvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvdlicens);
+            var komuUvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvdlicens);
             if (komuUvd != null)
             {
                 isolrr = _context.mgo_workers.AsNoTracking().FirstOrDefault(s => s.UidUvd == komuUvd.UidUvd && s.tip == 4);
@@ -120,9 +120,9 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 goruch += ",7";
             ret.CommonData["uslugi"] = "- частная охранная деятельность (виды услуг п. " + goruch + ")";
             ret.CommonData["datedo"] = doc.datedo.GetValueOrDefault().ToShortDateString();
-            ret.CommonData["inn"] = ul.inn;
-            ret.CommonData["ogrn"] = ul.ogrn;
-            ret.CommonData["okpo"] = ul.okpo;
+            ret.CommonData["inn"] = ul?.inn;
+            ret.CommonData["ogrn"] = ul?.ogrn;
+            ret.CommonData["okpo"] = ul?.okpo;
             ret.CommonData["LicNumErul"] = doc.LicNumErul;
             ret.CommonData["LicNum"] = doc.nomdocstr;
             ret.CommonData["datedoc"] = doc.datedoc.GetValueOrDefault().ToLongDateString();
