@@ -35,11 +35,11 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                     .FirstOrDefault(
                         s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
             var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var lrradr =
+            var lrradr = uvd == null ? null :
                 _context.mgo_address.AsNoTracking()
                     .OrderByDescending(d => d.dateot)
                     .FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var lrrklient =
+            var lrrklient = uvd == null ? null :
                 _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(
                     s => s.tip == 4 && s.arc != true);
             result.CommonData["ulname"] = ul?.namekrat;
