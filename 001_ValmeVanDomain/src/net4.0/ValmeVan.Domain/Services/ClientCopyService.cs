@@ -36,7 +36,7 @@ namespace ValmeVan.Domain.Services
                 DataFromChopToBellator uploadClient = new DataFromChopToBellator();
                 uploadClient.Org = _unitOfWork.OrgsRepos.Entities.FirstOrDefault(o => o.UidUl == client.UidUl);
                 uploadClient.Employee = _unitOfWork.EmplRepos.Entities.FirstOrDefault(e => e.UidKli == client.UidKli);
-                uploadClient.Addresses = _unitOfWork.AddrRepos.Entities.Where(a => a.ParentUid == client.UidKli && a.pr_status == (int)PrStatus.Удален.ToValue()).OrderByDescending(o => o.dateot).ToList();
+                uploadClient.Addresses = _unitOfWork.AddrRepos.Entities.Where(a => a.ParentUid == client.UidKli && a.pr_status != (int)PrStatus.Удален.ToValue()).OrderByDescending(o => o.dateot).ToList();
                 uploadClient.Docs = _unitOfWork.DocsRepos.Entities.Where(d => d.ParentUid == client.UidKli && d.doc_status == (int)DocStatus.Активен.ToValue()).OrderByDescending(o => o.datedoc).ToList();
                 result.Add(uploadClient);
             }
@@ -202,6 +202,7 @@ namespace ValmeVan.Domain.Services
 
                     //документ о приёме
                     mgo_doc newDoc = new mgo_doc();
+                    newDoc.uidoc = Guid.NewGuid();
                     newDoc.ParentUid = newKeyKli;
                     newDoc.ParentType = (byte)ParentTypes.Клиент.ToValue();
                     newDoc.DateAdd = DateTime.Now;
