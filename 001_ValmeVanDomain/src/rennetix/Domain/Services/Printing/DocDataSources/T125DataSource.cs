@@ -26,8 +26,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 return data;
 
             mgo_uvd uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            mgo_address addr = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd); //регион ЛРР
-            mgo_workers dp = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList()
+            mgo_address addr = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd); //регион ЛРР
+            mgo_workers dp = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList()
                 .FirstOrDefault(s => s.tip == (int)WorkerTip.DolgnDP && s.arc != true);
 
             data.CommonData["lrrname"] = uvd?.name_bellator;
