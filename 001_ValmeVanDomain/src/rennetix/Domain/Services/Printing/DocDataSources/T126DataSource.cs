@@ -26,8 +26,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 return data;
 
             mgo_uvd uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            mgo_address addruvd = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd); //регион ЛРР
-            mgo_workers lrrdp = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList()
+            mgo_address addruvd = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUvd); //регион ЛРР
+            mgo_workers lrrdp = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == ul.UidUvd).ToList()
                 .FirstOrDefault(s => s.tip == (int)WorkerTip.DolgnDP && s.arc != true);
 
             data.CommonData["f"] = kli.f;
@@ -44,7 +44,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             mgo_doc nou = _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(d => d.tipdoc == (int)DocTiping.PolisNOU && d.ParentUid == kli.UidKli);
             data.CommonData["nouname"] = nou?.vidana;
             mgo_doc dakt = _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(d => d.tipdoc == (int)DocTiping.DopAkt && d.ParentUid == kli.UidKli);
-            data.CommonData["dakt"] = dakt?.datedoc.Value.ToShortDateString() + ", " + dakt?.vidana;
+            data.CommonData["dakt"] = dakt?.datedoc?.ToShortDateString() + ", " + dakt?.vidana;
 
             mgo_slov dolg = _context.mgo_slov.AsNoTracking().FirstOrDefault(d => d.nomsl == (int)Slovsp.dolgfit && (int)d.valsl == kli.dolg);
             data.CommonData["dolg"] = dolg != null ? dolg.rdesc : "";
