@@ -191,9 +191,9 @@ namespace ValmeVan.Presentation.ViewModel.Editors
 
         public void SendZayPpToNou()
         {
-            var nou = ListNou.First(n => Guid.Parse(n.rdesc) == CurrentEntity.UidNou);
+            var nou = ListNou.FirstOrDefault(n => Guid.Parse(n.rdesc) == CurrentEntity.UidNou);
            
-            var nouSchedule = SchedulesFromNou.First(n => n.ExamScheduleId == CurrentEntity.osn_uidoc);
+            var nouSchedule = SchedulesFromNou.FirstOrDefault(n => n.ExamScheduleId == CurrentEntity.osn_uidoc);
             var vidana = string.Format("Дата и место ПП: {0:dd.MM.yyyy HH:mm} в {1}", nouSchedule?.DateAndTime, nou?.rdescf);
             var errMessage = CheckReadyZayToNou();
             if (!string.IsNullOrEmpty(errMessage))
