@@ -196,6 +196,7 @@ namespace ValmeVan.Presentation.ViewModel.Editors
                     if (res == null || res.ResultCode == 1)
                     {
                         WndManager.ShowWarningMessage("Произошла ошибка на сервере. Попробуйте позже.");
+                        return;
                     }
                     else
                     {
@@ -207,13 +208,13 @@ namespace ValmeVan.Presentation.ViewModel.Editors
                             case 2:
                                 WndManager.ShowWarningMessage("Не удалось записаться на выбранную дату. Попробуйте выбрать другую.");
                                 RaisePropertyChanged("SchedulesFromCollector");
-                                break;
+                                return;
                             case 3:
                                 WndManager.ShowWarningMessage("Не удалось создать запись: " + res.ResultMessage);
-                                break;
+                                return;
                             case 4:
                                 WndManager.ShowWarningMessage("Не удалось создать запись: требуется сначала выполнить синхронизацию сотрудников с Порталом.");
-                                break;
+                                return;
                             default:
                                 break;
                         }
