@@ -1237,7 +1237,7 @@ namespace ValmeVan.Presentation.ViewModel.Editors
 
         private void CheckAktPpInProtocols()
         {
-            if (ViewModelLocator.OrganizationsStatic.SelectedEntity.tiporg != 2)
+            if (ViewModelLocator.OrganizationsStatic.SelectedEntity?.tiporg != 2)
             {
                 var client = (from c in _context.mgo_clients
                               where c.f == CurrentEntity.f && c.i == CurrentEntity.i && c.o == CurrentEntity.o
@@ -1310,6 +1310,7 @@ namespace ValmeVan.Presentation.ViewModel.Editors
                                 VipiskaDoc.anul_nomdocstr = prot.nomdocstr;
                                 VipiskaDoc.anul_datedoc = prot.datedoc;
                                 VipiskaDoc.prim = protstr;
+                                VipiskaDoc.PropertyChanged += VipiskaDoc_PropertyChanged;
                                 CanChangeAktPp = (ProgramContext.CurrentUser.can_full && VipiskaDoc.pr_hand == "1");                                
                                 _vipiskaChanged = true;
                                 return;
