@@ -399,10 +399,15 @@ namespace ValmeVan.Presentation.ViewModel.Details
                 _entityItems = value;
                 if (!string.IsNullOrEmpty(this.DefaultSortField))
                 {
-                    EntityItemsVS.Source = _entityItems;
-                    EntityItemsVS.SortDescriptions.Clear();
-                    SortDescription sd = new SortDescription(this.DefaultSortField, System.ComponentModel.ListSortDirection.Ascending);
-                    EntityItemsVS.SortDescriptions.Add(sd);
+                    var sortItems = _entityItems;
+                    var sortField = this.DefaultSortField;
+                    DispatcherHelper.CheckBeginInvokeOnUI(() =>
+                    {
+                        EntityItemsVS.Source = sortItems;
+                        EntityItemsVS.SortDescriptions.Clear();
+                        SortDescription sd = new SortDescription(sortField, System.ComponentModel.ListSortDirection.Ascending);
+                        EntityItemsVS.SortDescriptions.Add(sd);
+                    });
                 }                
                 RaisePropertyChanged(EntityItemsPropertyName);
                 var ientsel = new List<T>();
