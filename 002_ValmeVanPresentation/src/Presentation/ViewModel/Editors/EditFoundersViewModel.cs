@@ -703,7 +703,8 @@ namespace ValmeVan.Presentation.ViewModel.Editors
                         {
                             DateAdd = DateTime.Now,
                             dateot = DateTime.Today,
-                            pr_status = 11,
+                            tip = 11,
+                            pr_status = 1,
                             ProgType = (short)ProgramContext.ProgramType
                         };
                     Address2Visibility = Visibility.Collapsed;
