@@ -659,14 +659,14 @@ namespace ValmeVan.Presentation.ViewModel.Editors
 
             if (_starshiyChanged || _dkChanged)
             {
-                if (!string.IsNullOrWhiteSpace(StarshiyDoc.nomdocstr) || !string.IsNullOrWhiteSpace(StarshiyDoc.datedoc.ToString()) || DkDocumentsPrikaz.UidKli != Guid.Empty)
+                if (!string.IsNullOrWhiteSpace(StarshiyDoc.nomdocstr) || !string.IsNullOrWhiteSpace(StarshiyDoc.datedoc.ToString()) || (DkDocumentsPrikaz.UidKli ?? Guid.Empty) != Guid.Empty)
                 {
                     if (StarshiyDoc.datedoc > curDate)
                     {
                         ((App)Application.Current).WndManager.ShowWarningMessage("Дата приказа не может быть больше текущей.");
                         return;
                     }
-                    if (DkDocumentsPrikaz.UidKli == Guid.Empty)
+                    if ((DkDocumentsPrikaz.UidKli ?? Guid.Empty) == Guid.Empty)
                     {
                         ((App)Application.Current).WndManager.ShowWarningMessage("Не заполнено поле Сотрудник в приказе.");
                         return;
