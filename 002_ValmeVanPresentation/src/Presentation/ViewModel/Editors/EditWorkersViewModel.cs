@@ -150,8 +150,8 @@ namespace ValmeVan.Presentation.ViewModel.Editors
 		{
 			if (IsMultipleEdit)
 			{						
-				var selectedAdmin = SelectedEntitiesKeys.FirstOrDefault(key => _repository.GetEntityByEntity(key).IsAdmin);
-                if (selectedAdmin != null)
+				var selectedAdmins = SelectedEntitiesKeys.Where(key => _repository.GetEntityByEntity(key).IsAdmin).ToList();
+                foreach (var selectedAdmin in selectedAdmins)
 					SelectedEntitiesKeys.Remove(selectedAdmin);
 				UpdateMultipleEntities();
 			}
