@@ -635,13 +635,13 @@ namespace ValmeVan.Presentation.Infrastructure
                 FileInfo[] rvdFiles = di.GetFiles("*.rvd");
                 FileInfo[] protFiles = di.GetFiles("*.prot");
                 FileInfo[] fouropFiles = di.GetFiles("*.4op");
-                FileInfo[] chopiFiles = di.GetFiles("*.chopi");
+                FileInfo[] chopiFiles = di.GetFiles("*.chopli");
                 FileInfo[] choplFiles = di.GetFiles("*.chopl");
                 FileInfo[] uvdFiles = di.GetFiles("*.uvd");
                 FileInfo[] opFiles = di.GetFiles("*.op");
                 FileInfo[] enrFiles = di.GetFiles("*.enr");
                 FileInfo[] exresFiles = di.GetFiles("*.exres");
-                FileInfo[] forChopFiles = fouropFiles.ToArray();
+                FileInfo[] forChopFiles = fouropFiles.Union(choplFiles).Union(chopiFiles).ToArray();
                 FileInfo[] filesToBellator = rvdFiles.Union(protFiles).Union(fouropFiles).Union(chopiFiles).Union(choplFiles).Union(enrFiles).Union(opFiles).Union(exresFiles).ToArray();
                 if (DatabaseHelper.IsRegionalDb)
                 {
