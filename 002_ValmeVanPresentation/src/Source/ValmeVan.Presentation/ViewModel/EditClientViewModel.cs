@@ -360,11 +360,11 @@ namespace ValmeVan.Presentation.ViewModel
             // Заполняем максимумы и минимумы
             MaxF = ClientEdit.fk.Length + 1;
             MaxI = ClientEdit.ik.Length + 1;
-            MaxO = ClientEdit.ok.Length + 1;
+            MaxO = (ClientEdit.ok?.Length ?? 0) + 1;
 
             MinF = ClientEdit.fk.Length - 1;
             MinI = ClientEdit.ik.Length - 1;
-            MinO = ClientEdit.ok.Length - 1;
+            MinO = (ClientEdit.ok?.Length ?? 0) - 1;
         }
 
         public void GetCountChangedFields()
