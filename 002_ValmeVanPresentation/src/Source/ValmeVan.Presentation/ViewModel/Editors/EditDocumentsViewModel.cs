@@ -214,7 +214,8 @@ namespace ValmeVan.Presentation.ViewModel.Editors
                                 CurrentEntity.datedoc = DateTime.Now.Date;
                             }
                         }
-                        CurrentEntity.LicNumErul = ((App)Application.Current).CurrentOrganization.LicNumErul;
+                        if (((App)Application.Current).CurrentOrganization != null)
+                            CurrentEntity.LicNumErul = ((App)Application.Current).CurrentOrganization.LicNumErul;
                         CurrentEntity.vidana = ProgramContext.CurrentUvd.name_uvd;
                         CurrentEntity.chodservice1 = false;
                         CurrentEntity.chodservice2 = false;
@@ -244,7 +245,8 @@ namespace ValmeVan.Presentation.ViewModel.Editors
                                 CurrentEntity.datedoc = DateTime.Now.Date;
                             }
                         }
-                        CurrentEntity.LicNumErul = ((App)Application.Current).CurrentOrganization.LicNumErul;
+                        if (((App)Application.Current).CurrentOrganization != null)
+                            CurrentEntity.LicNumErul = ((App)Application.Current).CurrentOrganization.LicNumErul;
                         CurrentEntity.vidana = ProgramContext.CurrentUvd.name_uvd;
                         CurrentEntity.chddservice1 = true;
                         CurrentEntity.chddservice2 = true;
