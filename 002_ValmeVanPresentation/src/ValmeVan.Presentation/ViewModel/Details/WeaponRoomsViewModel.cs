@@ -197,7 +197,7 @@ namespace ValmeVan.Presentation.ViewModel.Details
             }
             if (filterByFields)
             {
-                query = query.Where(c => (MainFilter.PrSafety == false || c.PrSafety == !MainFilter.PrSafety)
+                query = query.Where(c => (MainFilter.PrSafety == false || c.PrSafety == MainFilter.PrSafety)
                                          && (MainFilter.PrNoBase == false || c.PrNoBase == MainFilter.PrNoBase)
                                          && (AdvancedFilter.PrBaseKxo == false || !c.PrNoBase));
 
