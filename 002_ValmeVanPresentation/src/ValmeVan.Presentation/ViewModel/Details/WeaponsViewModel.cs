@@ -135,7 +135,7 @@ namespace ValmeVan.Presentation.ViewModel.Details
         ///  Техническое (не представленное на экранной форме) свойство, содержащее ключ текущей записи (в данном случае - оружия).
         ///  Оно позволяет выводить имя записи под селектором сущности.
         /// </summary>
-        public Guid CurrentKey { get { return SelectedEntity == null ? Guid.Empty : SelectedEntity.UidKxo; } }
+        public Guid CurrentKey { get { return SelectedEntity == null ? Guid.Empty : SelectedEntity.UidKxoor; } }
 
         public List<mgo_slov> SlovProgTypes
         {
@@ -325,7 +325,10 @@ namespace ValmeVan.Presentation.ViewModel.Details
                                                               .AsNoTracking()
                                                               .Include("mgo_ul")
                                                               .Where(w => w.pr_status == 1 && w.pr_kxo == 1 && w.mgo_ul.pr_status == 1)
-                                                              .ToDictionary<mgo_kxo, string, Object>(k => k.mgo_ul.namekrat + ", ОГРН: " + k.mgo_ul.ogrn + ", КХО: " + k.kxo_name, k => k);
+                                                              .AsEnumerable()
+                                                              .GroupBy(k => k.mgo_ul.namekrat + ", ОГРН: " + k.mgo_ul.ogrn + ", КХО: " + k.kxo_name)
+                                                              .SelectMany(g => g.Select((k, i) => new { Key = i == 0 ? g.Key : g.Key + " (" + (i + 1) + ")", Kxo = k }))
+                                                              .ToDictionary(x => x.Key, x => (Object)x.Kxo);
 
                                                           var selectedItem = ((App)Application.Current).WndManager.ShowHintDialog(data, "");
                                                           if (selectedItem != null)
