@@ -369,7 +369,7 @@ namespace ValmeVan.Presentation.ViewModel.Editors
                     AdresUr.ron = "";
                     AdresUr.gor = "";
                 }
-                else if (AdresUr.na_cd_reg.Contains("Z001.Z045") && AdresUr.na_cd_reg.Length > 9)
+                else if (AdresUr.na_cd_reg != null && AdresUr.na_cd_reg.Contains("Z001.Z045") && AdresUr.na_cd_reg.Length > 9)
                 {
                     // Изменилась улица, а регион уже выбран у орг в виде код_Z001.Z045 (а то у нас нельзя выбрать на карте Z045, можно только на уровне МВД)
                     AdresUr.na_cd_reg = AdresUr.na_cd_reg.Substring(0, 9);
@@ -413,7 +413,7 @@ namespace ValmeVan.Presentation.ViewModel.Editors
                     AdresFakt.ron = "";
                     AdresFakt.gor = "";
                 }
-                else if (AdresFakt.na_cd_reg.Contains("Z001.Z045") && AdresFakt.na_cd_reg.Length > 9)
+                else if (AdresFakt.na_cd_reg != null && AdresFakt.na_cd_reg.Contains("Z001.Z045") && AdresFakt.na_cd_reg.Length > 9)
                 {
                     // Изменилась улица, а регион уже выбран у орг в виде код_Z001.Z045 (а то у нас нельзя выбрать на карте Z045, можно только на уровне МВД)
                     AdresFakt.na_cd_reg = AdresFakt.na_cd_reg.Substring(0, 9);
