@@ -254,7 +254,7 @@ namespace ValmeVan.Presentation.ViewModel
             if (!string.IsNullOrWhiteSpace(searchPattern))
             {
                 SearchPattern = searchPattern;
-                _selectedSelectorItem = allItem;
+                _selectedSelectorItem = allItem ?? selectedItem;
                 FindCommand.Execute(null);
             }
         }
