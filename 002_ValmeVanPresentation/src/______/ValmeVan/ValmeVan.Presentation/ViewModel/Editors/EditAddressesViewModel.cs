@@ -249,8 +249,15 @@ namespace ValmeVan.Presentation.ViewModel.Editors
         {
             if (!string.IsNullOrWhiteSpace(entity.street))
             {
-                var dict = streetRepos.GetStreets(entity.street)
-                             .ToDictionary(s => s.rname, s => (object)s);
+                var dict = new Dictionary<string, object>();
+                foreach (var s in streetRepos.GetStreets(entity.street))
+                {
+                    var key = s.rname;
+                    int n = 2;
+                    while (dict.ContainsKey(key))
+                        key = s.rname + " (" + n++ + ")";
+                    dict.Add(key, s);
+                }
 
                 object resultObj = ((App)App.Current).WndManager.ShowHintDialog(dict, "");
                 if (resultObj != null)
