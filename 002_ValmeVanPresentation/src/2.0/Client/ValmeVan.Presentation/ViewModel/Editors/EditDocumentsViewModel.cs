@@ -273,7 +273,7 @@ namespace ValmeVan.Presentation.ViewModel.Editors
 
         public void CheckAktPpInProtocols(bool isNoDetectedDisplay = true)
         {
-            if (ViewModelLocator.OrganizationsStatic.SelectedEntity.tiporg != 2)
+            if (ViewModelLocator.OrganizationsStatic.SelectedEntity?.tiporg != 2)
             {
                 var kli =
                 _context.mgo_kli.Where(w => w.UidKli == CurrentEntity.ParentUid)
