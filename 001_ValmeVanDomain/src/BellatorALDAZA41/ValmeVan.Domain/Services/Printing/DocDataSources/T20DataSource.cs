@@ -36,11 +36,11 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
             var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
-            var uvdadr = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot)
+            var uvdadr = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot)
                 .FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
 
-            var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
-            var lrrroztir = workers.FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            var workers = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var lrrroztir = workers?.FirstOrDefault(s => s.tip == 4 && s.arc != true);
 
             var spisoc = _context.mgo_dk.AsNoTracking().Where(w => w.uidoc == doc.uidoc).ToList();
 
