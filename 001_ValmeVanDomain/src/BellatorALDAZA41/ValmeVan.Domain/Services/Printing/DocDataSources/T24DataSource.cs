@@ -28,22 +28,22 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kxo.UidUl);
 
-            var adrur = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
+            var adrur = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
                 .FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
 
-            var adrfakt = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
+            var adrfakt = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
                 .FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 2 || s.tip == 3) && s.pr_status == 1);
 
-            var ruk = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var ruk = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
 
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
-            var uvdadr = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot)
+            var uvdadr = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot)
                 .FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
 
-            var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
-            var uvdroztir = workers.FirstOrDefault(s => s.tip == 4 && s.arc != true);
-            var lrrroztir = workers.FirstOrDefault(s => s.tip == 7 && s.arc != true);
+            var workers = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var uvdroztir = workers?.FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            var lrrroztir = workers?.FirstOrDefault(s => s.tip == 7 && s.arc != true);
 
             result.CommonData["date"] = DateTime.Today.ToShortDateString();
             result.CommonData["naspunkt"] = uvdadr != null ? uvdadr.obl : "";
@@ -69,7 +69,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             result.CommonData["lrrzvan"] = lrrroztir?.zvan;
             result.CommonData["lrrfio"] = lrrroztir?.GetIOFam();
 
-            result.CommonData["inspektor"] = ProgramContext.CurrentUser.dolg + " " + uvd.name_bellator + " " + ProgramContext.CurrentUser.zvan + " " + ProgramContext.CurrentUser.GetIOFam();
+            result.CommonData["inspektor"] = ProgramContext.CurrentUser.dolg + " " + uvd?.name_bellator + " " + ProgramContext.CurrentUser.zvan + " " + ProgramContext.CurrentUser.GetIOFam();
             result.CommonData["inspdolg"] = ProgramContext.CurrentUser.dolg + " " +uvd?.name_bellator;
             result.CommonData["inspzvan"] = ProgramContext.CurrentUser.zvan;
             result.CommonData["inspfio"] = ProgramContext.CurrentUser.GetIOFam();
@@ -77,10 +77,10 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             result.CommonData["rukfio"] = ruk != null ? ruk.GetFIO() : "";
             result.CommonData["uladresu"] = adrur?.addr_full;
             result.CommonData["uladresf"] = adrfakt?.addr_full;
-            var kolsotr = _context.mgo_kli.AsNoTracking().Where(w => w.UidUl == ul.UidUl && w.pr_status == 1).Count();
+            var kolsotr = ul == null ? 0 : _context.mgo_kli.AsNoTracking().Where(w => w.UidUl == ul.UidUl && w.pr_status == 1).Count();
             result.CommonData["kolsotr"] = kolsotr;
             result.CommonData["kxoadres"] = kxo?.kxo_name;
-            result.CommonData["rxinum"] = doc.seria + " № " + doc.nomdocstr + " от " + doc.datedoc.GetValueOrDefault().ToShortDateString() + ", выданное " + uvd.name_uvd;
+            result.CommonData["rxinum"] = doc.seria + " № " + doc.nomdocstr + " от " + doc.datedoc.GetValueOrDefault().ToShortDateString() + ", выданное " + uvd?.name_uvd;
             return result;
         }
     }
