@@ -26,8 +26,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var lrrtip = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
             var ulUr = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
             var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var zam = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var upol = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().Where(s => s.tip == 4 && s.arc != true).FirstOrDefault();
+            var zam = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+            var upol = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().Where(s => s.tip == 4 && s.arc != true).FirstOrDefault();
             var docrek = _context.mgo_docrekv.AsNoTracking().FirstOrDefault(s => s.uidoc == doc.uidoc && s.param == 8);
             var docreknm = _context.mgo_docrekv.AsNoTracking().FirstOrDefault(s => s.uidoc == doc.uidoc && s.param == 9);
             var docreksr = _context.mgo_docrekv.AsNoTracking().FirstOrDefault(s => s.uidoc == doc.uidoc && s.param == 10);
