@@ -24,13 +24,13 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             if (doc == null) return result;
 
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            var ulRuk = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
-            var bld = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s =>
+            var ulRuk = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var bld = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s =>
                 s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var bellatorAdr = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot)
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var bellatorAdr = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot)
                 .FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var bellatorDolg = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(
+            var bellatorDolg = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(
                 s => s.tip == 4 && s.arc != true);
             var dkList = _context.mgo_dk.AsNoTracking().Where(w=>w.uidoc==doc.uidoc).ToList();
 
