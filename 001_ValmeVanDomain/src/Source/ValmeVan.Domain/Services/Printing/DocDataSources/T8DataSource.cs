@@ -19,7 +19,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             PrintDataWithTables reestrData = new PrintDataWithTables();
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kli.UidUl);
             mgo_uvd uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var lrrwork = (from s in _context.mgo_workers.AsNoTracking()
+            var lrrwork = uvd == null ? null : (from s in _context.mgo_workers.AsNoTracking()
                            where s.UidUvd == uvd.UidUvd
                            select s).ToList().FirstOrDefault(s => s.tip == (int)TypeIspDoljnost.IstekshiyJurnal & s.arc != true);
 
