@@ -37,8 +37,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var lic = _context.mgo_doc.AsNoTracking().Where(d => d.tipdoc == 8 && d.doc_status == 1 && d.ParentUid == org.UidUl).OrderByDescending(s => s.datedoc).FirstOrDefault();
 
             var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => org.UidUvd == s.UidUvd);
-            var adr = _context.mgo_address.AsNoTracking().Where(s => s.ParentUid == uvd.UidUvd).OrderByDescending(d => d.dateot).FirstOrDefault();
-            var glav = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            var adr = uvd == null ? null : _context.mgo_address.AsNoTracking().Where(s => s.ParentUid == uvd.UidUvd).OrderByDescending(d => d.dateot).FirstOrDefault();
+            var glav = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
 
             if (lic != null)
             {
