@@ -27,8 +27,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 return data;
             }
             var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var adruvd = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var lrruser = _context.mgo_workers
+            var adruvd = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+            var lrruser = uvd == null ? null : _context.mgo_workers
                 .AsNoTracking()
                 .Where(s => s.UidUvd == uvd.UidUvd)
                 .ToList()
