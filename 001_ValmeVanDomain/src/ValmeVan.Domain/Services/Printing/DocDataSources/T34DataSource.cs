@@ -31,20 +31,20 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 return data;
             }
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var lrruser = _context.mgo_workers
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var lrruser = uvd == null ? null : _context.mgo_workers
                 .AsNoTracking()
                 .Where(s => s.UidUvd == uvd.UidUvd)
                 .ToList()
                 .FirstOrDefault(s => s.tip == (int?)TipWorker.Начальник && s.arc != true);
-            var ruk = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
-            var eon = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == (int)ArcStatus.Действующий);
-            var eof = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 2 || s.tip == 3) && s.pr_status == (int)ArcStatus.Действующий);
+            var ruk = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var eon = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == (int)ArcStatus.Действующий);
+            var eof = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 2 || s.tip == 3) && s.pr_status == (int)ArcStatus.Действующий);
 
 
-            var li = _context.mgo_doc.AsNoTracking().OrderByDescending(s => s.datedoc).FirstOrDefault(s => s.tipdoc == (int)tipDoc.лицензия && s.doc_status == (int)ArcStatus.Действующий && s.ParentUid == ul.UidUl);
+            var li = ul == null ? null : _context.mgo_doc.AsNoTracking().OrderByDescending(s => s.datedoc).FirstOrDefault(s => s.tipdoc == (int)tipDoc.лицензия && s.doc_status == (int)ArcStatus.Действующий && s.ParentUid == ul.UidUl);
 
-            var lkxo = _context.mgo_kxo.AsNoTracking().FirstOrDefault(s => s.UidUl == ul.UidUl && (s.pr_status == (int)ArcStatus.Действующий || s.pr_status == 2));
+            var lkxo = ul == null ? null : _context.mgo_kxo.AsNoTracking().FirstOrDefault(s => s.UidUl == ul.UidUl && (s.pr_status == (int)ArcStatus.Действующий || s.pr_status == 2));
             var uidkxo = Guid.Empty;
             if (lkxo != null)
             {
