@@ -25,17 +25,17 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
             mgo_kli kli = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == doc.ParentUid);
 
-            mgo_doc lastOs =  _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(d => d.ParentUid == kli.UidKli && d.tipdoc == 11 && d.doc_status == 1);
+            mgo_doc lastOs =  kli == null ? null : _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(d => d.ParentUid == kli.UidKli && d.tipdoc == 11 && d.doc_status == 1);
 
             // адрес регистрации
-            mgo_address address =  _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.tip == 5 && s.ParentUid == kli.UidKli  && s.pr_status == 1);
+            mgo_address address =  kli == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.tip == 5 && s.ParentUid == kli.UidKli  && s.pr_status == 1);
 
-            mgo_ul ul =  _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kli.UidUl);
-            mgo_uvd uvd =  _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            mgo_ul ul =  kli == null ? null : _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kli.UidUl);
+            mgo_uvd uvd =  ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
             // адрес ЛРР
-            mgo_address emt =  _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+            mgo_address emt =  uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
             //последний лрр
-            mgo_workers lastBellator =  _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            mgo_workers lastBellator =  uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
 
             //куда
             mgo_docrekv kuda =  _context.mgo_docrekv.AsNoTracking().FirstOrDefault(s => s.uidoc == doc.uidoc && s.param == 8);
