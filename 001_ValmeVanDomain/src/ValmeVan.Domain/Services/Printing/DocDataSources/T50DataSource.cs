@@ -24,12 +24,12 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             if (doc == null) return data;
 
             mgo_kli kli = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == doc.ParentUid);
-            mgo_ul ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kli.UidUl);
-            mgo_uvd uvd =  _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            mgo_ul ul = kli == null ? null : _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kli.UidUl);
+            mgo_uvd uvd =  ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
             // адрес ЛРР
-            mgo_address address =  _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+            mgo_address address =  uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
             // лрр который выдал удостоверение
-            mgo_workers lrrizdo =  _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            mgo_workers lrrizdo =  uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
             mgo_plata_doc plata_doc =  _context.mgo_plata_doc.AsNoTracking().OrderByDescending(s => s.date_pay).FirstOrDefault(s => s.uidoc == doc.uidoc);
             string date = plata_doc?.date_pay != null ? plata_doc?.date_pay.Value.ToShortDateString() : doc.datedoc.GetValueOrDefault().ToShortDateString();
             data.CommonData["naspunkt"] = address?.obl;
@@ -81,7 +81,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             data.CommonData["lrrdolg"] = lrrizdo?.dolg + " " + uvd?.name_bellator;
             data.CommonData["lrrzvan"] = lrrizdo?.zvan;
             data.CommonData["lrrfio"] = lrrizdo?.GetIOFam();
-            data.CommonData["inspektor"] = ProgramContext.CurrentUser.dolg + " " + uvd.name_bellator + " " + ProgramContext.CurrentUser.zvan + " " + ProgramContext.CurrentUser.GetIOFam();
+            data.CommonData["inspektor"] = ProgramContext.CurrentUser.dolg + " " + uvd?.name_bellator + " " + ProgramContext.CurrentUser.zvan + " " + ProgramContext.CurrentUser.GetIOFam();
             data.CommonData["inspdolg"] = ProgramContext.CurrentUser.dolg + " " + uvd?.name_bellator;
             data.CommonData["inspzvan"] = ProgramContext.CurrentUser.zvan;
             data.CommonData["inspfio"] = ProgramContext.CurrentUser.GetIOFam();
