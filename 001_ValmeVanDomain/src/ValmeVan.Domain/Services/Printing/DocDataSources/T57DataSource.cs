@@ -39,7 +39,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 .AsNoTracking()
                 .FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
-            var worker = _context.mgo_workers
+            var worker = uvd == null ? null : _context.mgo_workers
                 .AsNoTracking()
                 .Where(s => s.UidUvd == uvd.UidUvd)
                 .ToList()
