@@ -17,8 +17,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             PrintDataWithTables reestrData = new PrintDataWithTables();
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kli.UidUl);
             mgo_uvd uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var a_uvd = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
-            var lrrwork = (from s in _context.mgo_workers.AsNoTracking()
+            var a_uvd = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+            var lrrwork = uvd == null ? null : (from s in _context.mgo_workers.AsNoTracking()
                            where s.UidUvd == uvd.UidUvd
                            select s).ToList().FirstOrDefault(s => s.tip == (int)TypeIspDoljnost.IstekshiyJurnal & s.arc != true);
 
