@@ -26,7 +26,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var klo = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
             var ruk = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == klo.NachUidKli);
             var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == klo.UidUvd);
-            var bellator = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == (int)mgo_enums.WorkerType.Start && s.arc != true);
+            var bellator = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == (int)mgo_enums.WorkerType.Start && s.arc != true);
 
             var docs = _context.mgo_dk.AsNoTracking().Where(w => w.uidoc == doc.uidoc).ToList();
 
