@@ -33,7 +33,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
             var rrs = _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == (int)mgo_enums.DocType.RsPO && s.doc_status == (int)mgo_enums.DocStatus.Print && s.ParentUid == klo.UidUl);
             mgo_uvd uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == klo.UidUvd);
-            mgo_workers bellator = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == (int)mgo_enums.WorkerType.Start && s.arc != true);
+            mgo_workers bellator = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == (int)mgo_enums.WorkerType.Start && s.arc != true);
             mgo_address adr = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.tip == (int)mgo_enums.AddressType.AddrReg && s.ParentUid == kli.UidKli);
             mgo_doc udl = _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == (int)mgo_enums.DocType.UDL && s.doc_status == (int)mgo_enums.DocStatus.Print && s.ParentUid == kli.UidKli);
 
