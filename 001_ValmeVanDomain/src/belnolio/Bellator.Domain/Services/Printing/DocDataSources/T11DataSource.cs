@@ -26,10 +26,10 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
 			var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == d.ParentUid);
 
-			var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-			var addr = _context.mgo_address.AsNoTracking().OrderByDescending(a => a.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+			var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+			var addr = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(a => a.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
 
-			var mr = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
+			var mr = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
 
 			var docs = _context.mgo_dd.AsNoTracking().Where(w => w.uidoc == d.uidoc).ToList();
 
@@ -43,7 +43,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             result.CommonData["lrrzvan"] = mr?.zvan;
 			result.CommonData["lrrfio"] = mr?.GetIOFam();
 
-			result.CommonData["inspektor"] = ProgramContext.CurrentUser.dolg + " " + uvd.name_bellator + " " + ProgramContext.CurrentUser.zvan + " " + ProgramContext.CurrentUser.GetIOFam();
+			result.CommonData["inspektor"] = ProgramContext.CurrentUser.dolg + " " + uvd?.name_bellator + " " + ProgramContext.CurrentUser.zvan + " " + ProgramContext.CurrentUser.GetIOFam();
             result.CommonData["inspdolg"] = ProgramContext.CurrentUser.dolg + " " + uvd?.name_bellator;
             result.CommonData["inspzvan"] = ProgramContext.CurrentUser.zvan;
             result.CommonData["inspfio"] = ProgramContext.CurrentUser.GetIOFam();
