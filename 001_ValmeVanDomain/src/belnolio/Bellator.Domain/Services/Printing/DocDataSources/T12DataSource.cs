@@ -27,12 +27,12 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 			var d1 = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == d.ParentUid);
 
 			var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == d1.UidUl);
-			var d2 = _context.mgo_address.AsNoTracking().OrderByDescending(a => a.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3)
+			var d2 = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(a => a.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3)
 			&& s.pr_status == 1);
 
-            var d3 = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var d3 = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
-            var mr = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == d3.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            var mr = d3 == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == d3.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
 
 		
 			result.CommonData["seria"] = d.seria;
