@@ -10,6 +10,7 @@ using ValmeVan.Domain.Helpers;
 using ValmeVan.Domain.Repository;
 using ValmeVan.Domain.Services;
 using ValmeVan.Domain.Services.Printing;
+using ValmeVan.Domain.Services.Printing.DocDataSources;
 using Xunit;
 
 namespace ValmeVan.Tests.Printing
@@ -153,6 +154,17 @@ namespace ValmeVan.Tests.Printing
                 .Where(s => s.tbname == "mgo_doc" && s.tipdoc == 8 && s.arc != true && s.pr_bellator == true).Select(s => s.namefile).ToList();
 
             Assert.Equal(new[] { "T112.docx", "T134.docx", "T135.docx", "T136.docx" }, names.OrderBy(n => n));
+        }
+
+        [Fact]
+        public void EmployeeStatementGetsCityOfOrganisationAddress()
+        {
+            TestDatabase.Execute($"INSERT INTO mgo_address (UidAddr, ParentUid, tip, dateot, pr_status, obl, gor, addr_full) VALUES (UUID(), '{_ul}', 1, '2022-01-01', 1, 'Московская обл.', 'Зеленоград', 'корп. 1')");
+            var context = InjectionKernelHelper.Get<BellatorContext>();
+
+            var data = new T119DataSource(context).GetTempladeData(context.mgo_kli.Single(k => k.UidKli == _kli));
+
+            Assert.Equal("Зеленоград", data.CommonData["city"]);
         }
 
         [Fact]
