@@ -43,11 +43,11 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             // Извлекаем организацию, которой принадлежит объект
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kxo.UidUl);
             // Извлекаем адрес организации
-            var addressUl = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 2 || s.tip == 3) && s.pr_status == 1);
+            var addressUl = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 2 || s.tip == 3) && s.pr_status == 1);
             // Извлекаем руководителя организации
-            var kli = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var kli = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
             // берем ответственного по последнему приказу организации (тип документа 10)
-            var docotvvoor = _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 10 && s.ParentUid == ul.UidUl);
+            var docotvvoor = ul == null ? null : _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 10 && s.ParentUid == ul.UidUl);
             mgo_kli kliotvvoor = null;
             if (docotvvoor != null)
             {
@@ -55,10 +55,10 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 kliotvvoor = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == keyotvvoor.UidKli);
             }
             // Извлекаем подразделение, к которому относится организация
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var address = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var address = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
             // работник подразделения с типом 4, не находящийся в архиве
-            var workerKli = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            var workerKli = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
 
             var docrekv8 = _context.mgo_docrekv.AsNoTracking().FirstOrDefault(d => d.uidoc == doc.uidoc && d.param == 8);
             var docrekv9 = _context.mgo_docrekv.AsNoTracking().FirstOrDefault(d => d.uidoc == doc.uidoc && d.param == 9);
