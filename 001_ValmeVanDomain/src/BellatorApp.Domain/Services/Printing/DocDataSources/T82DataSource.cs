@@ -42,10 +42,10 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             // Извлекаем организацию, которой принадлежит объект
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == kxo.UidUl);
             // Извлекаем подразделение, к которому относится организация
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var address = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var address = uvd == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == uvd.UidUvd);
             // работник подразделения с типом 4, не находящийся в архиве
-            var workerKli = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
+            var workerKli = uvd == null ? null : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList().FirstOrDefault(s => s.tip == 4 && s.arc != true);
 
             result.CommonData["rfnum"] = doc.seria + " № " + doc.nomdocstr + " от " + doc.datedoc.GetValueOrDefault().ToShortDateString() + "г.";
             // Если организация не найдена, подставляем "ПРЕДПРИЯТИЕ"
