@@ -25,7 +25,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
             var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
-            var worker = _context.mgo_workers.AsNoTracking()
+            var worker = uvd == null ? null : _context.mgo_workers.AsNoTracking()
                                         .Where(s => s.UidUvd == uvd.UidUvd).ToList()
                                         .FirstOrDefault(s => s.tip == (int?) user_post.Сотрудник_Нач_драг_команды && (s.arc??false)==false);
             var dolg = worker?.dolg_dp;
