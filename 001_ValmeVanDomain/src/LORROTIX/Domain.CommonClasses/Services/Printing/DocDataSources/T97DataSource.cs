@@ -24,10 +24,10 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 return result;
             //
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            var adr = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => (s.tip == 1 || s.tip == 3) && s.ParentUid == ul.UidUl && s.pr_status == 1);
-            var kli = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
-            var bellator = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == bellator.UidUvd).ToList();
+            var adr = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => (s.tip == 1 || s.tip == 3) && s.ParentUid == ul.UidUl && s.pr_status == 1);
+            var kli = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var bellator = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var workers = bellator == null ? new List<mgo_workers>() : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == bellator.UidUvd).ToList();
             var worker1 = workers.FirstOrDefault(s => s.tip == (int)MgoWorkTypes.Регл && (s.arc ?? false) == false);
             var worker2 = workers.FirstOrDefault(s => s.tip == (int)MgoWorkTypes.АдминИстПолн && (s.arc ?? false) == false);
             //
@@ -47,13 +47,13 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                     act1 = "об отказе в выдаче лицензии на осуществление частной охраной деятельности";
                     act2 = "отказать в выдаче лицензии";
                     zay = "выдаче";
-                    ulname = ul.namekrat + " (ОГРН " + ul.ogrn + ", ИНН " + ul.inn + ")";
+                    ulname = ul?.namekrat + " (ОГРН " + ul?.ogrn + ", ИНН " + ul?.inn + ")";
                     break;
                 case (short)MgoDocStatus.Исполнено:
                     act1 = "о прекращении действия лицензии на осуществление частной охраной деятельности";
                     act2 = "прекратить действие лицензии";
                     zay = "прекращении действия";
-                    ulname = ul.namekrat + " " + doc.GetDocSNDateOt() + " и считать ее утратившей силу";
+                    ulname = ul?.namekrat + " " + doc.GetDocSNDateOt() + " и считать ее утратившей силу";
                     break;
             }
 
