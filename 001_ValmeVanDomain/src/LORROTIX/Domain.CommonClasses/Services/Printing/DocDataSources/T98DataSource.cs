@@ -28,9 +28,9 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 return result;
             //
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            var adr = _context.mgo_address.AsNoTracking().OrderByDescending(d=>d.dateot).FirstOrDefault(s => (s.tip == 1 || s.tip == 3) && s.ParentUid == ul.UidUl && s.pr_status == 1);
-            var bellator = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == bellator.UidUvd).ToList();
+            var adr = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d=>d.dateot).FirstOrDefault(s => (s.tip == 1 || s.tip == 3) && s.ParentUid == ul.UidUl && s.pr_status == 1);
+            var bellator = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var workers = bellator == null ? new List<mgo_workers>() : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == bellator.UidUvd).ToList();
             var worker1 = workers.FirstOrDefault(s => s.tip == (int) MgoWorkTypes.Регл && (s.arc ?? false) == false);
             var worker2 = workers.FirstOrDefault(s => s.tip == (int)MgoWorkTypes.АдминИстПолн && (s.arc ?? false) == false);
             //
@@ -73,9 +73,9 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             result.CommonData["dateot"] = doc.dateot.GetValueOrDefault().ToLongDateString();
             result.CommonData["NameFull"] = ul?.namefull ?? "ПРЕДПРИЯТИЕ";
             result.CommonData["uladres"] = adr?.addr_full ?? "АДРЕС";
-            result.CommonData["inn"] = ul.inn;
-            result.CommonData["ogrn"] = ul.ogrn;
-            result.CommonData["okpo"] = ul.okpo;
+            result.CommonData["inn"] = ul?.inn;
+            result.CommonData["ogrn"] = ul?.ogrn;
+            result.CommonData["okpo"] = ul?.okpo;
             var sb = new StringBuilder();
             if (doc.chodservice1 == true) sb.AppendLine(_context.mgo_slov.AsNoTracking().Where(r => r.arc == false && r.nomsl == 7050 && r.valsl == 1).Select(s => s.rdescf).FirstOrDefault());
             if (doc.chodservice2 == true) sb.AppendLine(_context.mgo_slov.AsNoTracking().Where(r => r.arc == false && r.nomsl == 7050 && r.valsl == 2).Select(s => s.rdescf).FirstOrDefault());
