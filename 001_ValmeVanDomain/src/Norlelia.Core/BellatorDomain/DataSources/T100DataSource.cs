@@ -26,24 +26,24 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             if (mgo_doc == null) return data;
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == mgo_doc.ParentUid);
 
-            var mgo_address = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => (s.tip == 1 || s.tip ==3)  && s.ParentUid == ul.UidUl && s.pr_status == 1);
-            var uvdlicens = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvdlicens);
+            var mgo_address = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => (s.tip == 1 || s.tip ==3)  && s.ParentUid == ul.UidUl && s.pr_status == 1);
+            var uvdlicens = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvdlicens);
 
-            var dh = _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 8 && s.doc_status == 1 && s.ParentUid == ul.UidUl);
+            var dh = ul == null ? null : _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 8 && s.doc_status == 1 && s.ParentUid == ul.UidUl);
             if (dh == null)
             {
-                dh = _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 8 && s.ParentUid == ul.UidUl);
+                dh = ul == null ? null : _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 8 && s.ParentUid == ul.UidUl);
             }
             var ems = dh;
 
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
-            var allworkers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var allworkers = uvd == null ? new List<mgo_workers>() : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
 
             var bellator = allworkers.FirstOrDefault(s => s.tip == 19 && s.arc != true);
 
             mgo_address adrkxo = null;
-            var kxo = _context.mgo_kxo.AsNoTracking().FirstOrDefault(w => w.UidUl == ul.UidUl && w.pr_status == 1);
+            var kxo = ul == null ? null : _context.mgo_kxo.AsNoTracking().FirstOrDefault(w => w.UidUl == ul.UidUl && w.pr_status == 1);
             if (kxo != null)
             {
                 adrkxo = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(w => w.ParentUid == kxo.UidKxo && w.pr_status == 1);
