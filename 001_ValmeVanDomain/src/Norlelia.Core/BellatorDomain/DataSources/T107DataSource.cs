@@ -27,9 +27,9 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == mgo_doc.ParentUid);
 
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
-            var allWorkers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var allWorkers = uvd == null ? new List<mgo_workers>() : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
 
             var bellator = allWorkers.Where(s => s.tip == 4 && s.arc !=true).ToList().FirstOrDefault();
 
