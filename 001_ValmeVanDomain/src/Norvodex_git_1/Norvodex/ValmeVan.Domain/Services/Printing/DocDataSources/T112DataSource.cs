@@ -26,10 +26,10 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 mgo_ul ul = (from s in _context.mgo_ul.AsNoTracking()
                              where s.UidUl == doc.ParentUid
                              select s).FirstOrDefault();
-                mgo_kli ruk = (from s in _context.mgo_kli.AsNoTracking()
+                mgo_kli ruk = ul == null ? null : (from s in _context.mgo_kli.AsNoTracking()
                                where s.UidKli == (ul.NachUidKli)
                                select s).FirstOrDefault();
-                mgo_uvd uvd = (from s in _context.mgo_uvd.AsNoTracking()
+                mgo_uvd uvd = ul == null ? null : (from s in _context.mgo_uvd.AsNoTracking()
                                where s.UidUvd == ul.UidUvd
                                select s).FirstOrDefault();
                 String Act1 = "ДЕЙСТВИЕ1";
@@ -70,7 +70,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 pdata.CommonData["NameKrat"] = ul != null ? ul.namefull : "ПРЕДПРИЯТИЕ";
                 pdata.CommonData["zfio"] = ruk != null ? ruk.GetFIO() : "ГРАЖДАНИН";
                 pdata.CommonData["WhoseName"] = WhoseName;
-                pdata.CommonData["idolg"] = ProgramContext.CurrentUser.dolg + " " + uvd.name_bellator;
+                pdata.CommonData["idolg"] = ProgramContext.CurrentUser.dolg + " " + uvd?.name_bellator;
                 pdata.CommonData["izvan"] = ProgramContext.CurrentUser.zvan;
                 pdata.CommonData["ifio"] = ProgramContext.CurrentUser.GetIOFam();
                 pdata.CommonData["itel"] = ProgramContext.CurrentUser.telefon;
