@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Models.General;
@@ -21,18 +22,18 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 return result;
 
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            mgo_address adLic = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
-            var ruk = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            mgo_address adLic = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
+            var ruk = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
             mgo_doc mgo_ChD = null;
             if (ruk != null)
                 mgo_ChD = _context.mgo_doc.AsNoTracking().OrderByDescending(s => s.datedoc).FirstOrDefault(d => d.tipdoc == 15 && d.ParentUid == ruk.UidKli && d.doc_status == 1);
 
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var workers = uvd == null ? new List<mgo_workers>() : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
             var ioUvd = workers.FirstOrDefault(s => s.tip == 4 && s.arc != true);
             var ruUvd = workers.FirstOrDefault(s => s.tip == 7 && s.arc != true);
 
-            var komuUvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvdlicens);
+            var komuUvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvdlicens);
             mgo_workers ruLic = null;
             mgo_address adLic2 = null;
             if (komuUvd != null)
@@ -81,9 +82,9 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             result.CommonData["uadres"] = adLic != null ? adLic.addr_full : "АДРЕС";
             result.CommonData["uslugi"] = "- частная детективная деятельность";
             result.CommonData["datedo"] = doc.datedo.GetValueOrDefault().ToShortDateString();
-            result.CommonData["inn"] = ul.inn;
-            result.CommonData["ogrn"] = ul.ogrn;
-            result.CommonData["okpo"] = ul.okpo;
+            result.CommonData["inn"] = ul?.inn;
+            result.CommonData["ogrn"] = ul?.ogrn;
+            result.CommonData["okpo"] = ul?.okpo;
             result.CommonData["LicNum"] = doc.nomdocstr;
             result.CommonData["datedoc"] = doc.datedoc.GetValueOrDefault().ToLongDateString();
             result.CommonData["udchd"] = mgo_ChD != null ? mgo_ChD.GetDocSND() + " выдано " + mgo_ChD.vidana : "";
