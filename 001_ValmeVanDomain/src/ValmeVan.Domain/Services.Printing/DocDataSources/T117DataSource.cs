@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ValmeVan.Domain.Entities;
 using ValmeVan.Domain.Models.General;
@@ -31,7 +32,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             }
 
             var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var workers = uvd == null ? new List<mgo_workers>() : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
             var mgo_Ruk = workers.FirstOrDefault(s => s.tip == 19 && s.arc != true);
             workers.FirstOrDefault(s => s.tip == 20 && s.arc != true);
 
