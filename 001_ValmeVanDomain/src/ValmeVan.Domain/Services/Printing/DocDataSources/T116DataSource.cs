@@ -26,7 +26,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             }
 
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            var kli= _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var kli= ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
             mgo_address ruad = null;
             mgo_doc pasp = null;
             if (kli != null)
@@ -36,8 +36,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 pasp = _context.mgo_doc.AsNoTracking().OrderByDescending(s=>s.datedoc).FirstOrDefault(d => d.tipdoc == 11 && d.ParentUid == kli.UidKli);
             }
 
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var workers = uvd == null ? new List<mgo_workers>() : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
             var worker = workers.FirstOrDefault(s => s.tip == 19 && s.arc != true);
             var worker2 = workers.FirstOrDefault(s => s.tip == 20 && s.arc != true);   
 
@@ -80,8 +80,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             newPrintData.CommonData["dateot"] = doc.dateot.GetValueOrDefault().ToLongDateString();
             
             newPrintData.CommonData["NameFull"] = ul!=null? ul.namefull: "ПРЕДПРИЯТИЕ";
-            newPrintData.CommonData["inn"] = ul.inn;
-            newPrintData.CommonData["ogrn"] = ul.ogrn;
+            newPrintData.CommonData["inn"] = ul?.inn;
+            newPrintData.CommonData["ogrn"] = ul?.ogrn;
             newPrintData.CommonData["areg"] = ruad!=null? ruad.addr_full: "АДРЕС: НЕОБХОДИМО ЗАПОЛНИТЬ ПОЛЕ \"РУКОВОДИТЕЛЬ\" НА ФОРМЕ ПРЕДПРИЯТИЯ";
             newPrintData.CommonData["pasp"] = pasp != null? pasp.GetPassportSNDV(): "ПАСПОРТ";
             newPrintData.CommonData["nameclrr"] = uvd!=null? uvd.name_bellator:"";
