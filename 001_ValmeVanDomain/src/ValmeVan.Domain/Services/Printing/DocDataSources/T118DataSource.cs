@@ -26,15 +26,15 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             }
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
 
-            var ruk = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var ruk = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
             mgo_address ruad = null;
             if (ruk != null)
             {
                 ruad = _context.mgo_address.AsNoTracking().OrderByDescending(d => d.dateot)
                    .FirstOrDefault(s => s.ParentUid == ruk.UidKli && s.tip == 5 && s.pr_status == 1);
             }
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var workers = uvd == null ? new List<mgo_workers>() : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
             var worker = workers.FirstOrDefault(s => s.tip == 19 && s.arc != true);
             var worker2 = workers.FirstOrDefault(s => s.tip == 20 && s.arc != true); 
 
@@ -58,13 +58,13 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                     text1 = "об отказе в выдаче лицензии на осуществление частной детективной (сыскной) деятельности";
                     text2 = "отказать в выдаче лицензии";
                     textzay = "выдаче";
-                    textuj = $"{ul.namekrat} (ОГРИП {ul.ogrn}, ИНН {ul.inn})";
+                    textuj = $"{ul?.namekrat} (ОГРИП {ul?.ogrn}, ИНН {ul?.inn})";
                     break;
                 case 37:
                     text1 = "о прекращении действия лицензии на осуществление частной детективной (сыскной) деятельности";
                     text2 = "прекратить действие лицензии";
                     textzay = "прекращении действия";
-                    textuj = $"{ul.namekrat} {doc.GetDocSNDateOt()} и считать ее утратившей силу";
+                    textuj = $"{ul?.namekrat} {doc.GetDocSNDateOt()} и считать ее утратившей силу";
                     break;
             }
 
