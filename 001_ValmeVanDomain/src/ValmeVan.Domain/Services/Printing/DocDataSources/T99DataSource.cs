@@ -25,8 +25,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 			}
 
 			mgo_ul ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-			mgo_uvd uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-			var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+			mgo_uvd uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+			var workers = uvd == null ? new List<mgo_workers>() : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
 			mgo_workers ukravto = workers.FirstOrDefault(s => s.tip == (short)TypeWorker.EmployeeAuthor && s.arc != true);
 			mgo_workers mstarshina = workers.FirstOrDefault(s => s.tip == (short)TypeWorker.Prapor && s.arc != true);
 
@@ -59,8 +59,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 			result.CommonData["datedoc"] = doc.datedoc.GetValueOrDefault().AddDays(2).ToLongDateString();
 			result.CommonData["LicNum"] = doc.nomdocstr;
 			result.CommonData["NameFull"] = ul != null ? ul.namefull : "ПРЕДПРИЯТИЕ";
-			result.CommonData["inn"] = ul.inn;
-			result.CommonData["ogrn"] = ul.ogrn;
+			result.CommonData["inn"] = ul?.inn;
+			result.CommonData["ogrn"] = ul?.ogrn;
 			result.CommonData["LicStop"] = actend;
 			result.CommonData["NachDolg"] = ukravto != null ? ukravto.dolg_dp : "";
 			result.CommonData["NachZvan"] = ukravto != null ? ukravto.zvan : "";
