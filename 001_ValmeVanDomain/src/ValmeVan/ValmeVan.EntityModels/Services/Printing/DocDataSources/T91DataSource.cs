@@ -30,26 +30,26 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
 
-            var adres = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
-            var rukovoditel = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var adres = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
+            var rukovoditel = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
 
-            var doc1 = _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 8 && s.doc_status == 1 && s.ParentUid == ul.UidUl);
+            var doc1 = ul == null ? null : _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 8 && s.doc_status == 1 && s.ParentUid == ul.UidUl);
             if (doc1 == null)
             {
-                doc1 = _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 8 && s.ParentUid == ul.UidUl);
+                doc1 = ul == null ? null : _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 8 && s.ParentUid == ul.UidUl);
             }
 
             var doc4 = doc1;
 
-            var komuUvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var komuUvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
-            var workersIssueArray = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == komuUvd.UidUvd).ToList();
+            var workersIssueArray = komuUvd == null ? new List<mgo_workers>() : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == komuUvd.UidUvd).ToList();
 
             var nach = workersIssueArray.FirstOrDefault(s => s.tip == 4 && s.arc != true);
 
 
 
-            var komu = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvdlicens);
+            var komu = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvdlicens);
             if (komu != null)
             {
                 dolgKomuIssue = _context.mgo_workers.AsNoTracking().FirstOrDefault(s => s.UidUvd == komu.UidUvd && s.tip == 4);
@@ -97,9 +97,9 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 ret.CommonData["datedo"] = doc4.datedo.GetValueOrDefault().ToShortDateString();
             }
 
-            ret.CommonData["inn"] = ul.inn;
-            ret.CommonData["ogrn"] = ul.ogrn;
-            ret.CommonData["okpo"] = ul.okpo;
+            ret.CommonData["inn"] = ul?.inn;
+            ret.CommonData["ogrn"] = ul?.ogrn;
+            ret.CommonData["okpo"] = ul?.okpo;
 
             ret.CommonData["LicNum"] = doc4 != null ? doc4.nomdocstr : "";
             ret.CommonData["datedoc"] = doc4 == null ? "" : doc4.datedoc.GetValueOrDefault().ToLongDateString();
