@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using ValmeVan.Domain.Entities;
@@ -26,21 +27,21 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             mgo_workers ispolzvan = null;
             mgo_address uadresoc = null;
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            var uadres = _context.mgo_address.AsNoTracking()
+            var uadres = ul == null ? null : _context.mgo_address.AsNoTracking()
                 .OrderByDescending(s => s.dateot)
                 .FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
-            var uruk = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
-            var lic = _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 8 && s.doc_status == 1 && s.ParentUid == ul.UidUl);
+            var uruk = ul == null ? null : _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == ul.NachUidKli);
+            var lic = ul == null ? null : _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 8 && s.doc_status == 1 && s.ParentUid == ul.UidUl);
             if (lic == null)
             {
-                lic = _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 8 && s.ParentUid == ul.UidUl);
+                lic = ul == null ? null : _context.mgo_doc.AsNoTracking().OrderByDescending(d => d.datedoc).FirstOrDefault(s => s.tipdoc == 8 && s.ParentUid == ul.UidUl);
             }
 
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var workers = uvd == null ? new List<mgo_workers>() : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
             var rukles = workers.FirstOrDefault((s) => (s.tip == 4) && (s.arc != true));
             var rukspv = workers.FirstOrDefault((s) => (s.tip == 7) && (s.arc != true));
-            var komu_uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvdlicens);
+            var komu_uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvdlicens);
             if (komu_uvd != null)
             {
                 ispolzvan = _context.mgo_workers.AsNoTracking().FirstOrDefault(s => s.UidUvd == komu_uvd.UidUvd && s.tip == 4);
@@ -79,9 +80,9 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             rs.CommonData["lpr"] = doc.GetDocSND();
             rs.CommonData["lprsrok"] = (doc.datedo ?? new DateTime()).ToShortDateString();
             rs.CommonData["datedo"] = (lic == null ? "" : (lic.datedo ?? new DateTime()).ToShortDateString());
-            rs.CommonData["inn"] = ul.inn;
-            rs.CommonData["ogrn"] = ul.ogrn;
-            rs.CommonData["okpo"] = ul.okpo;
+            rs.CommonData["inn"] = ul?.inn;
+            rs.CommonData["ogrn"] = ul?.ogrn;
+            rs.CommonData["okpo"] = ul?.okpo;
             rs.CommonData["LicNum"] = (lic != null ? lic.nomdocstr : "");
             rs.CommonData["datedoc"] = (lic == null ? "" : (lic.datedoc ?? new DateTime()).ToLongDateString());
             rs.CommonData["lrrdolg"] = (rukles != null ? rukles.dolg : "");
