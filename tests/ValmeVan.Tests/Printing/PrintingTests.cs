@@ -107,6 +107,16 @@ namespace ValmeVan.Tests.Printing
         }
 
         [Fact]
+        public void DocPrintFillsTemplateForOrganizationWithoutHead()
+        {
+            var doc = Doc(_ul, 8, "444444");
+
+            var text = PrintedText(() => InjectionKernelHelper.Get<IDocPrintService>().DocPrint(doc, Shablon("mgo_doc", 30)));
+
+            Assert.Contains("ЧОО Щит", text);
+        }
+
+        [Fact]
         public void KxoUchAndAdresPrintFillTheirTemplates()
         {
             Guid kxo = Guid.NewGuid(), uch = Guid.NewGuid(), addr = Guid.NewGuid();
