@@ -117,6 +117,22 @@ namespace ValmeVan.Tests.Printing
         }
 
         [Fact]
+        public void PaymentsReportNamesOnlyTheRowsOwnPayer()
+        {
+            var doc = Doc(_kli, 47, "555555");
+            var licence = Doc(_ul, 18, "666666");
+            TestDatabase.Execute(
+                $"INSERT INTO mgo_plata_doc (uid, uidoc, tipdoc, pr_task, kvit_num, date_pay) VALUES (UUID(), '{doc.uidoc}', 47, 2, 'К-1', '2031-05-05');" +
+                $"INSERT INTO mgo_plata_doc (uid, uidoc, tipdoc, pr_task, kvit_num, date_pay) VALUES (UUID(), '{licence.uidoc}', 18, 2, 'К-2', '2031-05-06')");
+            var uvd = InjectionKernelHelper.Get<BellatorContext>().mgo_uvd.Single(u => u.UidUvd == _uvd);
+
+            var text = PrintedText(() => InjectionKernelHelper.Get<IBellatorPrintService>().DocPrint(uvd, Shablon("mgo_uvd", 7), new DateTime(2031, 5, 1), new DateTime(2031, 5, 31)));
+
+            Assert.Contains("К-2", text);
+            Assert.Single(text.Split(new[] { "Охранников Иван Иванович" }, StringSplitOptions.None).Skip(1));
+        }
+
+        [Fact]
         public void KxoUchAndAdresPrintFillTheirTemplates()
         {
             Guid kxo = Guid.NewGuid(), uch = Guid.NewGuid(), addr = Guid.NewGuid();
