@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using ValmeVan.Domain.Entities;
@@ -24,19 +25,19 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             //ПРЕДПРИЯТИЕ
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
             //АДРЕС
-            var ulad = _context.mgo_address.AsNoTracking().OrderByDescending(s=>s.dateot).FirstOrDefault(s => s.ParentUid==ul.UidUl
+            var ulad = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s=>s.dateot).FirstOrDefault(s => s.ParentUid==ul.UidUl
                 && (s.tip==1
                     || s.tip==3) && s.pr_status==1);
 
-            var cn = _context.mgo_uch.AsNoTracking().Where(s => s.UidUl == ul.UidUl
+            var cn = ul == null ? new List<mgo_uch>() : _context.mgo_uch.AsNoTracking().Where(s => s.UidUl == ul.UidUl
                 && s.pr_status == 1).ToList();
             res.CommonData["vidana"]=doc.vidana;
             res.CommonData["NameKrat"] = ul != null ? ul.namekrat : "ПРЕДПРИЯТИЕ";
             res.CommonData["NameFull"] = ul != null ? ul.namefull : "ПРЕДПРИЯТИЕ";
             res.CommonData["uadres"] = ulad != null ? ulad.addr_full : "АДРЕС";
-            res.CommonData["inn"]=ul.inn;
-            res.CommonData["ogrn"]=ul.ogrn;
-            res.CommonData["okpo"]=ul.okpo;
+            res.CommonData["inn"]=ul?.inn;
+            res.CommonData["ogrn"]=ul?.ogrn;
+            res.CommonData["okpo"]=ul?.okpo;
             res.CommonData["LicNum"]=doc.nomdocstr;
             res.CommonData["datedoc"] = doc.datedoc.GetValueOrDefault().ToLongDateString();
             res.CommonData["dateot"] = doc.dateot.GetValueOrDefault().ToShortDateString();
