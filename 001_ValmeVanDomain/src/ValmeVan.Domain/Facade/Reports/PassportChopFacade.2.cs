@@ -86,7 +86,7 @@ namespace ValmeVan.Domain.Facade.Reports
                 foreach (var obj in GroupObj)
                 {
                     var sloj_mgo = _tipobjRepos.Entities.FirstOrDefault(s => s.icode == obj.ObjType);
-                    str = str + sloj_mgo.namekrat + " - " + obj.CurentGroup.Count() + "; " + System.Environment.NewLine;
+                    str = str + sloj_mgo?.namekrat + " - " + obj.CurentGroup.Count() + "; " + System.Environment.NewLine;
                 }
                 sheet.Range["J" + index].Text = str;
                 str = "";
