@@ -107,6 +107,24 @@ namespace ValmeVan.Tests.Reports
         }
 
         [Fact]
+        public void PrintStatisticsPpRegionCountsOuzPassedOnTheLastDayOfThePeriod()
+        {
+            Guid ouz = Guid.NewGuid();
+            TestDatabase.Execute(
+                $"INSERT INTO mgo_ul (UidUl, UidUvd, tiporg, pr_status, IsSynced) VALUES ('{ouz}', '{_uvd}', 115, 1, 0);" +
+                Kli(ouz, "Сдавший", "1", ", date_rsla, datepp, vidpp, komissname", ", '2024-12-31', '2025-12-31', 2, 'ЦЛРР по г. Москве'"));
+
+            Run(() => InjectionKernelHelper.Get<StatisticsPpRegionFacade>().PrintStatisticsPpRegion(Uvds(_uvd, _uvd2), _log.Add, Shablon("StatisticsPpRegion.xlsx"),
+                new DateTime(2024, 1, 1), new DateTime(2024, 12, 31)));
+
+            using (var wb = Saved("StatisticsPpRegion.xlsx"))
+            {
+                // сдано в последний день периода
+                Assert.Equal(1.0, wb.Worksheet("ОУЗ ПП Регион").Cell("B6").GetDouble());
+            }
+        }
+
+        [Fact]
         public void ListEmployeesExcelWritesOneBookPerActiveOrganisation()
         {
             Guid ul = Guid.NewGuid(), ulArc = Guid.NewGuid();
