@@ -27,27 +27,27 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
 
-            var ulAddresses = _context.mgo_address.AsNoTracking()
+            var ulAddresses = ul == null ? null : _context.mgo_address.AsNoTracking()
                 .OrderByDescending(d => d.dateot)
                 .FirstOrDefault(s => (s.tip == 1 || s.tip == 3) && s.ParentUid == ul.UidUl && s.pr_status == 1);
 
-            var uvdlicens = _context.mgo_uvd.AsNoTracking()
+            var uvdlicens = ul == null ? null : _context.mgo_uvd.AsNoTracking()
                 .FirstOrDefault(s => s.UidUvd == ul.UidUvdlicens);
 
-            var ahu = _context.mgo_doc.AsNoTracking()
+            var ahu = ul == null ? null : _context.mgo_doc.AsNoTracking()
                 .OrderByDescending(d => d.datedoc)
                 .FirstOrDefault(s => s.tipdoc == 8 && s.doc_status == 1 && s.ParentUid == ul.UidUl);
-            if (ahu == null)
+            if (ahu == null && ul != null)
             {
                 ahu = _context.mgo_doc.AsNoTracking()
                     .OrderByDescending(d => d.datedoc)
                     .FirstOrDefault(s => s.tipdoc == 8 && s.ParentUid == ul.UidUl);
             }
 
-            var uvd = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var uvd = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
 
-            var workers = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
+            var workers = uvd == null ? new List<mgo_workers>() : _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvd.UidUvd).ToList();
 
             // "начальник 'Имя Фамилия'"
             var nachBELLATOR = workers.FirstOrDefault(s => s.tip == 19 & s.arc != true);
