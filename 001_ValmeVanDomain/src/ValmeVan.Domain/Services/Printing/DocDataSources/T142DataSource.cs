@@ -22,11 +22,12 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 return result;
 
             var ul = _context.mgo_ul.AsNoTracking().FirstOrDefault(s => s.UidUl == doc.ParentUid);
-            var bellator = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
+            var bellator = ul == null ? null : _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot)
                 .FirstOrDefault(s => s.ParentUid == ul.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
-            var uvdrec = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvdlicens);
-            var uvdmain = _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
-            var works = _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvdmain.UidUvd).ToList();
+            var uvdrec = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvdlicens);
+            var uvdmain = ul == null ? null : _context.mgo_uvd.AsNoTracking().FirstOrDefault(s => s.UidUvd == ul.UidUvd);
+            var works = (uvdmain != null ? _context.mgo_workers.AsNoTracking().Where(s => s.UidUvd == uvdmain.UidUvd)
+                : _context.mgo_workers.AsNoTracking().Where(s => false)).ToList();
             var lieu = works.FirstOrDefault(s => s.tip == 4 && s.arc != true);
             var ieu = works.FirstOrDefault(s => s.tip == 7 && s.arc != true);
 
@@ -35,8 +36,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
             result.CommonData["namekrat"] = ul != null ? ul.namekrat : "ПРЕДПРИЯТИЕ";
             result.CommonData["namefull"] = ul != null ? ul.namefull : "ПРЕДПРИЯТИЕ";
-            result.CommonData["inn"] = ul.inn;
-            result.CommonData["ogrn"] = ul.ogrn;
+            result.CommonData["inn"] = ul?.inn;
+            result.CommonData["ogrn"] = ul?.ogrn;
 
             result.CommonData["dateresult"] = doc.datedo.GetValueOrDefault().AddDays(-3).ToLongDateString();
 
