@@ -29,30 +29,30 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
                 .AsNoTracking()
                 .FirstOrDefault(s => s.UidUl == doc.ParentUid);
 
-            var ulAddress = _context.mgo_address
+            var ulAddress = ul == null ? null : _context.mgo_address
                 .AsNoTracking()
                 .OrderByDescending(d => d.dateot)
                 .FirstOrDefault(s => (s.tip == 1 || s.tip == 3) && s.ParentUid == ul.UidUl && s.pr_status == 1);
 
-            var uvdlicens = _context.mgo_uvd
+            var uvdlicens = ul == null ? null : _context.mgo_uvd
                 .AsNoTracking()
                 .FirstOrDefault(s => s.UidUvd == ul.UidUvdlicens);
 
-            var dgCommon = _context.mgo_doc
+            var dgCommon = ul == null ? null : _context.mgo_doc
                 .AsNoTracking()
                 .OrderByDescending(d => d.datedoc)
                 .FirstOrDefault(s => s.tipdoc == 8 && s.doc_status == 1 && s.ParentUid == ul.UidUl);
-            if (dgCommon == null)
+            if (dgCommon == null && ul != null)
                 dgCommon = _context.mgo_doc
                 .AsNoTracking()
                 .OrderByDescending(d => d.datedoc)
                 .FirstOrDefault(s => s.tipdoc == 8 && s.ParentUid == ul.UidUl);
             var dg = dgCommon;
-            var uvd = _context.mgo_uvd
+            var uvd = ul == null ? null : _context.mgo_uvd
                 .AsNoTracking()
                 .FirstOrDefault(s => s.UidUvd == ul.UidUvd);
 
-            var workers = _context.mgo_workers
+            var workers = uvd == null ? new List<mgo_workers>() : _context.mgo_workers
                 .AsNoTracking()
                 .Where(s => s.UidUvd == uvd.UidUvd).ToList();
 
