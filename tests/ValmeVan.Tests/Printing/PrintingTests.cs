@@ -93,6 +93,28 @@ namespace ValmeVan.Tests.Printing
         }
 
         [Fact]
+        public void PermitListPrintsWeaponOnlyForThePersonWhoHasIt()
+        {
+            var kli2 = Guid.NewGuid();
+            var kxoor = Guid.NewGuid();
+            TestDatabase.Execute($"INSERT INTO mgo_kli (UidKli, UidUl, f, i, o, birthday, pr_status) VALUES ('{kli2}', '{_ul}', 'Сторожев', 'Олег', 'Олегович', '1990-02-02', 1)");
+            var list = Doc(_ul, 5, "100000");
+            // список печатается в порядке uidoc разрешений: оружие у первого, у второго его нет
+            var permits = new[] { Doc(_kli, 15, "111111"), Doc(kli2, 15, "222222") }.OrderBy(d => d.uidoc.ToString()).ToList();
+            TestDatabase.Execute(
+                $"UPDATE mgo_doc SET pr_task = 2 WHERE uidoc IN ('{permits[0].uidoc}', '{permits[1].uidoc}');" +
+                $"INSERT INTO mgo_kxo_or (UidKxoor, UidKxo, orname, orseria, ornomer, gw_orug) VALUES ('{kxoor}', UUID(), 'МР-71', 'ХХ', '987123', '2010');" +
+                $"INSERT INTO mgo_dg (uid, uidoc, UidKxoor, PrStatus) VALUES (UUID(), '{permits[0].uidoc}', '{kxoor}', 1);" +
+                $"INSERT INTO mgo_dd (uid, uidoc, list_uidoc, PrStatus) VALUES (UUID(), '{list.uidoc}', '{permits[0].uidoc}', 1), (UUID(), '{list.uidoc}', '{permits[1].uidoc}', 1)");
+
+            var text = PrintedText(() => InjectionKernelHelper.Get<IDocPrintService>().DocPrint(list, Shablon("mgo_doc", 5)));
+
+            Assert.Contains("Сторожев Олег Олегович", text);
+            Assert.Contains("ХХ 987123", text);
+            Assert.Equal(text.IndexOf("987123", StringComparison.Ordinal), text.LastIndexOf("987123", StringComparison.Ordinal));
+        }
+
+        [Fact]
         public void OhrObjPrintListsSecuredObjects()
         {
             TestDatabase.Execute($"INSERT INTO mgo_ohrobj (UidOhrobj, UidUl, nameobj, pr_status) VALUES (UUID(), '{_ul}', 'Склад N 7', 1)");
