@@ -28,23 +28,23 @@ namespace ValmeVan.Domain.Services.DbUpdates
 
                     //Обновление ссылочных ключей
 
-                    new MySqlCommand("update `valmevan`.`mgo_docset` u set u.UidUvd=(select o.UidUvd from `valmevan`.`mgo_uvd` o where u.keyovd=o.keyovd);", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand("update `valmevan`.`mgo_workers` u set u.UidUvd=(select o.UidUvd from `valmevan`.`mgo_uvd` o where u.keyovd=o.keyovd);", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_docset` u set u.UidUvd=(select o.UidUvd from `" + database + "`.`mgo_uvd` o where u.keyovd=o.keyovd);", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_workers` u set u.UidUvd=(select o.UidUvd from `" + database + "`.`mgo_uvd` o where u.keyovd=o.keyovd);", cn, tranz).ExecuteNonQuery();
 
 
 
-                    new MySqlCommand("update `valmevan`.`mgo_ul` u set u.UidUvd=(select o.UidUvd from `valmevan`.`mgo_uvd` o where u.keyovd=o.keyovd);", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_ul` u set u.UidUvd=(select o.UidUvd from `" + database + "`.`mgo_uvd` o where u.keyovd=o.keyovd);", cn, tranz).ExecuteNonQuery();
 
-                    new MySqlCommand("update `valmevan`.`mgo_uch` u set u.UidUl=(select o.UidUl from `valmevan`.`mgo_ul` o where u.keyorg=o.keyorg);", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand("update `valmevan`.`mgo_kli` u set u.UidUl=(select o.UidUl from `valmevan`.`mgo_ul` o where u.keyorg=o.keyorg);", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand("update `valmevan`.`mgo_kxo` u set u.UidUl=(select o.UidUl from `valmevan`.`mgo_ul` o where u.keyorg=o.keyorg);", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_uch` u set u.UidUl=(select o.UidUl from `" + database + "`.`mgo_ul` o where u.keyorg=o.keyorg);", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_kli` u set u.UidUl=(select o.UidUl from `" + database + "`.`mgo_ul` o where u.keyorg=o.keyorg);", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_kxo` u set u.UidUl=(select o.UidUl from `" + database + "`.`mgo_ul` o where u.keyorg=o.keyorg);", cn, tranz).ExecuteNonQuery();
 
-                    new MySqlCommand("update `valmevan`.`mgo_kxo_or` u set u.UidKxo=(select o.UidKxo from `valmevan`.`mgo_kxo` o where u.keykxo=o.keykxo);", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_kxo_or` u set u.UidKxo=(select o.UidKxo from `" + database + "`.`mgo_kxo` o where u.keykxo=o.keykxo);", cn, tranz).ExecuteNonQuery();
 
-                    new MySqlCommand("update `valmevan`.`mgo_np` u set u.UidUl=(select o.UidUl from `valmevan`.`mgo_ul` o where u.keyorg=o.keyorg);", cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand("update `valmevan`.`mgo_ohrobj` u set u.UidUl=(select o.UidUl from `valmevan`.`mgo_ul` o where u.keyorg=o.keyorg);", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_np` u set u.UidUl=(select o.UidUl from `" + database + "`.`mgo_ul` o where u.keyorg=o.keyorg);", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_ohrobj` u set u.UidUl=(select o.UidUl from `" + database + "`.`mgo_ul` o where u.keyorg=o.keyorg);", cn, tranz).ExecuteNonQuery();
 
-                    new MySqlCommand("update `valmevan`.`mgo_ohrobj_or` u set u.UidOhrobj=(select o.UidOhrobj from `valmevan`.`mgo_ohrobj` o where u.keyohrobj=o.keyohrobj);", cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand("update `" + database + "`.`mgo_ohrobj_or` u set u.UidOhrobj=(select o.UidOhrobj from `" + database + "`.`mgo_ohrobj` o where u.keyohrobj=o.keyohrobj);", cn, tranz).ExecuteNonQuery();
                     
                 }
             }
