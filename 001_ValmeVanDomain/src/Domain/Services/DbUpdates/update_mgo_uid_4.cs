@@ -28,19 +28,19 @@ namespace ValmeVan.Domain.Services.DbUpdates
 
                     //Удаление явных первичных ключей
 
-                    new MySqlCommand(String.Format(@"ALTER TABLE `valmevan`.`mgo_uvd` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidUvd`), ADD UNIQUE INDEX `u_keyovd`(`keyovd`);"), cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand(String.Format(@"ALTER TABLE `valmevan`.`mgo_address` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidAddr`), ADD UNIQUE INDEX `u_keyaddr`(`keyaddr`, `tip`, `dateot`);"), cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand(String.Format(@"ALTER TABLE `valmevan`.`mgo_docset` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidDocset`), ADD UNIQUE INDEX `u_keydocset`(`keyovd`, `tip`);"), cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand(String.Format(@"ALTER TABLE `valmevan`.`mgo_kli` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidKli`), ADD UNIQUE INDEX `u_keykli`(`keykli`);"), cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand(String.Format(@"ALTER TABLE `valmevan`.`mgo_kxo` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidKxo`), ADD UNIQUE INDEX `u_keykxo`(`keykxo`);"), cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand(String.Format(@"ALTER TABLE `valmevan`.`mgo_kxo_or` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidKxoor`), ADD UNIQUE INDEX `u_keylistor`(`keylistor`);"), cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand(String.Format(@"ALTER TABLE `valmevan`.`mgo_np` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidNp`), ADD UNIQUE INDEX `u_keynp`(`keyorg`, `kindgun_code`);"), cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand(String.Format(@"ALTER TABLE `valmevan`.`mgo_ohrobj` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidOhrobj`), ADD UNIQUE INDEX `u_keyohrobj`(`keyohrobj`);"), cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand(String.Format(@"ALTER TABLE `valmevan`.`mgo_ohrobj_or` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidOhror`), ADD UNIQUE INDEX `u_ohrobj_or`(`keyohrobj`, `code_gun`);"), cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand(String.Format(@"ALTER TABLE `valmevan`.`mgo_prim` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidPrim`), ADD UNIQUE INDEX `u_keyprim`(`keyprim`, `dateprim`);"), cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand(String.Format(@"ALTER TABLE `valmevan`.`mgo_services` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidServ`), ADD UNIQUE INDEX `u_services`(`keyobj`, `tip`);"), cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand(String.Format(@"ALTER TABLE `valmevan`.`mgo_uch` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidUch`), ADD UNIQUE INDEX `u_keyuch`(`keyuch`);"), cn, tranz).ExecuteNonQuery();
-                    new MySqlCommand(String.Format(@"ALTER TABLE `valmevan`.`mgo_ul` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidUl`), ADD UNIQUE INDEX `u_keyorg`(`keyorg`);"), cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(String.Format(@"ALTER TABLE `{0}`.`mgo_uvd` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidUvd`), ADD UNIQUE INDEX `u_keyovd`(`keyovd`);", database), cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(String.Format(@"ALTER TABLE `{0}`.`mgo_address` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidAddr`), ADD UNIQUE INDEX `u_keyaddr`(`keyaddr`, `tip`, `dateot`);", database), cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(String.Format(@"ALTER TABLE `{0}`.`mgo_docset` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidDocset`), ADD UNIQUE INDEX `u_keydocset`(`keyovd`, `tip`);", database), cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(String.Format(@"ALTER TABLE `{0}`.`mgo_kli` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidKli`), ADD UNIQUE INDEX `u_keykli`(`keykli`);", database), cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(String.Format(@"ALTER TABLE `{0}`.`mgo_kxo` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidKxo`), ADD UNIQUE INDEX `u_keykxo`(`keykxo`);", database), cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(String.Format(@"ALTER TABLE `{0}`.`mgo_kxo_or` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidKxoor`), ADD UNIQUE INDEX `u_keylistor`(`keylistor`);", database), cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(String.Format(@"ALTER TABLE `{0}`.`mgo_np` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidNp`), ADD UNIQUE INDEX `u_keynp`(`keyorg`, `kindgun_code`);", database), cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(String.Format(@"ALTER TABLE `{0}`.`mgo_ohrobj` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidOhrobj`), ADD UNIQUE INDEX `u_keyohrobj`(`keyohrobj`);", database), cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(String.Format(@"ALTER TABLE `{0}`.`mgo_ohrobj_or` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidOhror`), ADD UNIQUE INDEX `u_ohrobj_or`(`keyohrobj`, `code_gun`);", database), cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(String.Format(@"ALTER TABLE `{0}`.`mgo_prim` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidPrim`), ADD UNIQUE INDEX `u_keyprim`(`keyprim`, `dateprim`);", database), cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(String.Format(@"ALTER TABLE `{0}`.`mgo_services` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidServ`), ADD UNIQUE INDEX `u_services`(`keyobj`, `tip`);", database), cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(String.Format(@"ALTER TABLE `{0}`.`mgo_uch` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidUch`), ADD UNIQUE INDEX `u_keyuch`(`keyuch`);", database), cn, tranz).ExecuteNonQuery();
+                    new MySqlCommand(String.Format(@"ALTER TABLE `{0}`.`mgo_ul` DROP PRIMARY KEY, ADD PRIMARY KEY USING BTREE(`UidUl`), ADD UNIQUE INDEX `u_keyorg`(`keyorg`);", database), cn, tranz).ExecuteNonQuery();
 
                 }
             }
