@@ -87,7 +87,7 @@ namespace ValmeVan.Domain.Services.DbUpdates.Updates
 	INDEX `fk_ohrobj_uvd` (`UidUvd`) USING BTREE,
 	INDEX `Index_dateot` (`dateot`) USING BTREE,
 	INDEX `Index_datedo` (`datedo`) USING BTREE,
-	CONSTRAINT `fk_ohrobj_uvd` FOREIGN KEY (`UidUvd`) REFERENCES `valmevan`.`mgo_uvd` (`UidUvd`) ON UPDATE NO ACTION ON DELETE NO ACTION
+	CONSTRAINT `fk_ohrobj_uvd` FOREIGN KEY (`UidUvd`) REFERENCES `" + database + @"`.`mgo_uvd` (`UidUvd`) ON UPDATE NO ACTION ON DELETE NO ACTION
 ) ENGINE=InnoDB;", cn, tranz).ExecuteNonQuery();
                 }
                 return errors;
