@@ -144,12 +144,17 @@ namespace ValmeVan.Tests.Core
             TestDatabase.Execute($"INSERT INTO mgo_ul (UidUl, UidUvd, IsSynced) VALUES ('{from}', '{uvd}', 0)");
             TestDatabase.Execute($"INSERT INTO mgo_kli (UidKli, UidUl, pr_status, datedo) VALUES ('{oldKli}', '{from}', 3, '2001-01-01'), ('{newKli}', '{from}', 3, '{DateTime.Today:yyyy-MM-dd}')");
             TestDatabase.Execute($"INSERT INTO mgo_doc (uidoc, ParentUid, ParentType, tipdoc, doc_status) VALUES ('{Guid.NewGuid()}', '{oldKli}', 4, 11, 1)");
+            // архивный сотрудник организации другого подразделения остаётся
+            Guid otherUl = Guid.NewGuid(), otherKli = Guid.NewGuid();
+            TestDatabase.Execute($"INSERT INTO mgo_ul (UidUl, UidUvd, IsSynced) VALUES ('{otherUl}', '{Guid.NewGuid()}', 0)");
+            TestDatabase.Execute($"INSERT INTO mgo_kli (UidKli, UidUl, pr_status, datedo) VALUES ('{otherKli}', '{otherUl}', 3, '2001-01-01')");
             var log = new List<string>();
             InjectionKernelHelper.Get<DeleteUnnecessaryInformation>().DeleteArcEmpl(uvd, DateTime.Today.AddYears(-5), log.Add);
 
             Assert.Equal(0L, Count($"SELECT COUNT(*) FROM mgo_kli WHERE UidKli = '{oldKli}'"));
             Assert.Equal(0L, Count($"SELECT COUNT(*) FROM mgo_doc WHERE ParentUid = '{oldKli}'"));
             Assert.Equal(1L, Count($"SELECT COUNT(*) FROM mgo_kli WHERE UidKli = '{newKli}'"));
+            Assert.Equal(1L, Count($"SELECT COUNT(*) FROM mgo_kli WHERE UidKli = '{otherKli}'"));
             Assert.Equal("Удаление завершено.", log.Last());
         }
     }
