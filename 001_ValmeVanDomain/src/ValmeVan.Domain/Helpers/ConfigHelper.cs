@@ -62,8 +62,8 @@ namespace ValmeVan.Domain.Helpers
 
         public static void SaveLastPort(string port)
         {
-            string savedIp = GetLastPort();
-            if (port != savedIp)
+            string savedPort = GetLastPort();
+            if (port != savedPort)
             {
                 File.WriteAllText(PathHelper.GetUserPortFilePath(), port);
             }
@@ -71,8 +71,8 @@ namespace ValmeVan.Domain.Helpers
 
         public static string GetLastPort()
         {
-            string ip = File.ReadAllText(PathHelper.GetUserPortFilePath());
-            return ip;
+            string port = File.ReadAllText(PathHelper.GetUserPortFilePath());
+            return port;
         }
 
         public static void SaveServerPort(string port)
@@ -119,8 +119,8 @@ namespace ValmeVan.Domain.Helpers
         
         public static void SaveLastBellator(string bellator)
         {
-            string savedIp = GetLastBellator();
-            if (bellator != savedIp)
+            string savedBellator = GetLastBellator();
+            if (bellator != savedBellator)
             {
                 File.WriteAllText(PathHelper.GetUserBellatorFilePath(), bellator);
             }
@@ -128,8 +128,8 @@ namespace ValmeVan.Domain.Helpers
 
         public static string GetLastBellator()
         {
-            string ip = File.ReadAllText(PathHelper.GetUserBellatorFilePath());
-            return ip;
+            string bellator = File.ReadAllText(PathHelper.GetUserBellatorFilePath());
+            return bellator;
         }
         
         public static bool HideArmaBanner()

@@ -112,7 +112,7 @@ namespace ValmeVan.Presentation.ViewModel.Editors
 				entity.osn_vidana = nv.ToString();
 		}
 
-        void aco(string s)
+        void ShowRslaGunHint(string s)
 		{
 			var is5Cat = false;
 			var gunCodes = new List<int>();
