@@ -73,7 +73,7 @@ namespace ValmeVan.Domain.Facade
         public string ListUsersForLogin()
         {
             List<mgo_workers> users;
-            if ((ProgramTypes)(byte)_settingsService.ProgramType != ProgramTypes.Registers)
+            if ((ProgramTypes)_settingsService.ProgramType != ProgramTypes.Registers)
             {
                 users = _workersRepository.Entities.Where(w => w.arc != true).OrderBy(o => o.login).ToList();
             }
