@@ -113,7 +113,7 @@ namespace ValmeVan.Domain.Services
 
             var rows = (from dk in _context.mgo_dk
                         join d in _context.mgo_doc on dk.uidoc equals d.uidoc
-                        where (d.tipdoc == 1 || d.tipdoc == 7) && dk.datepp == null && dk.UidKli != null
+                        where (d.tipdoc == TipDocPrigl || d.tipdoc == 7) && dk.datepp == null && dk.UidKli != null
                         select dk).ToList();
             foreach (var dk in rows)
             {

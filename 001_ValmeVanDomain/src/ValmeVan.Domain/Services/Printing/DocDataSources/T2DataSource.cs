@@ -29,7 +29,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             var ruk = _context.mgo_kli.AsNoTracking().FirstOrDefault(s => s.UidKli == org.NachUidKli);
             var address = _context.mgo_address.AsNoTracking().OrderByDescending(s => s.dateot).FirstOrDefault(s =>
                 s.ParentUid == org.UidUl && (s.tip == 1 || s.tip == 3) && s.pr_status == 1);
-            var dolgs = _context.mgo_slov.AsNoTracking().Where(w => w.nomsl == 7016).ToList();
+            var dolgs = _context.mgo_slov.AsNoTracking().Where(w => w.nomsl == (int)NomslType.UlDolg).ToList();
 
             data.CommonData["date"] = DateTime.Today.ToShortDateString();
             data.CommonData["ulname"] = org.namekrat;
