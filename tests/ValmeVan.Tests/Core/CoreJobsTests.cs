@@ -68,6 +68,13 @@ namespace ValmeVan.Tests.Core
             CheckCrud(InjectionKernelHelper.Get<ISecuredObjectsRepository>(), new mgo_ohrobj { UidOhrobj = obj, UidUl = ul, pr_status = 1 }, obj, e => e.pr_status = 2, "mgo_ohrobj", "UidOhrobj");
             CheckCrud(InjectionKernelHelper.Get<IWeaponRoomsRepository>(), new mgo_kxo { UidKxo = kxo, UidUl = ul, pr_status = 1, kxo_name = "КХО" }, kxo, e => e.kxo_name = "КХО 2", "mgo_kxo", "UidKxo");
             CheckCrud(InjectionKernelHelper.Get<IWeaponsRepository>(), new mgo_kxo_or { UidKxoor = or, UidKxo = kxo, orname = "ИЖ", sostor = 0 }, or, e => e.orname = "МР", "mgo_kxo_or", "UidKxoor");
+
+            // отказ удалить ссылку на оружие оставляет документ, и реквизиты остаются с ним
+            var docs = InjectionKernelHelper.Get<IDocumentsRepository>();
+            docs.AddOrUpdateEntity(new mgo_doc { uidoc = doc, ParentUid = kli, ParentType = 4, tipdoc = 11, doc_status = 1, nomdocstr = "3" });
+            TestDatabase.Execute($"INSERT INTO mgo_docrekv (uidoc, param, vl) VALUES ('{doc}', 1, 'А'); INSERT INTO mgo_dg (uid, uidoc, PrStatus) VALUES (UUID(), '{doc}', 1)");
+            Assert.False(string.IsNullOrEmpty(docs.DeleteEntityByKey(docs.GetEntityByKey(doc), s => false)));
+            Assert.Equal(1, Count($"SELECT COUNT(*) FROM mgo_docrekv WHERE uidoc = '{doc}'"));
         }
 
         [Fact]

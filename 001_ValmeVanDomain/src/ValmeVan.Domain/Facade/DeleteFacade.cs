@@ -396,14 +396,6 @@ namespace ValmeVan.Domain.Facade
 			{
 				mgo_doc doc = item as mgo_doc;
 
-				if (_rekvRepos.Entities.Where(c => c.uidoc == doc.uidoc).Count() > 0)
-				{
-					foreach (mgo_docrekv rec in _rekvRepos.Entities.Where(c => c.uidoc == doc.uidoc).ToList())
-					{
-						_rekvRepos.DeleteEntityByKeyWitUidUl(uidUl, rec);
-					}
-				}
-
 				if (_dgRepos.Entities.Where(c => c.uidoc == doc.uidoc).Count() > 0)
 				{
 					string sMessage = "В документе есть ссылка на оружие!";
@@ -524,7 +516,16 @@ namespace ValmeVan.Domain.Facade
 							sb.AppendLine(sMessage);
 					}
 
-					DatabaseHelper.ClearResults(doc.uidoc);
+					if (sb.Length == 0)
+						DatabaseHelper.ClearResults(doc.uidoc);
+				}
+
+				if (sb.Length == 0 && _rekvRepos.Entities.Where(c => c.uidoc == doc.uidoc).Count() > 0)
+				{
+					foreach (mgo_docrekv rec in _rekvRepos.Entities.Where(c => c.uidoc == doc.uidoc).ToList())
+					{
+						_rekvRepos.DeleteEntityByKeyWitUidUl(uidUl, rec);
+					}
 				}
 			}
 
