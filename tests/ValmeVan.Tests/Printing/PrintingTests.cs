@@ -216,6 +216,22 @@ namespace ValmeVan.Tests.Printing
         }
 
         [Fact]
+        public void DepartmentReportCountsOnlyTheDepartmentsDocuments()
+        {
+            Guid otherUl = Guid.NewGuid(), otherKli = Guid.NewGuid();
+            TestDatabase.Execute(
+                $"INSERT INTO mgo_ul (UidUl, UidUvd, namekrat, tiporg, pr_status, IsSynced) VALUES ('{otherUl}', UUID(), 'ЧОО Меч', 107, 1, 0);" +
+                $"INSERT INTO mgo_kli (UidKli, UidUl, f, pr_status) VALUES ('{otherKli}', '{otherUl}', 'Сторожев', 1)");
+            Doc(_kli, 16, "161616");
+            Doc(otherKli, 16, "171717");
+            var context = InjectionKernelHelper.Get<BellatorContext>();
+
+            var data = new T65DataSource(context).GetTempladeData(context.mgo_uvd.Where(u => u.UidUvd == _uvd).ToList(), Shablon("mgo_uvd", 20), new DateTime(2024, 3, 1), new DateTime(2024, 3, 31));
+
+            Assert.Equal("1", data.CommonData["5.2"]);
+        }
+
+        [Fact]
         public void ShablonWithUnknownTipshablonPrintsNothing()
         {
             var doc = Doc(_kli, 1, "999999");

@@ -29,14 +29,18 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             r.CommonData["uvd"] = uvds.Select(a => a.name_uvd).FirstOrDefault();
             if (lUvds.Count > 1) r.CommonData["uvd"] = "РЕГИОН";
 
+            //владельцы документов подразделений: организации, их сотрудники и КХО
+            var uls = _context.mgo_ul.AsNoTracking().Where(w => lUvds.Contains(w.UidUvd)).Select(s => s.UidUl);
+            var owners = uls.Concat(_context.mgo_kli.AsNoTracking().Where(w => uls.Contains(w.UidUl)).Select(s => s.UidKli)).Concat(_context.mgo_kxo.AsNoTracking().Where(w => uls.Contains(w.UidUl)).Select(s => s.UidKxo));
+
             int ncnt = 0; //Всего Заявлений
             int nc_af27 = 0; //Всего без ошибок
             int nc_nc = 0; //Всего отказано
             decimal i4sum = 0; //Итого выдано
 
             //2.1
-            int ncount = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 47 && k.osn_tipdoc == 18 && k.doc_status == 14 && k.pr_task == 2 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend).Select(k => k.uidoc).Count();
-            int n_af27 = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 47 && k.osn_tipdoc == 18 && k.doc_status == 20 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend).Select(k => k.uidoc).Count();
+            int ncount = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 47 && k.osn_tipdoc == 18 && k.doc_status == 14 && k.pr_task == 2 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend && owners.Contains(k.ParentUid)).Select(k => k.uidoc).Count();
+            int n_af27 = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 47 && k.osn_tipdoc == 18 && k.doc_status == 20 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend && owners.Contains(k.ParentUid)).Select(k => k.uidoc).Count();
             
             int nc = ncount + n_af27;
 
@@ -46,7 +50,7 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
 
             //акт
             var stax = _context.mgo_set_tarif.AsNoTracking().FirstOrDefault(s => s.tipdoc == 18 && s.pr_task == 2);
-            var lpr = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 18 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend).Select(a => a.uidoc).ToList();
+            var lpr = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 18 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend && owners.Contains(k.ParentUid)).Select(a => a.uidoc).ToList();
             var kol = _context.mgo_kxo_or.AsNoTracking().Where(k => lpr.Contains((Guid)k.uidoc) && k.code_gun > 23).Sum(k => k.kolp);
             decimal? a41 = kol;
 
@@ -63,8 +67,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             r.CommonData["2.4"] = n41 > 0 ? n41.ToString() : "";
 
             //2.2
-            ncount = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 47 && k.osn_tipdoc == 19 && k.doc_status == 14 && k.pr_task == 2 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend).Select(k => k.uidoc).Count();
-            n_af27 = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 47 && k.osn_tipdoc == 19 && k.doc_status == 20 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend).Select(k => k.uidoc).Count();
+            ncount = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 47 && k.osn_tipdoc == 19 && k.doc_status == 14 && k.pr_task == 2 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend && owners.Contains(k.ParentUid)).Select(k => k.uidoc).Count();
+            n_af27 = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 47 && k.osn_tipdoc == 19 && k.doc_status == 20 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend && owners.Contains(k.ParentUid)).Select(k => k.uidoc).Count();
             nc = ncount + n_af27;
             nc_af27 += ncount;
             nc_nc += n_af27;
@@ -84,8 +88,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             r.CommonData["3.3"] = n_af27 > 0 ? n_af27.ToString() : "";
             r.CommonData["3.4"] = n41 > 0 ? n41.ToString() : "";
 
-            ncount = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 47 && k.osn_tipdoc == 117 && k.doc_status == 14 && k.pr_task == 2 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend).Select(k => k.uidoc).Count();
-            n_af27 = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 47 && k.osn_tipdoc == 117 && k.doc_status == 20 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend).Select(k => k.uidoc).Count();
+            ncount = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 47 && k.osn_tipdoc == 117 && k.doc_status == 14 && k.pr_task == 2 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend && owners.Contains(k.ParentUid)).Select(k => k.uidoc).Count();
+            n_af27 = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 47 && k.osn_tipdoc == 117 && k.doc_status == 20 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend && owners.Contains(k.ParentUid)).Select(k => k.uidoc).Count();
             nc = ncount + n_af27;
             nc_af27 += ncount;
             nc_nc += n_af27;
@@ -105,8 +109,8 @@ namespace ValmeVan.Domain.Services.Printing.DocDataSources
             r.CommonData["4.3"] = n_af27 > 0 ? n_af27.ToString() : "";
             r.CommonData["4.4"] = n41 > 0 ? n41.ToString() : "";
 
-            ncount = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 16 && k.doc_status != 17 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend).Select(k => k.uidoc).Count();
-            var zakOtkaz = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 66 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend).Select(k => k.uidoc).ToList();
+            ncount = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 16 && k.doc_status != 17 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend && owners.Contains(k.ParentUid)).Select(k => k.uidoc).Count();
+            var zakOtkaz = _context.mgo_doc.AsNoTracking().Where(k => k.tipdoc == 66 && k.datedoc.Value >= datebegin && k.datedoc.Value <= dateend && owners.Contains(k.ParentUid)).Select(k => k.uidoc).ToList();
             n_af27 = _context.mgo_dk.AsNoTracking().Where(d => zakOtkaz.Contains((Guid)d.uidoc)).Select(d=>d.uid).Count();
 
             nc = ncount + n_af27;
