@@ -363,7 +363,7 @@ namespace ValmeVan.Domain.Facade
 						sb.AppendLine(sMessage);
 				}
 
-				if (_primRepos.Entities.Where(c => c.ParentUid == org.UidUl).Count() > 0)
+				if (sb.Length == 0 && _primRepos.Entities.Where(c => c.ParentUid == org.UidUl).Count() > 0)
 				{
 					foreach (mgo_prim rec in _primRepos.Entities.Where(c => c.ParentUid == org.UidUl).ToList())
 					{
@@ -371,7 +371,7 @@ namespace ValmeVan.Domain.Facade
 					}
 				}
 
-				if (_servRepos.Entities.Where(c => c.UidOhrObj == org.UidUl).Count() > 0)
+				if (sb.Length == 0 && _servRepos.Entities.Where(c => c.UidOhrObj == org.UidUl).Count() > 0)
 				{
 					foreach (mgo_services rec in _servRepos.Entities.Where(c => c.UidOhrObj == org.UidUl).ToList())
 					{
@@ -379,7 +379,7 @@ namespace ValmeVan.Domain.Facade
 					}
 				}
 
-				if (_npRepos.Entities.Where(c => c.UidUl == org.UidUl).Count() > 0)
+				if (sb.Length == 0 && _npRepos.Entities.Where(c => c.UidUl == org.UidUl).Count() > 0)
 				{
 					foreach (mgo_np rec in _npRepos.Entities.Where(c => c.UidUl == org.UidUl).ToList())
 					{
@@ -575,7 +575,7 @@ namespace ValmeVan.Domain.Facade
 						sb.AppendLine(sMessage);
 				}
 
-				if (_primRepos.Entities.Where(c => c.ParentUid == cli.UidKli).Count() > 0)
+				if (sb.Length == 0 && _primRepos.Entities.Where(c => c.ParentUid == cli.UidKli).Count() > 0)
 				{
 					foreach (mgo_prim rec in _primRepos.Entities.Where(c => c.ParentUid == cli.UidKli).ToList())
 					{
@@ -649,14 +649,14 @@ namespace ValmeVan.Domain.Facade
 						sb.AppendLine(sMessage);
 				}
 
-				if (_ohrorRepos.Entities.Where(c => c.UidOhrobj == ohr.UidOhrobj).Count() > 0)
+				if (sb.Length == 0 && _ohrorRepos.Entities.Where(c => c.UidOhrobj == ohr.UidOhrobj).Count() > 0)
 				{
 					foreach (mgo_ohrobj_or rec in _ohrorRepos.Entities.Where(c => c.UidOhrobj == ohr.UidOhrobj).ToList())
 					{
 						_ohrorRepos.DeleteEntityByKeyWitUidUl(uidUl, rec);
 					}
 				}
-				if (_primRepos.Entities.Where(c => c.ParentUid == ohr.UidOhrobj).Count() > 0)
+				if (sb.Length == 0 && _primRepos.Entities.Where(c => c.ParentUid == ohr.UidOhrobj).Count() > 0)
 				{
 					foreach (mgo_prim rec in _primRepos.Entities.Where(c => c.ParentUid == ohr.UidOhrobj).ToList())
 					{
@@ -684,7 +684,7 @@ namespace ValmeVan.Domain.Facade
 					else
 						sb.AppendLine(sMessage);
 				}
-				if (_primRepos.Entities.Where(c => c.ParentUid == uch.UidUch).Count() > 0)
+				if (sb.Length == 0 && _primRepos.Entities.Where(c => c.ParentUid == uch.UidUch).Count() > 0)
 				{
 					foreach (mgo_prim rec in _primRepos.Entities.Where(c => c.ParentUid == uch.UidUch).ToList())
 					{
@@ -760,7 +760,7 @@ namespace ValmeVan.Domain.Facade
 					else
 						sb.AppendLine(sMessage);
 				}
-				if (_primRepos.Entities.Where(c => c.ParentUid == kxo.UidKxo).Count() > 0)
+				if (sb.Length == 0 && _primRepos.Entities.Where(c => c.ParentUid == kxo.UidKxo).Count() > 0)
 				{
 					foreach (mgo_prim rec in _primRepos.Entities.Where(c => c.ParentUid == kxo.UidKxo).ToList())
 					{
